@@ -34,13 +34,6 @@ public partial class DeviceAppService : CrudAppService<
     DeviceUpdateDto>
     , IDeviceAppService
 {
-    private readonly ExtendPropertyManagement.ExtendProperties.IExtendPropertyTemplateRepository _propertyTemplateRepository;
-    private readonly ExtendPropertyManagement.ExtendProperties.IExtendPropertyRepository _propertyRepository;
-    private readonly IDeviceRepository _deviceRepository;
-    private readonly IDeviceManager _deviceManager;
-    private readonly IAssetAppService _assetAppService;
-    private readonly ILocalEventBus _localEventBus;
-
     /// <summary>
     /// Devices, templates and properties are saved in one unit of work, so a failure on any asset
     /// leaves none of them stored.

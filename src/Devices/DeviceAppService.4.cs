@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Jalrinix.DeviceModelManagement.ExtendProperties;
 using Jalrinix.EquipmentManagement.DeviceDataSourceTags;
 using Jalrinix.EquipmentManagement.Devices.Dtos;
 using Jalrinix.EquipmentManagement.ExtendProperties;
@@ -44,7 +45,7 @@ public partial class DeviceAppService :
     }
     public async Task<PagedResultDto<DeviceDataSourceTagWithPropertyDto>> GetDeviceDataSourceTagsListAsync(GetDeviceDataSourceTagsDto input)
     {
-        var entityHelper = new DeviceEntityIdHelper();
+        var entityHelper = LazyServiceProvider.LazyGetRequiredService<DeviceEntityIdHelper>();
         
         var entityIds = new List<string> { entityHelper.ToEntityId(input.DeviceId) };
         var realTimeValues = await _extendPropertyManagementAppService.GetExtendPropertysWithBool(ExtendPropertyType.BasalsAssetDevice, entityIds, true,  filterMinId: input.MinId);
@@ -66,7 +67,7 @@ public partial class DeviceAppService :
                 var devices = await _deviceRepository.GetListAsync(t => deviceIds.Contains(t.Id));
                 foreach (var item in items)
                 {
-                    item.Device = _objectMapper.Map<Device, DeviceDto>(devices.FirstOrDefault(t=>t.Id == item.DeviceId));
+                    item.Device = ObjectMapper.Map<Device, DeviceDto>(devices.FirstOrDefault(t=>t.Id == item.DeviceId));
                     if (item.DeviceDataSourceTags != null && item.DeviceDataSourceTags.Any())
                     {
                         //specifcation 过滤
@@ -97,7 +98,7 @@ public partial class DeviceAppService :
                     // This matches by substring of the device id inside EntityId, not by equality.
                     var rtp = realTimeProperties.Where(t =>
                         item.FiledName == t.FieldName && t.EntityId.Contains(item.DeviceId.ToString())).ToList();
-                    item.DataSourceTagWithProperty = _objectMapper.Map<List<
+                    item.DataSourceTagWithProperty = ObjectMapper.Map<List<
                         ExtendProperty>, List<
                         DeviceExtendPropertyWithDatasourceTagDto>>(rtp);
                 }
@@ -123,7 +124,7 @@ public partial class DeviceAppService :
     public async Task<PagedResultDto<DevicePropertyWithReatimeTagDto>>
         GetDataSourceTagsWithDeviceAsync(GetDataSourceTagsWithDeviceRequestDto input)
     {
-        var entityHelper = new DeviceEntityIdHelper();
+        var entityHelper = LazyServiceProvider.LazyGetRequiredService<DeviceEntityIdHelper>();
 
         #region devices
 

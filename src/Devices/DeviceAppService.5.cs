@@ -72,7 +72,7 @@ namespace Jalrinix.EquipmentManagement.Devices
 
                 // Property rows store their owner as a range id string, so device ids are
                 // converted to that form before matching EntityId.
-                entityIds = deviceIds.Select(entityHelper.DeviceIdToPropertyRangeIdString).ToList();
+                entityIds = deviceIds.Select(entityHelper.ToEntityId).ToList();
             }
 
             // The property range is looked up by the encoded name of the String type, so only
@@ -121,8 +121,7 @@ namespace Jalrinix.EquipmentManagement.Devices
             // Collects both the owning devices and the tag devices so one query can load every
             // device a row may point to; duplicates are harmless for Contains.
             var resultDeviceIds = queryResult
-                .Select(x => entityHelper.PropertyRangeIdStringToDeviceEntityId(x.p.EntityId))
-                .Select(x => x.Id)
+                .Select(x => entityHelper.GetId(x.p.EntityId))
                 .Concat(queryResult.Where(x => x.dt != null).Select(x => x.dt.DeviceId).ToList())
                 .ToList();
 
@@ -135,7 +134,7 @@ namespace Jalrinix.EquipmentManagement.Devices
             {
                 // The device is first taken from the property's EntityId; when a tag is bound, the
                 // tag's DeviceId wins, so a row can show a device other than the property's owner.
-                var currentDevice=devices.FirstOrDefault(x => x.Id == entityHelper.PropertyRangeIdStringToDeviceEntityId(item.p.EntityId).Id);
+                var currentDevice=devices.FirstOrDefault(x => x.Id == entityHelper.GetId(item.p.EntityId));
                 if (item.dt != null)
                 {
                     currentDevice = devices.FirstOrDefault(x => x.Id == item.dt.DeviceId);

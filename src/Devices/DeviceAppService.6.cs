@@ -62,106 +62,6 @@ public partial class DeviceAppService :
         entity.SetDeviceStatus(updateInput.DeviceGroupId,updateInput.DeviceStatuId, updateInput.Status);
     }
 
-    /// <summary>
-    /// 同步设备模型到设备
-    /// </summary>
-    /// <param name="input"></param>
-    /// <returns></returns>
-    public async Task SyncFromDeviceModelAsync(SyncDeviceFromDeviceModelDto input)
-    {
-        // 1. 获取设备当前数据
-        var devices = await _deviceRepository.GetListAsync(x => x.DeviceModelId == input.DeviceModelId);
-        // The model detail loaded here is not read later in this method.
-        var deviceModel = await _deviceModelsAppService.GetDetailAsync(input.DeviceModelId) ;
-
-        // 2. 使用事务保证一致性
-        using (var unitOfWork = _unitOfWorkManager.Begin())
-        {
-            // 3. 遍历所有需要处理的设备
-            foreach (var device in devices)
-            {
-                // 3.1 删除未保留的属性
-                if (!input.RetainedPropertyIds.Contains(Guid.Empty))
-                {
-                    var extendProperties = await _extendPropertyRepository.GetListAsync(x => x.ForeignKeyId == device.Id);
-                    foreach (var property in extendProperties)
-                    {
-                        if (!input.RetainedPropertyIds.Contains(property.Id))
-                        {
-                            await _extendPropertyRepository.DeleteAsync(property);
-                        }
-                    }
-                }
-
-                // 3.2 添加新模板属性
-                if (input.PushTemplateIds.Any() || input.PushNewTemplate)
-                {
-                    // This query does not depend on the device, so every device in the loop gets
-                    // the same template set.
-                    var templates = await _extendPropertyTemplateRepository.GetListByForeignTableAsync(DeviceConsts.FT_TABLE_NAME);
-
-                    if (templates != null)
-                    {
-                        
-                        // One template is taken from each ExtendPropertyModelId group, plus every
-                        // template that has no model. With groups A{t1,t2} and B{t3} and ungrouped
-                        // t4, t5, this pushes t1, t3, t4 and t5.
-                        var templateIds = templates.Where(x=>x.ExtendPropertyModelId!=null)
-                            .GroupBy(x => x.ExtendPropertyModelId).Select(x => x.First().Id)
-                            .Concat(templates.Where(x=>x.ExtendPropertyModelId==null).Select(x=>x.Id));
-
-
-                        var extendProperties = templateIds
-                            .Select(x => new ExtendPropertyCreateOrUpdateDto
-                            {
-                                ExtendPropertyTemplateId = x,
-                                ForeignKeyId = device.Id,
-                                ForeignTableName = DeviceConsts.FT_TABLE_NAME
-                            }).ToList();
-
-                        if (extendProperties.Count > 0)
-                        {
-                            await _extendPropertyManager.CreatesOrUpdateByTemplateAsync(extendProperties);
-                        }
-
-
-                        // 新增模板组合
-                        if (input.PushNewTemplate && templates != null)
-                        {
-                            // When PushNewTemplate is set, every template in every group is
-                            // pushed, including the null-key group of ungrouped templates.
-                            // Templates already pushed at 101 are sent again, so
-                            // CreatesOrUpdateByTemplateAsync receives them a second time for the
-                            // same device.
-                            var templateGroupNames = templates.GroupBy(x => x.ExtendPropertyModelId).Select(x => x.Key)
-                                .ToList();
-
-                            foreach (var item in templateGroupNames)
-                            {
-                                var extendPropertiesGroup = templates.Where(x => x.ExtendPropertyModelId == item)
-                                    .Select(x => new ExtendPropertyCreateOrUpdateDto
-                                    {
-                                        ExtendPropertyTemplateId = x.Id,
-                                        ForeignKeyId = device.Id,
-                                        ForeignTableName = DeviceConsts.FT_TABLE_NAME
-                                    }).ToList();
-
-                                if (extendPropertiesGroup.Count > 0)
-                                {
-                                    await _extendPropertyManager.CreatesOrUpdateByTemplateAsync(extendPropertiesGroup);
-                                }
-                            }
-
-                        }
-
-                    }
-                }
-            }
-
-            // 5. 提交事务
-            await unitOfWork.CompleteAsync();
-        }
-    }
 
   
 
@@ -181,8 +81,8 @@ public partial class DeviceAppService :
         
         // Properties and templates are limited to the device-data-source-tag foreign table, so
         // device-level properties are never joined here.
-        var extendPropertyQuery = _extendPropertyRepository.GetQueryable().Where(x=>x.ForeignTableName==DeviceDataSourceTagConsts.FT_TABLE_NAME);
-        var extendPropertyTemplateQuery = _extendPropertyTemplateRepository.GetQueryable().Where(x=>x.ForeignTableName==DeviceDataSourceTagConsts.FT_TABLE_NAME);
+        var extendPropertyQuery = _propertyRepository.GetQueryable().Where(x=>x.ForeignTableName==DeviceDataSourceTagConsts.FT_TABLE_NAME);
+        var extendPropertyTemplateQuery = _propertyTemplateRepository.GetQueryable().Where(x=>x.ForeignTableName==DeviceDataSourceTagConsts.FT_TABLE_NAME);
         
         // Both joins are left joins, so a tag link with no extended property still produces a row
         // with null ExtendProperty and null PropertyTemplateName.
@@ -242,7 +142,7 @@ public partial class DeviceAppService :
         var executeResultTag = await _deviceManager.GetExecuteResultTag();
 
 
-        var legalProarty = await _extendPropertyTemplateRepository
+        var legalProarty = await _propertyTemplateRepository
             .WithDetails(x => x.ExtendPropertyModel)
             .WhereIf(!input.Filter.IsNullOrEmpty(), x => x.Name.Contains(input.Filter))
             .Where(x => x.ForeignTableName == DeviceDataSourceTagConsts.FT_TABLE_NAME)

@@ -15,6 +15,7 @@ using Jalrinix.EquipmentManagement.ExtendProperties;
 using Jalrinix.EquipmentManagement.ExtendProperties.Extensions;
 using Jalrinix.EquipmentManagement.ExtendRepository;
 using Jalrinix.EquipmentManagement.Localization;
+using Jalrinix.AbpExtensions.MultiTenancy;
 using Jalrinix.ExtendPropertyManagement.ExtendProperties;
 using Jalrinix.PositionManagement.DataControl.QueryInterceptors;
 using Microsoft.AspNetCore.Authorization;
@@ -36,7 +37,7 @@ using Volo.Abp.Json;
 
 namespace Jalrinix.EquipmentManagement.Devices;
 
-public class DeviceAppService : CrudAppService<
+public partial class DeviceAppService : CrudAppService<
         Device, //The Device entity
         DeviceDto, //用于展示的Device DTO
         Guid, //Device实体的主键类型
@@ -61,6 +62,9 @@ public class DeviceAppService : CrudAppService<
     public IDataFilter _dataFilter;
     private readonly IDistributedCache<DeviceCountInModelCache> _deviceCountInModelCache;
     private readonly IHdOrganizationUnitLookupAppService _hdOrganizationUnitLookupAppService;
+    private readonly IDataSourceTagRepository _dataSourceTagRepository;
+    private readonly ITenantInformationService _tenantInformationService;
+    private readonly IExtendPropertyAppService _extendPropertyManagementAppService;
 
     protected override string CreatePolicyName => "EquipmentManagement.Device.Create";
     protected override string DeletePolicyName => "EquipmentManagement.Device.Delete";
@@ -109,7 +113,10 @@ public class DeviceAppService : CrudAppService<
         IHdOrganizationUnitLookupAppService hdOrganizationUnitLookupAppService,
         IDistributedCache<OrganizationUnitWithDetailsDtoCollectionCacheItem> distributedCache,
         IDataFilter dataFilter,
-        IExtendPlusRepository extendPlusRepository
+        IExtendPlusRepository extendPlusRepository,
+        IDataSourceTagRepository dataSourceTagRepository,
+        ITenantInformationService tenantInformationService,
+        IExtendPropertyAppService extendPropertyManagementAppService
         )
         : base(deviceRepository)
     {
@@ -133,6 +140,9 @@ public class DeviceAppService : CrudAppService<
         OrgCache = distributedCache;
         _dataFilter = dataFilter;
         _extendPlusRepository = extendPlusRepository;
+        _dataSourceTagRepository = dataSourceTagRepository;
+        _tenantInformationService = tenantInformationService;
+        _extendPropertyManagementAppService = extendPropertyManagementAppService;
     }
 
     protected override async Task<Device> MapToEntityAsync(DeviceCreateDto createInput)
@@ -254,8 +264,7 @@ public class DeviceAppService : CrudAppService<
     [HdAuditLog("设备", "删除")]
     public async override Task DeleteAsync(Guid id)
     {
-        // Overrides the base delete. The method body performs no delete.
-        await Task.CompletedTask.ConfigureAwait(false);
+        await base.DeleteAsync(id).ConfigureAwait(false);
     }
 
     public override Task<DeviceDto> GetAsync(Guid id)
