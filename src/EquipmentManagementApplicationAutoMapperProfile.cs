@@ -1,10 +1,15 @@
 using System.Linq.Expressions;
 using AutoMapper;
 using Jalrinix.AssetManagement.Assets.Dtos;
+using Jalrinix.EarlyWarningConfiguration.EarlyWarnings.Dtos;
+using Jalrinix.EquipmentManagement.DataSources;
+using Jalrinix.EquipmentManagement.DataSources.Dtos;
+using Jalrinix.EquipmentManagement.DeviceDataSourceTags;
 using Jalrinix.EquipmentManagement.Devices;
 using Jalrinix.EquipmentManagement.Devices.Dtos;
 using Jalrinix.EquipmentManagement.DeviceStatusConfigs;
 using Jalrinix.EquipmentManagement.DeviceStatusConfigs.dtos;
+using Jalrinix.EquipmentManagement.EarlyWarnings.Dtos;
 using Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 using Jalrinix.ExtendPropertyManagement.ExtendProperties;
 using Jalrinix.ExtendPropertyManagement.ExtendProperties.Dtos;
@@ -64,5 +69,32 @@ public class EquipmentManagementApplicationAutoMapperProfile : Profile
         CreateMap<ExtendPropertyTemplateRelation, ExtendPropertyGroupRelation>();
         
         CreateMap<DeviceStatusConfiguration, DeviceStatusConfigurationDto>();
+
+        // The device early-warning rules are stored by the generic early-warning service: the app
+        // service sets EntityTypeName/EntityId, and reads ExtendPropertyId back from EntityId.
+        CreateMap<DeviceEarlyWarningConfigureCreateDto, EarlyWarningConfigureCreateDto>()
+            .Ignore(x => x.EntityTypeName)
+            .Ignore(x => x.EntityId);
+        CreateMap<DeviceEarlyWarningConfigureUpdateDto, EarlyWarningConfigureUpdateDto>();
+        CreateMap<EarlyWarningConfigureDto, DeviceEarlyWarningConfigureDto>()
+            .Ignore(x => x.ExtendPropertyId);
+
+        CreateMap<DataSourceTag, DataSourceTagListDto>();
+
+        CreateMap<ExtendProperty, DeviceExtendPropertyWithDatasourceTagDto>();
+
+        CreateMap<DataSource, DataSourceDto>();
+        // As for devices: Id, concurrency stamp, audit fields and tenant are left to the entity and
+        // the store.
+        CreateMap<DataSourceCreateDto, DataSource>()
+            .IgnoreFullAuditedObjectProperties()
+            .Ignore(x => x.Id)
+            .Ignore(x => x.ConcurrencyStamp)
+            .IgnoreAllPropertiesWithAnInaccessibleSetter();
+        CreateMap<DataSourceUpdateDto, DataSource>()
+            .IgnoreFullAuditedObjectProperties()
+            .Ignore(x => x.Id)
+            .Ignore(x => x.ConcurrencyStamp)
+            .IgnoreAllPropertiesWithAnInaccessibleSetter();
     }
 }

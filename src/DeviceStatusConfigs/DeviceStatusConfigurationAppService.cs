@@ -1,4 +1,3 @@
-using Jalrinix.Abp.ExtensionProperties.Dtos;
 using Jalrinix.Basals.BaseDatas;
 using Jalrinix.Basals.BaseDatas.Dtos;
 using Jalrinix.EquipmentManagement.DeviceStatusConfigs.dtos;

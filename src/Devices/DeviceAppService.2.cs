@@ -1,4 +1,3 @@
-using Jalrinix.AbpExtensions.EpPlusExtensions;
 using Jalrinix.AssetManagement.AssetLinks;
 using Jalrinix.AssetManagement.Assets;
 using Jalrinix.AuditLog.Core;

@@ -7,7 +7,6 @@ using Jalrinix.EquipmentManagement.DeviceDataSourceTags;
 using Jalrinix.EquipmentManagement.Devices.Dtos;
 using Jalrinix.EquipmentManagement.ExtendProperties;
 using Jalrinix.ExtendPropertyManagement.ExtendProperties;
-using Jalrinix.ExtendPropertyManagement.ExtendProperties.Extensions;
 using Jalrinix.Extensions;
 using Jalrinix.Utility;
 using Volo.Abp.Application.Dtos;
@@ -114,6 +113,23 @@ public partial class DeviceAppService :
         };
 
 
+    }
+
+    /// <summary>
+    /// One item per property of the device that has data-source tags bound, with those tags.
+    /// </summary>
+    private async Task<List<DeviceDataSourceTagWithPropertyDto>> MapTemplatesToDtosAsync(GetDeviceDataSourceTagsDto input)
+    {
+        var tags = await _deviceDataSourceTagRepository.GetListAsync(t => t.DeviceId == input.DeviceId);
+        var fieldIds = tags.Select(t => t.FiledId).ToList();
+        var properties = await _propertyRepository.GetListAsync(t => fieldIds.Contains(t.Id));
+        return tags.GroupBy(t => t.FiledId).Select(g => new DeviceDataSourceTagWithPropertyDto
+        {
+            Id = g.Key,
+            DeviceId = input.DeviceId,
+            FiledName = properties.FirstOrDefault(p => p.Id == g.Key)?.FieldName,
+            DeviceDataSourceTags = g.ToList()
+        }).ToList();
     }
 
     /// <summary>

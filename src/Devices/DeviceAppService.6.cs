@@ -1,4 +1,16 @@
+using Jalrinix.AbpExtensions.Query;
+using Jalrinix.EquipmentManagement.DataSources;
+using Jalrinix.EquipmentManagement.DeviceDataSourceTags;
+using Jalrinix.EquipmentManagement.Devices.Dtos;
+using Jalrinix.ExtendPropertyManagement.ExtendProperties;
+using Jalrinix.ExtendPropertyManagement.ExtendProperties.Dtos;
+using Jalrinix.RealtimeStorage;
 using Microsoft.Extensions.Logging;
+using Volo.Abp;
+using Volo.Abp.Application.Dtos;
+using Volo.Abp.Application.Services;
+using Volo.Abp.Domain.Repositories;
+using Volo.Abp.Linq;
 
 namespace Jalrinix.EquipmentManagement.Devices;
 

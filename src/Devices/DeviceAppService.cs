@@ -9,7 +9,7 @@ using Jalrinix.DeviceModelManagement.DeviceModels;
 using Jalrinix.DeviceModelManagement.DeviceModels.Dtos;
 using Jalrinix.DeviceModelManagement.ExtendProperties;
 using Jalrinix.DeviceModelManagement.ExtendProperties.Dtos;
-using Jalrinix.DeviceModelManagement.ExtendProperties.Extensions;
+using Jalrinix.EquipmentManagement.DataSources;
 using Jalrinix.EquipmentManagement.Devices.Dtos;
 using Jalrinix.EquipmentManagement.ExtendProperties;
 using Jalrinix.EquipmentManagement.ExtendProperties.Extensions;

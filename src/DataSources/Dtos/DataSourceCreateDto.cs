@@ -1,0 +1,19 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace Jalrinix.EquipmentManagement.DataSources.Dtos;
+
+/// <summary>
+/// 创建数据源
+/// </summary>
+public class DataSourceCreateDto
+{
+    [Required]
+    public string Name { get; set; }
+
+    public Guid? DataProtocolTypeId { get; set; }
+
+    public string Address { get; set; }
+
+    public string Description { get; set; }
+}

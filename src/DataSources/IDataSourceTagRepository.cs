@@ -1,0 +1,11 @@
+using System;
+using Volo.Abp.Domain.Repositories;
+
+namespace Jalrinix.EquipmentManagement.DataSources;
+
+/// <summary>
+/// 数据源标签仓储
+/// </summary>
+public interface IDataSourceTagRepository : IRepository<DataSourceTag, Guid>
+{
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace Jalrinix.EquipmentManagement.DeviceDataSourceTags;
+
+/// <summary>
+/// 设备添加数据源标签
+/// </summary>
+public class DeviceDataSourceTagCreateDto
+{
+    public Guid DataSourceTagId { get; set; }
+
+    public List<DeviceDataSourceTagExtendPropertyDto> ExtendPropertys { get; set; } = new();
+}

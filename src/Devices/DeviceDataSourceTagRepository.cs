@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Threading.Tasks;
+using Jalrinix.EquipmentManagement.DataSources;
+using Volo.Abp.DependencyInjection;
+using Volo.Abp.Domain.Repositories.InMemory;
+
+namespace Jalrinix.EquipmentManagement.Devices;
+
+/// <summary>
+/// 设备数据源点位仓储, on the in-memory store. The store keeps the tags inside their devices (Device.DataSourceTags):
+/// an inserted tag joins its device's collection and a deleted one leaves it. Only the tags of the devices the
+/// current data filters let through (tenant, not deleted) are seen.
+/// </summary>
+public class DeviceDataSourceTagRepository : InMemoryRepository<DeviceDataSourceTag, Guid>, IDeviceDataSourceTagRepository, ITransientDependency
+{
+    protected IDeviceRepository DeviceRepository => LazyServiceProvider.LazyGetRequiredService<IDeviceRepository>();
+
+    protected IDataSourceTagRepository DataSourceTagRepository => LazyServiceProvider.LazyGetRequiredService<IDataSourceTagRepository>();
+
+    public DeviceDataSourceTagRepository(IAbpLazyServiceProvider lazyServiceProvider)
+        : base(lazyServiceProvider)
+    {
+    }
+
+    protected override IEnumerable<DeviceDataSourceTag> ApplyDataFilters(IEnumerable<DeviceDataSourceTag> entities)
+    {
+        var deviceIds = DeviceRepository.GetQueryable().Select(x => x.Id).ToHashSet();
+        return base.ApplyDataFilters(entities).Where(x => deviceIds.Contains(x.DeviceId));
+    }
+
+    public override IQueryable<DeviceDataSourceTag> WithDetails()
+    {
+        return LoadDetails(GetQueryable());
+    }
+
+    public override IQueryable<DeviceDataSourceTag> WithDetails(params Expression<Func<DeviceDataSourceTag, object>>[] propertySelectors)
+    {
+        return LoadDetails(GetQueryable());
+    }
+
+    public override Task<IQueryable<DeviceDataSourceTag>> WithDetailsAsync()
+    {
+        return Task.FromResult(WithDetails());
+    }
+
+    public override Task<IQueryable<DeviceDataSourceTag>> WithDetailsAsync(params Expression<Func<DeviceDataSourceTag, object>>[] propertySelectors)
+    {
+        return Task.FromResult(WithDetails());
+    }
+
+    /// <summary>
+    /// Loads each tag's DataSourceTag navigation from the data-source tag store, as an include would.
+    /// </summary>
+    protected virtual IQueryable<DeviceDataSourceTag> LoadDetails(IQueryable<DeviceDataSourceTag> query)
+    {
+        var tags = query.ToList();
+        var dataSourceTagIds = tags.Where(x => x.DataSourceTagId.HasValue).Select(x => x.DataSourceTagId!.Value).ToHashSet();
+        var dataSourceTags = dataSourceTagIds.Count == 0
+            ? new Dictionary<Guid, DataSourceTag>()
+            : DataSourceTagRepository.GetQueryable().Where(x => dataSourceTagIds.Contains(x.Id)).ToDictionary(x => x.Id);
+
+        foreach (var tag in tags.Where(x => x.DataSourceTagId.HasValue))
+        {
+            tag.LoadDataSourceTag(dataSourceTags.GetValueOrDefault(tag.DataSourceTagId!.Value));
+        }
+
+        return tags.AsQueryable();
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
+
+public class GetDeviceInfoWithExtendPropertyDto
+{
+    public Guid DeviceId { get; set; }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+using Volo.Abp.Application.Services;
+
+namespace Jalrinix.EquipmentManagement.Samples;
+
+public interface ISampleAppService : IApplicationService
+{
+    Task<SampleDto> GetAsync();
+
+    Task<SampleDto> GetAuthorizedAsync();
+}

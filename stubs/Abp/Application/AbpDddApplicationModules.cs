@@ -1,0 +1,27 @@
+// Stand-in for the ABP framework's DDD application modules (Volo.Abp.Ddd.Application(.Contracts) is not served).
+using Volo.Abp.AutoMapper;
+using Volo.Abp.Domain;
+using Volo.Abp.Localization;
+using Volo.Abp.Modularity;
+
+namespace Volo.Abp.Application;
+
+[DependsOn(typeof(AbpLocalizationModule))]
+public class AbpDddApplicationContractsModule : AbpModule
+{
+    public override void PreConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PreConfigure(context.Services);
+
+    public override void ConfigureServices(ServiceConfigurationContext context) => AbpStandIns.Configure(context.Services);
+
+    public override void PostConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PostConfigure(context.Services);
+}
+
+[DependsOn(typeof(AbpDddDomainModule), typeof(AbpDddApplicationContractsModule), typeof(AbpAutoMapperModule))]
+public class AbpDddApplicationModule : AbpModule
+{
+    public override void PreConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PreConfigure(context.Services);
+
+    public override void ConfigureServices(ServiceConfigurationContext context) => AbpStandIns.Configure(context.Services);
+
+    public override void PostConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PostConfigure(context.Services);
+}

@@ -1,0 +1,68 @@
+// Stand-in for the ABP framework's audited entity / aggregate base classes (Volo.Abp.Ddd.Domain is not served).
+// The repository fills the audit fields (InMemoryRepository); entities only carry them.
+using System;
+using Volo.Abp.Auditing;
+
+namespace Volo.Abp.Domain.Entities.Auditing;
+
+[Serializable]
+public abstract class CreationAuditedEntity<TKey> : Entity<TKey>, ICreationAuditedObject
+{
+    public virtual DateTime CreationTime { get; protected set; }
+    public virtual Guid? CreatorId { get; protected set; }
+
+    protected CreationAuditedEntity() { }
+    protected CreationAuditedEntity(TKey id) : base(id) { }
+}
+
+[Serializable]
+public abstract class AuditedEntity<TKey> : CreationAuditedEntity<TKey>, IAuditedObject
+{
+    public virtual DateTime? LastModificationTime { get; set; }
+    public virtual Guid? LastModifierId { get; set; }
+
+    protected AuditedEntity() { }
+    protected AuditedEntity(TKey id) : base(id) { }
+}
+
+[Serializable]
+public abstract class FullAuditedEntity<TKey> : AuditedEntity<TKey>, IFullAuditedObject
+{
+    public virtual bool IsDeleted { get; set; }
+    public virtual Guid? DeleterId { get; set; }
+    public virtual DateTime? DeletionTime { get; set; }
+
+    protected FullAuditedEntity() { }
+    protected FullAuditedEntity(TKey id) : base(id) { }
+}
+
+[Serializable]
+public abstract class CreationAuditedAggregateRoot<TKey> : AggregateRoot<TKey>, ICreationAuditedObject
+{
+    public virtual DateTime CreationTime { get; protected set; }
+    public virtual Guid? CreatorId { get; protected set; }
+
+    protected CreationAuditedAggregateRoot() { }
+    protected CreationAuditedAggregateRoot(TKey id) : base(id) { }
+}
+
+[Serializable]
+public abstract class AuditedAggregateRoot<TKey> : CreationAuditedAggregateRoot<TKey>, IAuditedObject
+{
+    public virtual DateTime? LastModificationTime { get; set; }
+    public virtual Guid? LastModifierId { get; set; }
+
+    protected AuditedAggregateRoot() { }
+    protected AuditedAggregateRoot(TKey id) : base(id) { }
+}
+
+[Serializable]
+public abstract class FullAuditedAggregateRoot<TKey> : AuditedAggregateRoot<TKey>, IFullAuditedObject
+{
+    public virtual bool IsDeleted { get; set; }
+    public virtual Guid? DeleterId { get; set; }
+    public virtual DateTime? DeletionTime { get; set; }
+
+    protected FullAuditedAggregateRoot() { }
+    protected FullAuditedAggregateRoot(TKey id) : base(id) { }
+}

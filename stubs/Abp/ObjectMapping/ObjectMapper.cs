@@ -1,0 +1,16 @@
+// Stand-in for the ABP framework's object-mapping contracts (Volo.Abp.ObjectMapping is not served).
+namespace Volo.Abp.ObjectMapping;
+
+public interface IObjectMapper
+{
+    /// <summary>Maps to a new object; a null source gives default.</summary>
+    TDestination Map<TSource, TDestination>(TSource source);
+
+    /// <summary>Maps onto an existing object; a null source gives default.</summary>
+    TDestination Map<TSource, TDestination>(TSource source, TDestination destination);
+}
+
+/// <summary>The mapper of a module (context); all contexts share the application's AutoMapper configuration.</summary>
+public interface IObjectMapper<TContext> : IObjectMapper
+{
+}

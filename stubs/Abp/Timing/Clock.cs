@@ -1,0 +1,27 @@
+// Stand-in for the ABP framework's clock (Volo.Abp.Timing is not served): local time, no time-zone conversion.
+using System;
+using Volo.Abp.DependencyInjection;
+
+namespace Volo.Abp.Timing;
+
+public interface IClock
+{
+    DateTime Now { get; }
+
+    DateTimeKind Kind { get; }
+
+    bool SupportsMultipleTimezone { get; }
+
+    DateTime Normalize(DateTime dateTime);
+}
+
+public class Clock : IClock, ISingletonDependency
+{
+    public DateTime Now => DateTime.Now;
+
+    public DateTimeKind Kind => DateTimeKind.Unspecified;
+
+    public bool SupportsMultipleTimezone => false;
+
+    public DateTime Normalize(DateTime dateTime) => dateTime;
+}

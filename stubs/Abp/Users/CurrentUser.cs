@@ -1,0 +1,78 @@
+// Stand-in for the ABP framework's current user (Volo.Abp.Users is not served): reads the claims of the current
+// principal (ICurrentPrincipalAccessor, see Volo.Abp.Security.Claims). Change / ChangeUserId are conveniences
+// that swap the principal until the result is disposed.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Claims;
+using Volo.Abp.DependencyInjection;
+using Volo.Abp.Security.Claims;
+
+namespace Volo.Abp.Users;
+
+public interface ICurrentUser
+{
+    bool IsAuthenticated { get; }
+
+    Guid? Id { get; }
+
+    string UserName { get; }
+
+    Guid? TenantId { get; }
+
+    string[] Roles { get; }
+
+    bool IsInRole(string roleName);
+}
+
+[ExposeServices(typeof(ICurrentUser), typeof(CurrentUser))]
+public class CurrentUser : ICurrentUser, ISingletonDependency
+{
+    private readonly ICurrentPrincipalAccessor _principalAccessor;
+
+    public CurrentUser(ICurrentPrincipalAccessor principalAccessor)
+    {
+        _principalAccessor = principalAccessor;
+    }
+
+    public bool IsAuthenticated => Id.HasValue;
+
+    public Guid? Id => Guid.TryParse(FindClaimValue(AbpClaimTypes.UserId), out var id) ? id : null;
+
+    public string UserName => FindClaimValue(AbpClaimTypes.UserName);
+
+    public Guid? TenantId => Guid.TryParse(FindClaimValue(AbpClaimTypes.TenantId), out var id) ? id : null;
+
+    public string[] Roles => _principalAccessor.Principal?.FindAll(AbpClaimTypes.Role).Select(c => c.Value).Distinct().ToArray() ?? Array.Empty<string>();
+
+    public bool IsInRole(string roleName) => Roles.Contains(roleName);
+
+    private string FindClaimValue(string claimType) => _principalAccessor.Principal?.FindFirst(claimType)?.Value;
+
+    /// <summary>Signs <paramref name="userId"/> in (null: anonymous) with <paramref name="tenantId"/> as its tenant.</summary>
+    public IDisposable Change(Guid? userId, Guid? tenantId = null, string userName = null)
+    {
+        var claims = new List<Claim>();
+        if (userId != null)
+        {
+            claims.Add(new Claim(AbpClaimTypes.UserId, userId.ToString()!));
+            claims.Add(new Claim(AbpClaimTypes.UserName, userName ?? userId.ToString()!));
+        }
+        if (tenantId != null)
+        {
+            claims.Add(new Claim(AbpClaimTypes.TenantId, tenantId.ToString()!));
+        }
+        return _principalAccessor.Change(new ClaimsPrincipal(new ClaimsIdentity(claims, userId == null ? null : "StandIn")));
+    }
+
+    /// <summary>Replaces only the user id claim (used by IUnitOfWork.SetUserId).</summary>
+    public IDisposable ChangeUserId(Guid? userId)
+    {
+        var claims = _principalAccessor.Principal?.Claims.Where(c => c.Type != AbpClaimTypes.UserId).ToList() ?? new List<Claim>();
+        if (userId != null)
+        {
+            claims.Add(new Claim(AbpClaimTypes.UserId, userId.ToString()!));
+        }
+        return _principalAccessor.Change(new ClaimsPrincipal(new ClaimsIdentity(claims, userId == null ? null : "StandIn")));
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for the DeviceModelManagement module's DeviceModelExtendPropertyGroupDto (the maker's module is not available here).
+using System;
+using System.Collections.Generic;
+using Jalrinix.ExtendPropertyManagement.ExtendProperties.Dtos;
+using Volo.Abp.Application.Dtos;
+
+namespace Jalrinix.DeviceModelManagement.ExtendProperties.Dtos
+{
+    /// <summary>
+    /// A property group of a device model: its properties (model property ids) with their places.
+    /// </summary>
+    public class DeviceModelExtendPropertyGroupDto : EntityDto<Guid>
+    {
+        public string Name { get; set; }
+
+        public string Description { get; set; }
+
+        public ExtendPropertyType PropertyType { get; set; }
+
+        public List<ExtendPropertyGroupRelation> Properties { get; set; } = new();
+
+        public ExtendPropertyType GetPropertyType()
+        {
+            return PropertyType;
+        }
+    }
+}

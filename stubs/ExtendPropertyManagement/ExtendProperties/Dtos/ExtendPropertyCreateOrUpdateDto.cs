@@ -1,0 +1,24 @@
+// Stand-in for the ExtendPropertyManagement module's ExtendPropertyCreateOrUpdateDto (the maker's module is not available here).
+using System;
+
+namespace Jalrinix.ExtendPropertyManagement.ExtendProperties.Dtos
+{
+    /// <summary>
+    /// A property made from a template for a row of a foreign table: updated when Id names an existing property,
+    /// else created (see IExtendPropertyManager.CreatesOrUpdateByTemplateAsync).
+    /// </summary>
+    public class ExtendPropertyCreateOrUpdateDto
+    {
+        public Guid? Id { get; set; }
+
+        public string Name { get; set; }
+
+        public string Value { get; set; }
+
+        public Guid? ExtendPropertyTemplateId { get; set; }
+
+        public Guid? ForeignKeyId { get; set; }
+
+        public string ForeignTableName { get; set; }
+    }
+}

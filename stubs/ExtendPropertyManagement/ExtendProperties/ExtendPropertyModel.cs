@@ -1,0 +1,18 @@
+// Stand-in for the ExtendPropertyManagement module's property model (a named set of templates; the maker's module is not available here).
+using System;
+using Volo.Abp.Domain.Entities;
+
+namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
+{
+    /// <summary>
+    /// A named form that groups templates (ExtendPropertyTemplate.ExtendPropertyModelId).
+    /// </summary>
+    public class ExtendPropertyModel : Entity<Guid>
+    {
+        public virtual string Name { get; protected set; }
+
+        protected ExtendPropertyModel()
+        {
+        }
+    }
+}
