@@ -107,7 +107,7 @@ public class EntityNotFoundException : AbpException
 
     public EntityNotFoundException(Type entityType, object id = null)
         : base(id == null
-            ? $"There is no such an entity given given id. Entity type: {entityType.FullName}"
+            ? $"There is no such an entity. Entity type: {entityType.FullName}"
             : $"There is no such an entity. Entity type: {entityType.FullName}, id: {id}")
     {
         EntityType = entityType;
