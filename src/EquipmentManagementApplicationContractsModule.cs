@@ -6,9 +6,6 @@ using Volo.Abp.VirtualFileSystem;
 
 namespace Jalrinix.EquipmentManagement;
 
-/// <summary>
-/// The module's contracts: app-service interfaces, DTOs and the texts of EquipmentManagementResource.
-/// </summary>
 [DependsOn(
     typeof(AbpDddApplicationContractsModule),
     typeof(AbpLocalizationModule)

@@ -3,10 +3,6 @@ using Volo.Abp.Modularity;
 
 namespace Jalrinix.EquipmentManagement;
 
-/// <summary>
-/// The module's domain: devices, their data-source tags, data sources, status configurations,
-/// repositories and managers (registered by convention).
-/// </summary>
 [DependsOn(
     typeof(AbpDddDomainModule)
     )]

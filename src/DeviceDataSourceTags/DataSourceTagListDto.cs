@@ -1,11 +1,8 @@
-using System;
 using Volo.Abp.Application.Dtos;
 
 namespace Jalrinix.EquipmentManagement.DeviceDataSourceTags;
 
-/// <summary>
-/// 数据源标签
-/// </summary>
+/// <summary>数据源标签</summary>
 public class DataSourceTagListDto : EntityDto<Guid>
 {
     public string Name { get; set; }

@@ -1,11 +1,6 @@
-using System;
-using System.Collections.Generic;
-
 namespace Jalrinix.EquipmentManagement.DeviceDataSourceTags;
 
-/// <summary>
-/// 设备添加数据源标签
-/// </summary>
+/// <summary>设备添加数据源标签</summary>
 public class DeviceDataSourceTagCreateDto
 {
     public Guid DataSourceTagId { get; set; }

@@ -1,11 +1,6 @@
-using System;
-using System.Collections.Generic;
-
 namespace Jalrinix.EquipmentManagement.DeviceDataSourceTags;
 
-/// <summary>
-/// 修改设备数据源标签
-/// </summary>
+/// <summary>修改设备数据源标签</summary>
 public class DeviceDataSourceTagUpdateDto
 {
     public Guid DataSourceTagId { get; set; }

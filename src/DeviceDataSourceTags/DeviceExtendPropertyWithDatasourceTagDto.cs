@@ -1,11 +1,7 @@
-using System;
 using Volo.Abp.Application.Dtos;
 
 namespace Jalrinix.EquipmentManagement.DeviceDataSourceTags;
 
-/// <summary>
-/// A device's realtime extend property; its tag binding is in ExtraProperties (DataSourceDataGroup, DataSourceTagId).
-/// </summary>
 public class DeviceExtendPropertyWithDatasourceTagDto : ExtensibleEntityDto<Guid>
 {
     public string EntityId { get; set; }

@@ -1,37 +1,23 @@
-using System;
 using Volo.Abp.Domain.Entities.Auditing;
 using Volo.Abp.MultiTenancy;
 
 namespace Jalrinix.EquipmentManagement.DeviceStatusConfigs;
 
-/// <summary>
-/// 设备状态配置: a device is in running status DeviceStatuId when Expressions holds; one configuration per status.
-/// </summary>
 public class DeviceStatusConfiguration : FullAuditedAggregateRoot<Guid>, IMultiTenant
 {
-    /// <summary>
-    /// Set by the repository from the current tenant on insert.
-    /// </summary>
+    /// <summary>Set by the repository from the current tenant on insert.</summary>
     public Guid? TenantId { get; protected set; }
 
-    /// <summary>
-    /// 判断表达式
-    /// </summary>
+    /// <summary>判断表达式</summary>
     public string Expressions { get; private set; }
 
-    /// <summary>
-    /// 状态值
-    /// </summary>
+    /// <summary>状态值</summary>
     public string Value { get; private set; }
 
-    /// <summary>
-    /// 运行状态(基础数据)Id
-    /// </summary>
+    /// <summary>运行状态(基础数据)Id</summary>
     public Guid DeviceStatuId { get; private set; }
 
-    /// <summary>
-    /// 运行状态名称, copied from the base data when the configuration is saved.
-    /// </summary>
+    /// <summary>运行状态名称, copied from the base data when the configuration is saved.</summary>
     public string DeviceStatusName { get; private set; }
 
     public DeviceStatusConfiguration(Guid id, string expressions, string value, Guid deviceStatuId, string deviceStatusName)

@@ -1,113 +1,69 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using Jalrinix.DeviceModelManagement.ExtendProperties;
 using Volo.Abp.Domain.Entities.Auditing;
 using Volo.Abp.MultiTenancy;
 
 namespace Jalrinix.EquipmentManagement.Devices;
 
-/// <summary>
-/// 设备
-/// </summary>
+/// <summary>设备</summary>
 public class Device : FullAuditedAggregateRoot<Guid>, IMultiTenant
 {
-    /// <summary>
-    /// Entity type name of a device's extend properties and the first part of its property groups' EntityTypeName.
-    /// </summary>
     public const string EntityTypeName = "Jalrinix.EquipmentManagement.Devices.Device";
 
     public Guid? TenantId { get; protected set; }
 
-    /// <summary>
-    /// 设备名称
-    /// </summary>
+    /// <summary>设备名称</summary>
     public string Name { get; set; }
 
-    /// <summary>
-    /// 设备编码, given by the code generator or by an asset link.
-    /// </summary>
+    /// <summary>设备编码, given by the code generator or by an asset link.</summary>
     public string Code { get; private set; }
 
     public string Description { get; set; }
 
-    /// <summary>
-    /// 设备状态 (text), e.g. "已报废".
-    /// </summary>
+    /// <summary>设备状态 (text), e.g. "已报废".</summary>
     public string Status { get; private set; }
 
-    /// <summary>
-    /// 设备状态分组 (base data) id
-    /// </summary>
+    /// <summary>设备状态分组 (base data) id</summary>
     public Guid? DeviceGroupId { get; private set; }
 
-    /// <summary>
-    /// 设备状态 (base data) id
-    /// </summary>
+    /// <summary>设备状态 (base data) id</summary>
     public Guid? DeviceStatuId { get; private set; }
 
-    /// <summary>
-    /// 来源设备型号 id
-    /// </summary>
+    /// <summary>来源设备型号 id</summary>
     public Guid? FromModelInstanceId { get; set; }
 
-    /// <summary>
-    /// 来源设备型号版本
-    /// </summary>
+    /// <summary>来源设备型号版本</summary>
     public string FromModelInstanceVersion { get; set; }
 
-    /// <summary>
-    /// 规格型号
-    /// </summary>
+    /// <summary>规格型号</summary>
     public string Specification { get; set; }
 
     public string SystemType { get; set; }
 
     public string SystemTypeName { get; set; }
 
-    /// <summary>
-    /// 位置 (Position.Map); set by the application service from the input's Position, not by mapping.
-    /// </summary>
     public string Location { get; internal set; }
 
-    /// <summary>
-    /// 位置图形 (Position.Geometry); set by the application service from the input's Position, not by mapping.
-    /// </summary>
     public string Geometry { get; internal set; }
 
-    /// <summary>
-    /// 关联资产 id
-    /// </summary>
+    /// <summary>关联资产 id</summary>
     public Guid? AssetId { get; private set; }
 
-    /// <summary>
-    /// 资产所属基地 id
-    /// </summary>
+    /// <summary>资产所属基地 id</summary>
     public Guid? AssetBaseId { get; set; }
 
-    /// <summary>
-    /// 资产层级节点 id
-    /// </summary>
+    /// <summary>资产层级节点 id</summary>
     public Guid? AssetHierarchyNodeId { get; set; }
 
-    /// <summary>
-    /// 排序
-    /// </summary>
+    /// <summary>排序</summary>
     public int? Sequence { get; set; }
 
-    /// <summary>
-    /// 管理组织机构 id
-    /// </summary>
+    /// <summary>管理组织机构 id</summary>
     public Guid? ManageOrganizationUnitId { get; set; }
 
-    /// <summary>
-    /// 是否关键设备
-    /// </summary>
+    /// <summary>是否关键设备</summary>
     public bool Critical { get; set; }
 
-    /// <summary>
-    /// 数据源点位: the data-source tags bound to this device's properties.
-    /// </summary>
+    /// <summary>数据源点位: the data-source tags bound to this device's properties.</summary>
     public virtual ICollection<DeviceDataSourceTag> DataSourceTags { get; protected set; }
 
     protected Device()
@@ -141,18 +97,14 @@ public class Device : FullAuditedAggregateRoot<Guid>, IMultiTenant
         return this;
     }
 
-    /// <summary>
-    /// Sets the status group only; the status id and text stay as they are.
-    /// </summary>
+    /// <summary>Sets the status group only; the status id and text stay as they are.</summary>
     public Device SetDeviceStatus(Guid? deviceGroupId)
     {
         DeviceGroupId = deviceGroupId;
         return this;
     }
 
-    /// <summary>
-    /// Sets the status group, status id and status text to exactly the given values.
-    /// </summary>
+    /// <summary>Sets the status group, status id and status text to exactly the given values.</summary>
     public Device SetDeviceStatus(Guid? deviceGroupId, Guid? deviceStatuId, string? status)
     {
         DeviceGroupId = deviceGroupId;
@@ -161,10 +113,6 @@ public class Device : FullAuditedAggregateRoot<Guid>, IMultiTenant
         return this;
     }
 
-    /// <summary>
-    /// Binds a data-source tag to the property <paramref name="filedId"/>. With <paramref name="isUpdate"/> the tag
-    /// already bound to that property is replaced (kept, with the new values); without it another tag is added.
-    /// </summary>
     public DeviceDataSourceTag AddDataSourceTag(Guid filedId, string dataGroup, string tagId, string bindTagName, bool isUpdate = true)
     {
         if (isUpdate)
@@ -188,9 +136,7 @@ public class Device : FullAuditedAggregateRoot<Guid>, IMultiTenant
         return tag;
     }
 
-    /// <summary>
-    /// The keys of this device's extend-property entity id: {"Id": device id}.
-    /// </summary>
+    /// <summary>The keys of this device's extend-property entity id: {"Id": device id}.</summary>
     public Dictionary<string, string> CreateExtendPropertyEntityId()
     {
         return new Dictionary<string, string>
@@ -199,9 +145,6 @@ public class Device : FullAuditedAggregateRoot<Guid>, IMultiTenant
         };
     }
 
-    /// <summary>
-    /// EntityTypeName of this device's property groups of one property type: "{EntityTypeName}|{Id}|{type}".
-    /// </summary>
     public string GetExtendPropertyGroupEntityTypeName(ExtendPropertyType propertyType)
     {
         return $"{EntityTypeName}|{Id}|{propertyType}";

@@ -1,15 +1,8 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
 using Jalrinix.ExtendPropertyManagement.ExtendProperties;
 using Volo.Abp.DependencyInjection;
 
 namespace Jalrinix.EquipmentManagement.Devices;
 
-/// <summary>
-/// Bulk reads over devices, their properties and tags (the maker runs these as SQL; here over the repositories).
-/// </summary>
 public class DeviceDapperRepository : IDeviceDapperRepository, ITransientDependency
 {
     private readonly IDeviceRepository _deviceRepository;

@@ -1,19 +1,10 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Linq.Expressions;
-using System.Threading.Tasks;
 using Jalrinix.EquipmentManagement.DataSources;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Repositories.InMemory;
 
 namespace Jalrinix.EquipmentManagement.Devices;
 
-/// <summary>
-/// 设备数据源点位仓储, on the in-memory store. The store keeps the tags inside their devices (Device.DataSourceTags):
-/// an inserted tag joins its device's collection and a deleted one leaves it. Only the tags of the devices the
-/// current data filters let through (tenant, not deleted) are seen.
-/// </summary>
 public class DeviceDataSourceTagRepository : InMemoryRepository<DeviceDataSourceTag, Guid>, IDeviceDataSourceTagRepository, ITransientDependency
 {
     protected IDeviceRepository DeviceRepository => LazyServiceProvider.LazyGetRequiredService<IDeviceRepository>();
@@ -51,9 +42,6 @@ public class DeviceDataSourceTagRepository : InMemoryRepository<DeviceDataSource
         return Task.FromResult(WithDetails());
     }
 
-    /// <summary>
-    /// Loads each tag's DataSourceTag navigation from the data-source tag store, as an include would.
-    /// </summary>
     protected virtual IQueryable<DeviceDataSourceTag> LoadDetails(IQueryable<DeviceDataSourceTag> query)
     {
         var tags = query.ToList();

@@ -1,10 +1,6 @@
-using System;
-
 namespace Jalrinix.EquipmentManagement.Devices;
 
-/// <summary>
-/// 设备 event payload
-/// </summary>
+/// <summary>设备 event payload</summary>
 [Serializable]
 public class DeviceEto
 {

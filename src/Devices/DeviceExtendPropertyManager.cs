@@ -1,17 +1,9 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
 using Jalrinix.DeviceModelManagement.ExtendProperties;
 using Jalrinix.ExtendPropertyManagement.ExtendProperties;
 using Volo.Abp.DependencyInjection;
 
 namespace Jalrinix.EquipmentManagement.Devices;
 
-/// <summary>
-/// Reads a device's extend properties (EntityId = the device's entity id) and property groups
-/// (EntityTypeName = "{Device.EntityTypeName}|{device id}|{property type}").
-/// </summary>
 public class DeviceExtendPropertyManager : IDeviceExtendPropertyManager, ITransientDependency
 {
     private readonly IExtendPropertyRepository _extendPropertyRepository;

@@ -1,12 +1,8 @@
-using System;
 using System.Linq.Expressions;
 using Volo.Abp.Specifications;
 
 namespace Jalrinix.EquipmentManagement.Devices;
 
-/// <summary>
-/// A device matches when its name, code or description contains the filter text; an empty filter matches every device.
-/// </summary>
 public class DeviceFilterSpecification : Specification<Device>
 {
     public string? Filter { get; }

@@ -1,6 +1,3 @@
-using System;
-using System.Linq;
-using System.Threading.Tasks;
 using Jalrinix.RealtimeStorage;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Guids;
@@ -8,14 +5,10 @@ using Volo.Abp.MultiTenancy;
 
 namespace Jalrinix.EquipmentManagement.Devices;
 
-/// <summary>
-/// 设备领域服务
-/// </summary>
+/// <summary>设备领域服务</summary>
 public class DeviceManager : IDeviceManager, ITransientDependency
 {
-    /// <summary>
-    /// The data-source tag a device gateway writes script execution results to.
-    /// </summary>
+    /// <summary>The data-source tag a device gateway writes script execution results to.</summary>
     public const string ExecuteResultTagName = "ExecuteResult";
 
     private readonly IDeviceRepository _deviceRepository;

@@ -1,17 +1,10 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Linq.Dynamic.Core;
-using System.Threading;
-using System.Threading.Tasks;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Repositories.InMemory;
 
 namespace Jalrinix.EquipmentManagement.Devices;
 
-/// <summary>
-/// 设备仓储, on the in-memory store.
-/// </summary>
+/// <summary>设备仓储, on the in-memory store.</summary>
 public class DeviceRepository : InMemoryRepository<Device, Guid>, IDeviceRepository, ITransientDependency
 {
     public DeviceRepository(IAbpLazyServiceProvider lazyServiceProvider)

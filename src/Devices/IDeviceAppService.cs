@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Threading.Tasks;
 using Jalrinix.RealtimeStorage;
 using Jalrinix.AssetManagement.AssetLinks;
 using Jalrinix.EquipmentManagement.DeviceDataSourceTags;
@@ -11,20 +8,13 @@ using Volo.Abp.Application.Services;
 
 namespace Jalrinix.EquipmentManagement.Devices;
 
-/// <summary>
-/// 设备服务
-/// </summary>
+/// <summary>设备服务</summary>
 public interface IDeviceAppService
     : ICrudAppService<DeviceDto, Guid, GetDevcieRequestDto, DeviceCreateDto, DeviceUpdateDto>
 {
-    /// <summary>
-    /// Creates input.Count devices from a device model, with copies of its properties and groups.
-    /// </summary>
     Task CreateDeviceFromModelAsync(CreateDeviceFromModelDto input);
 
-    /// <summary>
-    /// Creates a device for each linked asset.
-    /// </summary>
+    /// <summary>Creates a device for each linked asset.</summary>
     Task<AssetLinkResult> ImportFromLinkAsync(AssetLinkRequestDto input);
 
     Task BindModelAsync(BindModelInput input);
@@ -47,9 +37,7 @@ public interface IDeviceAppService
 
     Task<PagedResultDto<DeviceWithAsset>> GetDevicesWithAssetAsync(GetDevcieRequestDto input);
 
-    /// <summary>
-    /// Every device of every tenant that passes the filters.
-    /// </summary>
+    /// <summary>Every device of every tenant that passes the filters.</summary>
     Task<ListResultDto<DeviceDto>> GetListAllAsync(GetListAllDevcieRequestDto input);
 
     Task ImportDataSourceTagsAsync(ImportDataSourceTagsDto input);
@@ -86,8 +74,5 @@ public interface IDeviceAppService
 
     Task<RealtimeTagAccess[]> GetRealtimeTagAccessPoint(Guid id);
 
-    /// <summary>
-    /// Updates the model's devices (all, or input.DeviceIds) from the model's current properties and groups.
-    /// </summary>
     Task SyncFromDeviceModelAsync(SyncDeviceFromDeviceModelDto input);
 }

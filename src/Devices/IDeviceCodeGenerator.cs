@@ -1,14 +1,8 @@
-using System.Threading.Tasks;
-
 namespace Jalrinix.EquipmentManagement.Devices;
 
-/// <summary>
-/// 设备编码生成器
-/// </summary>
+/// <summary>设备编码生成器</summary>
 public interface IDeviceCodeGenerator
 {
-    /// <summary>
-    /// The next device code.
-    /// </summary>
+    /// <summary>The next device code.</summary>
     Task<string> CreateAsync();
 }

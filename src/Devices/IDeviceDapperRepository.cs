@@ -1,21 +1,11 @@
-using System;
-using System.Collections.Generic;
-using System.Threading.Tasks;
-
 namespace Jalrinix.EquipmentManagement.Devices;
 
-/// <summary>
-/// Bulk reads over devices, their properties and tags.
-/// </summary>
+/// <summary>Bulk reads over devices, their properties and tags.</summary>
 public interface IDeviceDapperRepository
 {
-    /// <summary>
-    /// The devices that have at least one realtime (History) property, by name.
-    /// </summary>
+    /// <summary>The devices that have at least one realtime (History) property, by name.</summary>
     Task<List<Device>> GetListWithRealtimePropertiesAsync();
 
-    /// <summary>
-    /// The data-source tags bound to the device's properties.
-    /// </summary>
+    /// <summary>The data-source tags bound to the device's properties.</summary>
     Task<List<DeviceDataSourceTag>> GetDataSourceTagsAsync(Guid deviceId);
 }

@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Threading.Tasks;
 using Jalrinix.AbpExtensions.EpPlus;
 using Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 using Volo.Abp.Application.Dtos;
@@ -8,23 +5,17 @@ using Volo.Abp.Application.Services;
 
 namespace Jalrinix.EquipmentManagement.ExtendProperties;
 
-/// <summary>
-/// 设备扩展属性及属性分组服务
-/// </summary>
+/// <summary>设备扩展属性及属性分组服务</summary>
 public interface IDeviceExtendPropertyAppService : IApplicationService
 {
     Task<DeviceExtendPropertyDto> CreateAsync(DeviceExtendPropertyCreateOrUpdateDto input);
 
-    /// <summary>
-    /// Same as CreateAsync, without the create permission (built-in properties).
-    /// </summary>
+    /// <summary>Same as CreateAsync, without the create permission (built-in properties).</summary>
     Task<DeviceExtendPropertyDto> CreateNoAuthAsync(DeviceExtendPropertyCreateOrUpdateDto input);
 
     Task<DeviceExtendPropertyDto> UpdateAsync(Guid id, DeviceExtendPropertyCreateOrUpdateDto input);
 
-    /// <summary>
-    /// Deletes the property and takes it out of every group.
-    /// </summary>
+    /// <summary>Deletes the property and takes it out of every group.</summary>
     Task DeleteAsync(Guid id);
 
     Task<DeviceExtendPropertyDto> GetAsync(Guid id);
@@ -37,18 +28,13 @@ public interface IDeviceExtendPropertyAppService : IApplicationService
 
     Task<DeviceExtendPropertyGroupDto> UpdateDeviceExtendPropertyGroupAsync(Guid id, DeviceExtendPropertyGroupUpdateDto input);
 
-    /// <summary>
-    /// Only an empty group can be deleted.
-    /// </summary>
+    /// <summary>Only an empty group can be deleted.</summary>
     Task DeleteDeviceExtendPropertyGroupAsync(Guid groupId);
 
     Task<ListResultDto<DeviceExtendPropertyGroupDto>> GetDeviceExtendPropertyGroupsAsync(Guid deviceId);
 
     Task<DeviceWithExtendPropertyGroupDto> GetDeviceWithExtendPropertyAsync(Guid deviceId);
 
-    /// <summary>
-    /// Moves property sourceId before (position &lt; 0) or after (position &gt; 0) targetId; position 0 leaves it out.
-    /// </summary>
     Task<List<DeviceExtendPropertyDto>> ReOrderAsync(Guid sourceId, Guid targetId, int position);
 
     Task AddExtendPropertyToGroupAsync(AddExtendPropertyToGroupDto input);
@@ -57,9 +43,7 @@ public interface IDeviceExtendPropertyAppService : IApplicationService
 
     Task DeleteExtendPropertyFromGroupAsync(DeleteExtendPropertyFromGroupDto input);
 
-    /// <summary>
-    /// The device's properties with their groups as an xlsx file.
-    /// </summary>
+    /// <summary>The device's properties with their groups as an xlsx file.</summary>
     Task<FileDto> DownloadExtendPropertiesAsync(Guid id);
 
     Task<PagedResultDto<DeviceWithExtendPropertyGroupDto>> GetDeviceExtendPropertyGroupsByDeviceAsync(GetDevicePropertiesGroupRequestDto input);
@@ -70,8 +54,6 @@ public interface IDeviceExtendPropertyAppService : IApplicationService
 
     Task<ListResultDto<DeviceInfoWithExtendPropertyDto>> GetDeviceInfoWithExtendPropertyAsync(GetDeviceInfoWithExtendPropertyDto input);
 
-    /// <summary>
-    /// Adds the running-status property to every device that lacks it.
-    /// </summary>
+    /// <summary>Adds the running-status property to every device that lacks it.</summary>
     Task DeviceStatusExtendPropertyInitAsync();
 }

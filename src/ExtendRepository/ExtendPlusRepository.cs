@@ -1,20 +1,13 @@
-using System;
-using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using Jalrinix.ExtendPropertyManagement.ExtendProperties;
 using Volo.Abp.DependencyInjection;
 
 namespace Jalrinix.EquipmentManagement.ExtendRepository;
 
-/// <summary>
-/// <see cref="IExtendPlusRepository"/> over the extend-property repository.
-/// </summary>
+/// <summary><see cref="IExtendPlusRepository"/> over the extend-property repository.</summary>
 public class ExtendPlusRepository : IExtendPlusRepository, ITransientDependency
 {
-    /// <summary>
-    /// The table that holds the extend properties.
-    /// </summary>
+    /// <summary>The table that holds the extend properties.</summary>
     public const string ExtendPropertyTableName = "ExtendPropertyManagementExtendProperties";
 
     private readonly IExtendPropertyRepository _extendPropertyRepository;
@@ -36,9 +29,7 @@ public class ExtendPlusRepository : IExtendPlusRepository, ITransientDependency
         return query.Where(x => x.GetPropertyType().ToString() == propertyTypeName);
     }
 
-    /// <summary>
-    /// Turns every \uXXXX escape back into its character ("\u0053\u0074" → "St").
-    /// </summary>
+    /// <summary>Turns every \uXXXX escape back into its character ("\u0053\u0074" → "St").</summary>
     protected static string DecodeUnicode(string value)
     {
         return Regex.Replace(value, @"\\u([0-9a-fA-F]{4})",

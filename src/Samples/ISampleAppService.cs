@@ -1,4 +1,3 @@
-using System.Threading.Tasks;
 using Volo.Abp.Application.Services;
 
 namespace Jalrinix.EquipmentManagement.Samples;

@@ -28,7 +28,6 @@ public static class AbpStandIns
             return;
         }
         services.AddSingleton(new EventHandlerTypeRegistry());
-        // AbpApplicationFactory.CreateAsync (internal service provider) builds through this factory.
         services.AddSingleton<IServiceProviderFactory<IServiceCollection>>(new AbpPropertyInjectionServiceProviderFactory());
     }
 

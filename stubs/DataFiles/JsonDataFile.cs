@@ -1,6 +1,5 @@
-// Stand-in helper shared by the read-side stand-ins of the maker's other modules (assets, base data,
-// organisation units, realtime values): reads the user-editable files stubs/data/<name>.json,
-// which the build copies to <output>/data/. Each call reads the file again, so edits show at once.
+// Stand-in helper for the maker's read-side modules: reads stubs/data/<name>.json (copied to <output>/data/)
+// again on each call, so edits show at once.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,17 +9,13 @@ namespace StubData;
 
 internal static class JsonDataFile
 {
-    /// <summary>
-    /// Full path of data/&lt;name&gt;.json next to the running application.
-    /// </summary>
+    /// <summary>Full path of data/&lt;name&gt;.json next to the running application.</summary>
     public static string PathOf(string name)
     {
         return Path.Combine(AppContext.BaseDirectory, "data", name + ".json");
     }
 
-    /// <summary>
-    /// Reads a JSON array of items; property names match case-insensitively.
-    /// </summary>
+    /// <summary>Reads a JSON array of items; property names match case-insensitively.</summary>
     public static List<T> ReadList<T>(string name)
     {
         var path = PathOf(name);
@@ -39,9 +34,6 @@ internal static class JsonDataFile
         }
     }
 
-    /// <summary>
-    /// Last write time of the file, used to key cached results so an edit is seen at once.
-    /// </summary>
     public static long VersionOf(string name)
     {
         var path = PathOf(name);

@@ -1,5 +1,4 @@
 // Stand-in for the maker's device licence check (its licensing component is not available here).
-// No licence can be had here, so the check always refuses; nothing (setting, key, start option) lets a call pass.
 using System.Threading.Tasks;
 using Volo.Abp;
 using Volo.Abp.DependencyInjection;

@@ -1,17 +1,11 @@
 // Stand-in for the maker's device licence check (its licensing component is not available here).
-// Declared in Jalrinix.EquipmentManagement.Devices because DeviceAppService.cs and .2.cs see it
-// through their namespace without a using.
 using System.Threading.Tasks;
 
 namespace Jalrinix.EquipmentManagement.Devices;
 
-/// <summary>
-/// 设备授权校验
-/// </summary>
+/// <summary>设备授权校验</summary>
 public interface IDeviceAuthChecker
 {
-    /// <summary>
-    /// Throws when the device licence does not allow creating devices.
-    /// </summary>
+    /// <summary>Throws when the device licence does not allow creating devices.</summary>
     Task CheckAsync();
 }

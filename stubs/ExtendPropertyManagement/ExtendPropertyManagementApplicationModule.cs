@@ -1,5 +1,4 @@
 // Stand-in for the ExtendPropertyManagement module's application module (the maker's module is not available here).
-using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp.Application;
 using Volo.Abp.AutoMapper;
 using Volo.Abp.Modularity;

@@ -5,18 +5,12 @@ using System.Collections.Generic;
 
 namespace Jalrinix.Extensions;
 
-/// <summary>
-/// 数据源点位名称
-/// </summary>
+/// <summary>数据源点位名称</summary>
 public class DataSourceTagNames
 {
-    /// <summary>
-    /// Every name of the tag (e.g. tag id, bound name, tag name).
-    /// </summary>
+    /// <summary>Every name of the tag (e.g. tag id, bound name, tag name).</summary>
     public List<string> Names { get; set; } = new();
 
-    /// <summary>
-    /// 关联分类Id
-    /// </summary>
+    /// <summary>关联分类Id</summary>
     public Guid? RelatedTaxonId { get; set; }
 }

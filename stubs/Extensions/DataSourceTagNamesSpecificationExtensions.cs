@@ -8,25 +8,18 @@ namespace Jalrinix.Extensions;
 
 public static class DataSourceTagNamesSpecificationExtensions
 {
-    /// <summary>
-    /// Names of which one equals <paramref name="name"/> exactly; a null or empty name matches all.
-    /// </summary>
     public static Specification<DataSourceTagNames> ToPreciseMatchSpecification(this string name)
     {
         return new PreciseNameSpecification(name);
     }
 
-    /// <summary>
-    /// Names related to the taxon <paramref name="relatedTaxonId"/>; null matches all.
-    /// </summary>
+    /// <summary>Names related to the taxon <paramref name="relatedTaxonId"/>; null matches all.</summary>
     public static Specification<DataSourceTagNames> ToRelatedTaxonIdSpecification(this Guid? relatedTaxonId)
     {
         return new RelatedTaxonSpecification(relatedTaxonId);
     }
 
-    /// <summary>
-    /// Whether <paramref name="obj"/> satisfies <paramref name="specification"/>.
-    /// </summary>
+    /// <summary>Whether <paramref name="obj"/> satisfies <paramref name="specification"/>.</summary>
     public static bool MeetsSpecification<T>(this T obj, ISpecification<T> specification)
     {
         return specification == null || specification.IsSatisfiedBy(obj);

@@ -3,9 +3,6 @@ using Volo.Abp.Modularity;
 
 namespace Jalrizo.FileManagement;
 
-/// <summary>
-/// File management client module; RemoteFileHelper stores files in a local folder instead of the remote service.
-/// </summary>
 public class FileManagementHttpApiClientModule : AbpModule
 {
 }

@@ -3,9 +3,6 @@ using Volo.Abp.Modularity;
 
 namespace Jalrizo.Abp.Notification;
 
-/// <summary>
-/// Notification contracts module; its services are registered by convention from this assembly.
-/// </summary>
 public class NotificationApplicationContractsModule : AbpModule
 {
 }

@@ -1,11 +1,8 @@
-using System;
 using Volo.Abp.Application.Dtos;
 
 namespace Jalrinix.EquipmentManagement.DataSources.Dtos;
 
-/// <summary>
-/// 数据源
-/// </summary>
+/// <summary>数据源</summary>
 public class DataSourceDto : FullAuditedEntityDto<Guid>
 {
     public Guid? TenantId { get; set; }

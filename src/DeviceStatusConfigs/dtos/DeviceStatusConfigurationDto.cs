@@ -1,11 +1,8 @@
-using System;
 using Volo.Abp.Application.Dtos;
 
 namespace Jalrinix.EquipmentManagement.DeviceStatusConfigs.dtos;
 
-/// <summary>
-/// 设备状态配置
-/// </summary>
+/// <summary>设备状态配置</summary>
 public class DeviceStatusConfigurationDto : EntityDto<Guid>
 {
     public string Expressions { get; set; }

@@ -1,19 +1,13 @@
-using System;
-
 namespace Jalrinix.EquipmentManagement.Devices.Dtos;
 
-/// <summary>
-/// 创建设备; the code comes from the code generator.
-/// </summary>
+/// <summary>创建设备; the code comes from the code generator.</summary>
 public class DeviceCreateDto
 {
     public string Name { get; set; }
 
     public string Description { get; set; }
 
-    /// <summary>
-    /// 位置; null leaves Location and Geometry empty.
-    /// </summary>
+    /// <summary>位置; null leaves Location and Geometry empty.</summary>
     public DevicePositionDto? Position { get; set; }
 
     public Guid? DeviceGroupId { get; set; }

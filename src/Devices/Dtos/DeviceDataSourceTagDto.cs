@@ -1,10 +1,6 @@
-using System;
-
 namespace Jalrinix.EquipmentManagement.Devices.Dtos;
 
-/// <summary>
-/// 设备数据源点位
-/// </summary>
+/// <summary>设备数据源点位</summary>
 public class DeviceDataSourceTagDto
 {
     public Guid DeviceId { get; set; }

@@ -1,12 +1,9 @@
-using System;
 using Jalrinix.AssetManagement.Assets.Dtos;
 using Volo.Abp.Application.Dtos;
 
 namespace Jalrinix.EquipmentManagement.Devices.Dtos;
 
-/// <summary>
-/// 设备
-/// </summary>
+/// <summary>设备</summary>
 public class DeviceDto : FullAuditedEntityDto<Guid>
 {
     public Guid? TenantId { get; set; }
@@ -49,8 +46,6 @@ public class DeviceDto : FullAuditedEntityDto<Guid>
 
     public bool Critical { get; set; }
 
-    /// <summary>
-    /// The linked asset, filled by the list queries; null when the device has none.
-    /// </summary>
+    /// <summary>The linked asset, filled by the list queries; null when the device has none.</summary>
     public AssetDto? Asset { get; set; }
 }

@@ -1,36 +1,23 @@
-using System;
 using Jalrinix.ExtendPropertyManagement.ExtendProperties;
 
 namespace Jalrinix.EquipmentManagement.Devices.Dtos;
 
-/// <summary>
-/// A device property with the data-source tag bound to it.
-/// </summary>
+/// <summary>A device property with the data-source tag bound to it.</summary>
 public class DevicePropertyWithReatimeTagDto
 {
-    /// <summary>
-    /// Extra-property key of the bound data group on a property.
-    /// </summary>
+    /// <summary>Extra-property key of the bound data group on a property.</summary>
     public const string DataSourceDataGroupKey = "DataSourceDataGroup";
 
-    /// <summary>
-    /// Extra-property key of the bound tag id on a property.
-    /// </summary>
+    /// <summary>Extra-property key of the bound tag id on a property.</summary>
     public const string DataSourceTagIdKey = "DataSourceTagId";
 
-    /// <summary>
-    /// Extend property id.
-    /// </summary>
+    /// <summary>Extend property id.</summary>
     public Guid FiledId { get; set; }
 
-    /// <summary>
-    /// Extend property display name.
-    /// </summary>
+    /// <summary>Extend property display name.</summary>
     public string FiledDisplay { get; set; }
 
-    /// <summary>
-    /// Extend property entity id ({"Id":"device id"}).
-    /// </summary>
+    /// <summary>Extend property entity id ({"Id":"device id"}).</summary>
     public string EntityId { get; set; }
 
     public string DataGroup { get; set; }
@@ -45,9 +32,7 @@ public class DevicePropertyWithReatimeTagDto
     {
     }
 
-    /// <summary>
-    /// From a property whose tag binding is kept in its extra properties.
-    /// </summary>
+    /// <summary>From a property whose tag binding is kept in its extra properties.</summary>
     public DevicePropertyWithReatimeTagDto(ExtendProperty property, DeviceDto? device)
     {
         FiledId = property.Id;

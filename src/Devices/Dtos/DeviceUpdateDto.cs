@@ -1,19 +1,13 @@
-using System;
-
 namespace Jalrinix.EquipmentManagement.Devices.Dtos;
 
-/// <summary>
-/// 修改设备
-/// </summary>
+/// <summary>修改设备</summary>
 public class DeviceUpdateDto
 {
     public string Name { get; set; }
 
     public string Description { get; set; }
 
-    /// <summary>
-    /// 位置; null keeps the device's Location and Geometry.
-    /// </summary>
+    /// <summary>位置; null keeps the device's Location and Geometry.</summary>
     public DevicePositionDto? Position { get; set; }
 
     public Guid? DeviceGroupId { get; set; }

@@ -2,9 +2,7 @@ using Jalrinix.AssetManagement.Assets.Dtos;
 
 namespace Jalrinix.EquipmentManagement.Devices.Dtos;
 
-/// <summary>
-/// 设备及其资产
-/// </summary>
+/// <summary>设备及其资产</summary>
 public class DeviceWithAsset
 {
     public DeviceDto? Device { get; set; }

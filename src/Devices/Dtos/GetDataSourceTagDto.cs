@@ -1,10 +1,6 @@
-using System;
-
 namespace Jalrinix.EquipmentManagement.Devices.Dtos;
 
-/// <summary>
-/// 获取设备某属性绑定的数据源点位 (device by id, else by code)
-/// </summary>
+/// <summary>获取设备某属性绑定的数据源点位 (device by id, else by code)</summary>
 public class GetDataSourceTagDto
 {
     public Guid? DeviceId { get; set; }

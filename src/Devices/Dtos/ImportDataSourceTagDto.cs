@@ -1,10 +1,6 @@
-using System;
-
 namespace Jalrinix.EquipmentManagement.Devices.Dtos;
 
-/// <summary>
-/// 导入数据源点位: binds tag TagId to property FiledId of the device named by id or code.
-/// </summary>
+/// <summary>导入数据源点位: binds tag TagId to property FiledId of the device named by id or code.</summary>
 public class ImportDataSourceTagDto
 {
     public Guid? DeviceId { get; set; }

@@ -1,17 +1,10 @@
-using System;
-using System.Collections.Generic;
-
 namespace Jalrinix.EquipmentManagement.Devices.Dtos;
 
-/// <summary>
-/// 从设备型号同步设备
-/// </summary>
+/// <summary>从设备型号同步设备</summary>
 public class SyncDeviceFromDeviceModelDto
 {
     public Guid DeviceModelId { get; set; }
 
-    /// <summary>
-    /// The devices to sync; empty: every device of the model.
-    /// </summary>
+    /// <summary>The devices to sync; empty: every device of the model.</summary>
     public List<Guid> DeviceIds { get; set; } = new();
 }

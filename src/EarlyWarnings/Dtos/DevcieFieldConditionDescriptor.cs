@@ -1,10 +1,6 @@
-using System;
-
 namespace Jalrinix.EquipmentManagement.EarlyWarnings.Dtos;
 
-/// <summary>
-/// A {[device].[field]} placeholder of a condition.
-/// </summary>
+/// <summary>A {[device].[field]} placeholder of a condition.</summary>
 public class DevcieFieldConditionDescriptor
 {
     public Guid DeviceId { get; set; }

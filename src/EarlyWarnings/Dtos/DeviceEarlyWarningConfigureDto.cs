@@ -1,22 +1,15 @@
-using System;
 using Volo.Abp.Application.Dtos;
 
 namespace Jalrinix.EquipmentManagement.EarlyWarnings.Dtos;
 
-/// <summary>
-/// 设备字段报警配置
-/// </summary>
+/// <summary>设备字段报警配置</summary>
 public class DeviceEarlyWarningConfigureDto : EntityDto<Guid>
 {
     public string Name { get; set; }
 
-    /// <summary>
-    /// An expression over {[deviceId].[fieldId]} placeholders.
-    /// </summary>
+    /// <summary>An expression over {[deviceId].[fieldId]} placeholders.</summary>
     public string Condition { get; set; }
 
-    /// <summary>
-    /// The device field the rule is set on, read from the rule's entity id.
-    /// </summary>
+    /// <summary>The device field the rule is set on, read from the rule's entity id.</summary>
     public Guid ExtendPropertyId { get; set; }
 }

@@ -1,10 +1,6 @@
-using System;
-
 namespace Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 
-/// <summary>
-/// Takes a property out of a group (the property itself stays).
-/// </summary>
+/// <summary>Takes a property out of a group (the property itself stays).</summary>
 public class DeleteExtendPropertyFromGroupDto
 {
     public Guid GroupId { get; set; }

@@ -1,12 +1,9 @@
-using System;
 using Jalrinix.DeviceModelManagement.ExtendProperties;
 using Volo.Abp.ObjectExtending;
 
 namespace Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 
-/// <summary>
-/// 创建或更新设备扩展属性
-/// </summary>
+/// <summary>创建或更新设备扩展属性</summary>
 public class DeviceExtendPropertyCreateOrUpdateDto : ExtensibleObject
 {
     public Guid DeviceId { get; set; }
@@ -39,9 +36,7 @@ public class DeviceExtendPropertyCreateOrUpdateDto : ExtensibleObject
 
     public ExtendPropertyType PropertyType { get; set; }
 
-    /// <summary>
-    /// A History property given a tag id is bound to that data-source tag.
-    /// </summary>
+    /// <summary>A History property given a tag id is bound to that data-source tag.</summary>
     public string DataSourceTagId { get; set; }
 
     public string DataSourceDataGroup { get; set; }

@@ -1,17 +1,11 @@
-using System;
 using Jalrinix.DeviceModelManagement.ExtendProperties;
 using Volo.Abp.Application.Dtos;
 
 namespace Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 
-/// <summary>
-/// 设备扩展属性
-/// </summary>
+/// <summary>设备扩展属性</summary>
 public class DeviceExtendPropertyDto : ExtensibleEntityDto<Guid>
 {
-    /// <summary>
-    /// The owner: a device's properties share one EntityId, compact JSON {"Id":"&lt;device id&gt;"}.
-    /// </summary>
     public string EntityId { get; set; }
 
     public string FieldName { get; set; }
@@ -40,18 +34,11 @@ public class DeviceExtendPropertyDto : ExtensibleEntityDto<Guid>
 
     public decimal? MinLimit { get; set; }
 
-    /// <summary>
-    /// Read from the extra properties after mapping (SetPropertyType).
-    /// </summary>
+    /// <summary>Read from the extra properties after mapping (SetPropertyType).</summary>
     public ExtendPropertyType PropertyType { get; set; }
 
-    /// <summary>
-    /// The device model the property was copied from; read from the extra properties after mapping (SetParentId).
-    /// </summary>
     public Guid? ParentId { get; set; }
 
-    /// <summary>
-    /// 是否已配置预警
-    /// </summary>
+    /// <summary>是否已配置预警</summary>
     public bool IsConfiguredEarlyWarning { get; set; }
 }

@@ -1,11 +1,8 @@
-using System;
 using Jalrinix.DeviceModelManagement.ExtendProperties;
 
 namespace Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 
-/// <summary>
-/// 创建设备扩展属性分组
-/// </summary>
+/// <summary>创建设备扩展属性分组</summary>
 public class DeviceExtendPropertyGroupCreateDto
 {
     public Guid DeviceId { get; set; }

@@ -1,8 +1,6 @@
 namespace Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 
-/// <summary>
-/// 更新设备扩展属性分组
-/// </summary>
+/// <summary>更新设备扩展属性分组</summary>
 public class DeviceExtendPropertyGroupUpdateDto
 {
     public string Name { get; set; }

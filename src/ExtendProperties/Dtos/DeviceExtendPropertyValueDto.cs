@@ -1,11 +1,8 @@
-using System;
 using Jalrinix.DeviceModelManagement.ExtendProperties;
 
 namespace Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 
-/// <summary>
-/// 设备属性值
-/// </summary>
+/// <summary>设备属性值</summary>
 public class DeviceExtendPropertyValueDto
 {
     public Guid DeviceId { get; set; }

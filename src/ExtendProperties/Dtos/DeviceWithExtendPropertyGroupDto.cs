@@ -1,10 +1,6 @@
-using System.Collections.Generic;
-
 namespace Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 
-/// <summary>
-/// A device with its property groups and its properties.
-/// </summary>
+/// <summary>A device with its property groups and its properties.</summary>
 public class DeviceWithExtendPropertyGroupDto
 {
     public string Code { get; set; }

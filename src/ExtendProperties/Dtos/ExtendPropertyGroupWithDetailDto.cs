@@ -1,10 +1,6 @@
-using System;
-
 namespace Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 
-/// <summary>
-/// One row of the property list download: a property with the name of its group.
-/// </summary>
+/// <summary>One row of the property list download: a property with the name of its group.</summary>
 public class ExtendPropertyGroupWithDetailDto
 {
     public Guid Id { get; set; }
@@ -17,9 +13,7 @@ public class ExtendPropertyGroupWithDetailDto
 
     public string Value { get; set; }
 
-    /// <summary>
-    /// The property type's name.
-    /// </summary>
+    /// <summary>The property type's name.</summary>
     public string PropertyType { get; set; }
 
     public string DataType { get; set; }

@@ -1,10 +1,6 @@
-using System;
-
 namespace Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 
-/// <summary>
-/// A property of a device.
-/// </summary>
+/// <summary>A property of a device.</summary>
 public class GetDeviceExtendPropertyDto
 {
     public Guid DeviceId { get; set; }

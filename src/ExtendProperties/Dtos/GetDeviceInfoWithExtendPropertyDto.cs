@@ -1,5 +1,3 @@
-using System;
-
 namespace Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 
 public class GetDeviceInfoWithExtendPropertyDto

@@ -1,10 +1,6 @@
-using System;
-
 namespace Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 
-/// <summary>
-/// The device is looked up by DeviceId, else by DeviceCode.
-/// </summary>
+/// <summary>The device is looked up by DeviceId, else by DeviceCode.</summary>
 public class GetDevicePropertiesRequestDto
 {
     public Guid? DeviceId { get; set; }

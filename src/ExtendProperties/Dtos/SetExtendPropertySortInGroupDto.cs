@@ -1,10 +1,6 @@
-using System;
-
 namespace Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 
-/// <summary>
-/// Moves a property of a group to the place Sort.
-/// </summary>
+/// <summary>Moves a property of a group to the place Sort.</summary>
 public class SetExtendPropertySortInGroupDto
 {
     public Guid GroupId { get; set; }

@@ -1,28 +1,16 @@
-using System;
 using Jalrinix.DeviceModelManagement.ExtendProperties;
 using Jalrinix.EquipmentManagement.ExtendProperties.Dtos;
 using Volo.Abp.Json;
 
 namespace Jalrinix.EquipmentManagement.ExtendProperties.Extensions;
 
-/// <summary>
-/// Fills the members of the device property DTOs that the maps leave out.
-/// </summary>
+/// <summary>Fills the members of the device property DTOs that the maps leave out.</summary>
 public static class DeviceExtendPropertyExtensions
 {
-    /// <summary>
-    /// Extra-property key under which ExtendProperty.SetPropertyType keeps the property type.
-    /// </summary>
     public const string PropertyTypeKey = "PropertyType";
 
-    /// <summary>
-    /// Extra-property key under which ExtendProperty.SetParentDeviceModelId keeps the device model id.
-    /// </summary>
     public const string ParentIdKey = "ParentDeviceModelId";
 
-    /// <summary>
-    /// Reads the property type from the extra properties; a property without one is a plain property.
-    /// </summary>
     public static DeviceExtendPropertyDto SetPropertyType(this DeviceExtendPropertyDto dto, IJsonSerializer serializer)
     {
         dto.PropertyType = ExtendPropertyType.property;
@@ -36,9 +24,6 @@ public static class DeviceExtendPropertyExtensions
         return dto;
     }
 
-    /// <summary>
-    /// Reads the id of the device model the property was copied from; null when it has none.
-    /// </summary>
     public static DeviceExtendPropertyDto SetParentId(this DeviceExtendPropertyDto dto, IJsonSerializer serializer)
     {
         dto.ParentId = null;
@@ -52,9 +37,6 @@ public static class DeviceExtendPropertyExtensions
         return dto;
     }
 
-    /// <summary>
-    /// Reads the property type from the group's EntityTypeName, "{entity type}|{device id}|{property type}".
-    /// </summary>
     public static DeviceExtendPropertyGroupDto SetPropertyType(this DeviceExtendPropertyGroupDto dto)
     {
         dto.PropertyType = ExtendPropertyType.property;
@@ -87,7 +69,6 @@ public static class DeviceExtendPropertyExtensions
             return propertyType;
         }
 
-        // A JSON text, such as "\"History\"".
         return serializer.Deserialize<ExtendPropertyType>(text);
     }
 
@@ -109,7 +90,6 @@ public static class DeviceExtendPropertyExtensions
             return guid;
         }
 
-        // A JSON text, such as "\"<guid>\"" or "null".
         return serializer.Deserialize<Guid?>(text);
     }
 }

@@ -1,14 +1,10 @@
-using System;
-using System.Collections.Generic;
 using System.Globalization;
 using Jalrinix.ExtendPropertyManagement.ExtendProperties;
 using Newtonsoft.Json;
 
 namespace Jalrinix.EquipmentManagement.ExtendProperties.Extensions;
 
-/// <summary>
-/// Reads a property's value by its data type name.
-/// </summary>
+/// <summary>Reads a property's value by its data type name.</summary>
 public static class ExtendPropertyValueExtensions
 {
     private static readonly HashSet<string> NumericalDataTypes = new(StringComparer.OrdinalIgnoreCase)
@@ -21,9 +17,7 @@ public static class ExtendPropertyValueExtensions
         ExtendPropertyDataTypes.Boolean
     };
 
-    /// <summary>
-    /// Whether values of this data type are numbers.
-    /// </summary>
+    /// <summary>Whether values of this data type are numbers.</summary>
     public static bool IsNumerical(this string dataType)
     {
         return dataType != null && NumericalDataTypes.Contains(dataType.Trim());
@@ -34,10 +28,6 @@ public static class ExtendPropertyValueExtensions
         return dataType != null && BooleanDataTypes.Contains(dataType.Trim());
     }
 
-    /// <summary>
-    /// The value as a JavaScript literal: a number as it is (empty → 0), a boolean as true/false,
-    /// anything else as a quoted, escaped string.
-    /// </summary>
     public static string GetJavascriptExpressionValue(this string value, string dataType)
     {
         if (dataType.IsNumerical())
@@ -47,7 +37,6 @@ public static class ExtendPropertyValueExtensions
                 return "0";
             }
 
-            // A text that is not a number must not leak into the expression as code.
             return decimal.TryParse(value.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var number)
                 ? number.ToString(CultureInfo.InvariantCulture)
                 : "0";

@@ -1,7 +1,5 @@
 // Stand-in for the ABP framework's AutoMapper integration (Volo.Abp.AutoMapper is not served): one AutoMapper
 // 14 configuration made of the profiles of every assembly named by AbpAutoMapperOptions.AddMaps<TModule>();
-// the profiles added with validate: true are asserted when the application initializes, so an invalid map
-// fails the start.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +22,6 @@ public class AbpAutoMapperOptions
 
     private readonly HashSet<System.Reflection.Assembly> _assemblies = new();
 
-    /// <summary>Adds every AutoMapper profile of <typeparamref name="TModule"/>'s assembly (once per assembly).</summary>
     public void AddMaps<TModule>(bool validate = false)
     {
         var assembly = typeof(TModule).Assembly;
@@ -38,15 +35,6 @@ public class AbpAutoMapperOptions
             {
                 ValidatingProfiles.Add(profile);
             }
-        }
-    }
-
-    public void AddProfile<TProfile>(bool validate = false) where TProfile : Profile, new()
-    {
-        Configurators.Add(cfg => cfg.AddProfile<TProfile>());
-        if (validate)
-        {
-            ValidatingProfiles.Add(typeof(TProfile));
         }
     }
 }
@@ -131,7 +119,6 @@ public class AbpAutoMapperModule : AbpModule
 
     public override void OnApplicationInitialization(ApplicationInitializationContext context)
     {
-        // Builds the configuration now: an invalid map of a validating profile throws and fails the start.
         _ = context.ServiceProvider.GetRequiredService<AbpAutoMapperConfiguration>().Mapper;
     }
 }

@@ -1,5 +1,4 @@
-// Stand-in for the ABP framework's AutoMapper mapping-expression extensions (Volo.Abp.AutoMapper is not served);
-// in namespace AutoMapper like ABP's, so a profile needs only `using AutoMapper;`.
+// Stand-in for the ABP framework's AutoMapper mapping-expression extensions (Volo.Abp.AutoMapper is not served).
 using System;
 using System.Linq.Expressions;
 
@@ -17,7 +16,6 @@ public static class AbpAutoMapperExpressionExtensions
         Expression<Func<TDestination, TMember>> destinationMember) =>
         mappingExpression.ForMember(destinationMember, options => options.Ignore());
 
-    /// <summary>Ignores the creation, modification and deletion audit members the destination has.</summary>
     public static IMappingExpression<TSource, TDestination> IgnoreFullAuditedObjectProperties<TSource, TDestination>(
         this IMappingExpression<TSource, TDestination> mappingExpression)
     {

@@ -1,6 +1,5 @@
 // Stand-in for the ABP framework's background jobs (Volo.Abp.BackgroundJobs is not served): EnqueueAsync
-// starts the job for the args type on the thread pool, after the delay, in its own DI scope and without the
-// caller's user/tenant (the args carry what the job needs). Failures are logged.
+// runs the job on the thread pool, after the delay, in its own DI scope, without the caller's user/tenant.
 using System;
 using System.Linq;
 using System.Threading;

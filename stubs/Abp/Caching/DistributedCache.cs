@@ -1,6 +1,5 @@
-// Stand-in for the ABP framework's typed distributed cache (Volo.Abp.Caching is not served): items are
-// stored as JSON in Microsoft's IDistributedCache (MemoryDistributedCache), keyed per item type and tenant,
-// with the entry options given (default: 20 minutes sliding).
+// Stand-in for the ABP framework's typed distributed cache (Volo.Abp.Caching is not served): JSON items
+// in a MemoryDistributedCache, keyed per item type and tenant (default: 20 minutes sliding).
 using System;
 using System.Threading;
 using System.Threading.Tasks;

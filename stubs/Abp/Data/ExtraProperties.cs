@@ -18,10 +18,6 @@ public class ExtraPropertyDictionary : Dictionary<string, object?>
     {
     }
 
-    /// <summary>
-    /// Converts a stored value (which may come back from JSON as a JToken, a JsonElement or a
-    /// string) to <typeparamref name="T"/>; null gives <paramref name="defaultValue"/>.
-    /// </summary>
     public static T ConvertValue<T>(object value, T defaultValue = default)
     {
         switch (value)
@@ -67,10 +63,6 @@ public interface IHasExtraProperties
     ExtraPropertyDictionary ExtraProperties { get; }
 }
 
-/// <summary>
-/// Extra-property helpers for any IHasExtraProperties. ExtensibleObject and AggregateRoot carry the
-/// same members as instance methods (which win over these).
-/// </summary>
 public static class HasExtraPropertiesExtensions
 {
     public static bool HasProperty(this IHasExtraProperties source, string name) => source.ExtraProperties.ContainsKey(name);

@@ -1,10 +1,5 @@
 // Stand-in for the property injection ABP gets from Autofac (Volo.Abp.Autofac is not served; MS DI injects
-// constructors only). A service whose class (outside the framework assemblies) has public settable properties
-// is registered through a factory that, after construction, sets each such property whose type the container
-// can resolve (IServiceProviderIsService) and whose value is still null or a NullLogger; [DisablePropertyInjection]
-// on the class or property opts out. The stand-in modules apply it in PostConfigureServices; the host can
-// cover services registered later by building its provider with AbpPropertyInjectionServiceProviderFactory
-// (AbpApplicationFactory.CreateAsync uses it by itself, through BuildServiceProviderFromFactory).
+// constructors only): sets resolvable public properties still null or NullLogger; [DisablePropertyInjection] opts out.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;

@@ -1,6 +1,5 @@
 // Stand-in for the ABP framework's DDD domain module (Volo.Abp.Ddd.Domain is not served): registers the
-// in-memory repositories, data filters, unit of work, event buses, cache, clock, Guid generator, JSON and
-// property injection (see AbpStandIns).
+// in-memory repositories, data filters, unit of work, event buses, cache, clock, Guid generator, JSON.
 using Volo.Abp.Modularity;
 
 namespace Volo.Abp.Domain;

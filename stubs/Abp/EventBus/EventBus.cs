@@ -18,10 +18,6 @@ public interface ILocalEventHandler<in TEvent> : IEventHandler
     Task HandleEventAsync(TEvent eventData);
 }
 
-/// <summary>
-/// Handler (and background job) types found among the registered services when the application's
-/// services are configured (filled by the stand-in modules' PostConfigureServices).
-/// </summary>
 public class EventHandlerTypeRegistry
 {
     private readonly HashSet<Type> _types = new();
@@ -51,7 +47,6 @@ public class EventHandlerTypeRegistry
                             || i.GetGenericTypeDefinition() == typeof(BackgroundJobs.IAsyncBackgroundJob<>)
                             || i.GetGenericTypeDefinition() == typeof(BackgroundJobs.IBackgroundJob<>));
 
-    /// <summary>Types implementing <paramref name="genericInterface"/>&lt;X&gt; where X accepts <paramref name="argumentType"/>.</summary>
     public IEnumerable<(Type Type, Type Interface)> Find(Type genericInterface, Type argumentType) =>
         from type in Types
         from i in type.GetInterfaces()
@@ -59,7 +54,6 @@ public class EventHandlerTypeRegistry
               && i.GenericTypeArguments[0].IsAssignableFrom(argumentType)
         select (type, i);
 
-    /// <summary>Resolves <paramref name="type"/> from <paramref name="provider"/>, or builds it with its dependencies.</summary>
     public static object Resolve(IServiceProvider provider, Type type) =>
         provider.GetService(type) ?? ActivatorUtilities.CreateInstance(provider, type);
 

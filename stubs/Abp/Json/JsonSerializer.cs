@@ -1,5 +1,4 @@
 // Stand-in for the ABP framework's JSON serializer (Volo.Abp.Json is not served), over Newtonsoft.Json.
-// camelCase renames properties only; dictionary keys are written as they are.
 using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;

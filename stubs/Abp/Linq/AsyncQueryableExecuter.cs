@@ -14,37 +14,17 @@ public interface IAsyncQueryableExecuter
 {
     Task<List<T>> ToListAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default);
 
-    Task<int> CountAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default);
-
     Task<long> LongCountAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default);
 
-    Task<bool> AnyAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default);
-
-    Task<T> FirstOrDefaultAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default);
-
-    Task<T> FirstOrDefaultAsync<T>(IQueryable<T> queryable, Expression<Func<T, bool>> predicate, CancellationToken cancellationToken = default);
 }
 
 public class AsyncQueryableExecuter : IAsyncQueryableExecuter, ISingletonDependency
 {
     public Task<List<T>> ToListAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default) => Task.FromResult(queryable.ToList());
 
-    public Task<int> CountAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default) => Task.FromResult(queryable.Count());
-
     public Task<long> LongCountAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default) => Task.FromResult(queryable.LongCount());
-
-    public Task<bool> AnyAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default) => Task.FromResult(queryable.Any());
-
-    public Task<T> FirstOrDefaultAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default) => Task.FromResult(queryable.FirstOrDefault());
-
-    public Task<T> FirstOrDefaultAsync<T>(IQueryable<T> queryable, Expression<Func<T, bool>> predicate, CancellationToken cancellationToken = default) =>
-        Task.FromResult(queryable.FirstOrDefault(predicate));
 }
 
-/// <summary>
-/// Async terminal operators on plain IQueryables (EF Core's would be used with a database; these run the
-/// LINQ-to-objects query).
-/// </summary>
 public static class AsyncQueryableExtensions
 {
     public static Task<List<T>> ToListAsync<T>(this IQueryable<T> queryable, CancellationToken cancellationToken = default) =>

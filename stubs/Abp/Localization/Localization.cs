@@ -1,16 +1,8 @@
 // Stand-in for the ABP framework's JSON localization (Volo.Abp.Localization is not served).
-// A resource's texts are embedded JSON files {"culture": "zh-Hans", "texts": {"Key": "Text"}}. The files of a
-// virtual JSON path such as "/Localization/EquipmentManagement" are the embedded resources named
-// "<any prefix>.Localization.EquipmentManagement.<culture>.json" in the assemblies added to
-// AbpVirtualFileSystemOptions.FileSets and in the resource type's own assembly. A resource that was not added
-// to AbpLocalizationOptions uses the path "/Localization/<type name without the Resource suffix>".
-// L[key] gives the text of the current UI culture (or its parent), else of the resource's default culture,
-// else the key itself (ResourceNotFound).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json;

@@ -1,6 +1,5 @@
-// Stand-in for the ABP framework's multi-tenancy (Volo.Abp.MultiTenancy is not served). The current tenant is
-// the tenant claim (AbpClaimTypes.TenantId) of the current principal (ICurrentPrincipalAccessor) unless
-// ICurrentTenant.Change(tenantId) (or IUnitOfWork.SetTenantId) overrides it until the result is disposed.
+// Stand-in for the ABP framework's multi-tenancy (Volo.Abp.MultiTenancy is not served): the principal's tenant
+// claim unless ICurrentTenant.Change (or IUnitOfWork.SetTenantId) overrides it until disposed.
 using System;
 using System.Threading;
 using Volo.Abp.DependencyInjection;

@@ -6,10 +6,6 @@ using Volo.Abp.Data;
 
 namespace Volo.Abp.ObjectExtending;
 
-/// <summary>
-/// Base of DTOs with ExtraProperties. JSON readers fill ExtraProperties (Newtonsoft populates the
-/// existing dictionary, System.Text.Json uses [JsonInclude]).
-/// </summary>
 [Serializable]
 public class ExtensibleObject : IHasExtraProperties
 {

@@ -10,7 +10,6 @@ public interface IObjectMapper
     TDestination Map<TSource, TDestination>(TSource source, TDestination destination);
 }
 
-/// <summary>The mapper of a module (context); all contexts share the application's AutoMapper configuration.</summary>
 public interface IObjectMapper<TContext> : IObjectMapper
 {
 }

@@ -20,7 +20,6 @@ public abstract class Specification<T> : ISpecification<T>
     public static implicit operator Expression<Func<T, bool>>(Specification<T> specification) => specification.ToExpression();
 }
 
-/// <summary>Both specifications must hold; the two expressions are joined over one parameter.</summary>
 public class AndSpecification<T> : Specification<T>
 {
     public ISpecification<T> Left { get; }

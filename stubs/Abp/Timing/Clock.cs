@@ -11,8 +11,6 @@ public interface IClock
     DateTimeKind Kind { get; }
 
     bool SupportsMultipleTimezone { get; }
-
-    DateTime Normalize(DateTime dateTime);
 }
 
 public class Clock : IClock, ISingletonDependency
@@ -22,6 +20,4 @@ public class Clock : IClock, ISingletonDependency
     public DateTimeKind Kind => DateTimeKind.Unspecified;
 
     public bool SupportsMultipleTimezone => false;
-
-    public DateTime Normalize(DateTime dateTime) => dateTime;
 }

@@ -1,6 +1,5 @@
-// Stand-in for the ABP framework's unit of work (Volo.Abp.Uow is not served). The in-memory store has no
-// transactions, so a unit of work is a scope: Begin pushes it as Current, Dispose pops it. SetTenantId /
-// SetUserId change the current tenant / user until the returned object is disposed.
+// Stand-in for the ABP framework's unit of work (Volo.Abp.Uow is not served): a scope without transactions.
+// Begin pushes it as Current, Dispose pops it.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -17,8 +16,6 @@ public interface IUnitOfWork : IDisposable
     IUnitOfWork Outer { get; }
 
     bool IsCompleted { get; }
-
-    Task SaveChangesAsync(CancellationToken cancellationToken = default);
 
     Task CompleteAsync(CancellationToken cancellationToken = default);
 
@@ -73,8 +70,6 @@ public class UnitOfWork : IUnitOfWork
         _currentUser = currentUser;
         _onDispose = onDispose;
     }
-
-    public Task SaveChangesAsync(CancellationToken cancellationToken = default) => Task.CompletedTask;
 
     public Task CompleteAsync(CancellationToken cancellationToken = default)
     {
@@ -131,7 +126,6 @@ public class UnitOfWorkManager : IUnitOfWorkManager, ISingletonDependency
         var outer = Current;
         if (outer != null && !requiresNew)
         {
-            // Joins the surrounding unit of work: completing or disposing the inner one does nothing.
             return new UnitOfWork(outer, _currentTenant, _currentUser, null);
         }
         var uow = new UnitOfWork(outer, _currentTenant, _currentUser, u =>

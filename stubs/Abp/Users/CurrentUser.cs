@@ -1,6 +1,5 @@
 // Stand-in for the ABP framework's current user (Volo.Abp.Users is not served): reads the claims of the current
-// principal (ICurrentPrincipalAccessor, see Volo.Abp.Security.Claims). Change / ChangeUserId are conveniences
-// that swap the principal until the result is disposed.
+// principal (ICurrentPrincipalAccessor).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,8 +20,6 @@ public interface ICurrentUser
     Guid? TenantId { get; }
 
     string[] Roles { get; }
-
-    bool IsInRole(string roleName);
 }
 
 [ExposeServices(typeof(ICurrentUser), typeof(CurrentUser))]
@@ -45,11 +42,8 @@ public class CurrentUser : ICurrentUser, ISingletonDependency
 
     public string[] Roles => _principalAccessor.Principal?.FindAll(AbpClaimTypes.Role).Select(c => c.Value).Distinct().ToArray() ?? Array.Empty<string>();
 
-    public bool IsInRole(string roleName) => Roles.Contains(roleName);
-
     private string FindClaimValue(string claimType) => _principalAccessor.Principal?.FindFirst(claimType)?.Value;
 
-    /// <summary>Signs <paramref name="userId"/> in (null: anonymous) with <paramref name="tenantId"/> as its tenant.</summary>
     public IDisposable Change(Guid? userId, Guid? tenantId = null, string userName = null)
     {
         var claims = new List<Claim>();

@@ -8,11 +8,6 @@ namespace Jalrinix.AbpExtensions.Query;
 
 public static class PagedQueryableExtensions
 {
-    /// <summary>
-    /// Counts the whole query, then takes <paramref name="maxResultCount"/> items after skipping
-    /// <paramref name="skipCount"/>. (Preferred over System.Linq.Dynamic.Core's PageResult(page, pageSize, rowCount = null),
-    /// whose third parameter is optional.)
-    /// </summary>
     public static Task<PagedResultDto<T>> PageResult<T>(this IQueryable<T> query, int skipCount, int maxResultCount)
     {
         var totalCount = query.LongCount();

@@ -5,44 +5,29 @@ using System.Collections.Generic;
 
 namespace Jalrinix.AssetManagement.AssetLinks;
 
-/// <summary>
-/// 资产关联请求
-/// </summary>
+/// <summary>资产关联请求</summary>
 public class AssetLinkRequestDto
 {
-    /// <summary>
-    /// Options of the link, e.g. DeviceModelId, DeviceModels, DeviceGroupId, DeviceStatusId, Status.
-    /// </summary>
     public Dictionary<string, string> ExtraProperties { get; set; } = new();
 
-    /// <summary>
-    /// The assets to link.
-    /// </summary>
+    /// <summary>The assets to link.</summary>
     public List<AssetLinkDataDto> Data { get; set; } = new();
 }
 
-/// <summary>
-/// 关联的资产
-/// </summary>
+/// <summary>关联的资产</summary>
 public class AssetLinkDataDto
 {
-    /// <summary>
-    /// 资产Id
-    /// </summary>
+    /// <summary>资产Id</summary>
     public Guid Id { get; set; }
 
     public string Name { get; set; }
 
     public string DeviceCode { get; set; }
 
-    /// <summary>
-    /// 序号
-    /// </summary>
+    /// <summary>序号</summary>
     public int? Sequence { get; set; }
 
-    /// <summary>
-    /// 规格型号
-    /// </summary>
+    /// <summary>规格型号</summary>
     public string Specification { get; set; }
 
     public Guid? ManageOrganizationUnitId { get; set; }

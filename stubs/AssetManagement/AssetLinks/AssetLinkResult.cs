@@ -5,9 +5,7 @@ using System.Collections.Generic;
 
 namespace Jalrinix.AssetManagement.AssetLinks;
 
-/// <summary>
-/// 资产关联结果
-/// </summary>
+/// <summary>资产关联结果</summary>
 public class AssetLinkResult
 {
     public bool Success { get; set; }
@@ -24,16 +22,12 @@ public class AssetLinkResult
     }
 }
 
-/// <summary>
-/// 单个资产的关联结果
-/// </summary>
+/// <summary>单个资产的关联结果</summary>
 public class AssetLinkResultData
 {
     public Guid AssetId { get; set; }
 
-    /// <summary>
-    /// Key of the record created for the asset (here the device id).
-    /// </summary>
+    /// <summary>Key of the record created for the asset (here the device id).</summary>
     public string DataKey { get; set; }
 
     public string Remark { get; set; }

@@ -6,18 +6,12 @@ using Volo.Abp.Application.Dtos;
 
 namespace Jalrinix.AssetManagement.Assets;
 
-/// <summary>
-/// 资产服务
-/// </summary>
+/// <summary>资产服务</summary>
 public interface IAssetAppService
 {
-    /// <summary>
-    /// Gets one asset; an unknown id throws EntityNotFoundException.
-    /// </summary>
+    /// <summary>Gets one asset; an unknown id throws EntityNotFoundException.</summary>
     Task<AssetDto> GetAsync(Guid id);
 
-    /// <summary>
-    /// Gets the assets whose ids are listed; unknown ids are left out.
-    /// </summary>
+    /// <summary>Gets the assets whose ids are listed; unknown ids are left out.</summary>
     Task<ListResultDto<AssetDto>> GetAssetsByIdsAsync(GetAssetsByIdsRequestDto input);
 }

@@ -3,9 +3,6 @@ using Volo.Abp.Modularity;
 
 namespace Jalrinix.AuditLog.Core;
 
-/// <summary>
-/// Audit log core module; the data writer is registered by convention from this assembly.
-/// </summary>
 public class HdAuditLogCoreModule : AbpModule
 {
 }

@@ -6,8 +6,5 @@ namespace Jalrinix.AuditLog.Core;
 
 public class HdAuditLogOptions
 {
-    /// <summary>
-    /// Types with at least one [HdAuditLog] member, added by PostConfigureAuditLog for each module.
-    /// </summary>
     public List<Type> AuditedTypes { get; } = new();
 }

@@ -1,6 +1,5 @@
 // Stand-in for the maker's AuditLog module (Jalrinix.AuditLog.Core, not available here):
 // PostConfigureAuditLog<TModule>() records the module's audited types in HdAuditLogOptions.
-using System;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Extensions.DependencyInjection;
@@ -10,10 +9,6 @@ namespace Jalrinix.AuditLog.Core;
 
 public static class HdAuditLogServiceConfigurationContextExtensions
 {
-    /// <summary>
-    /// Adds every class of TModule's assembly that carries [HdAuditLog] (on itself or a method) to
-    /// <see cref="HdAuditLogOptions.AuditedTypes"/>.
-    /// </summary>
     public static ServiceConfigurationContext PostConfigureAuditLog<TModule>(this ServiceConfigurationContext context)
         where TModule : IAbpModule
     {

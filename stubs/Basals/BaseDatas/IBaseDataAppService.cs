@@ -6,18 +6,12 @@ using Volo.Abp.Application.Dtos;
 
 namespace Jalrinix.Basals.BaseDatas;
 
-/// <summary>
-/// 基础数据服务
-/// </summary>
+/// <summary>基础数据服务</summary>
 public interface IBaseDataAppService
 {
-    /// <summary>
-    /// The entry with this id, or null.
-    /// </summary>
+    /// <summary>The entry with this id, or null.</summary>
     Task<BaseDataDto> FindAsync(Guid id);
 
-    /// <summary>
-    /// The entries of one category, in the order of the data file.
-    /// </summary>
+    /// <summary>The entries of one category, in the order of the data file.</summary>
     Task<ListResultDto<BaseDataDto>> GetListByCategoryAsync(GetListByCategoryInput input);
 }

@@ -4,13 +4,8 @@ using Jalrinix.Coder.Coding.Dtos;
 
 namespace Jalrinix.Coder.Coding;
 
-/// <summary>
-/// 编码生成服务
-/// </summary>
+/// <summary>编码生成服务</summary>
 public interface ICodeGeneratorAppService
 {
-    /// <summary>
-    /// The next code of a business: the prefix it is given plus a running number, e.g. DC0001.
-    /// </summary>
     Task<string> GetNextCodeAsync(GetCodeRequestDto input);
 }

@@ -5,13 +5,8 @@ using Volo.Abp.Application.Dtos;
 
 namespace DataOpening.Realtimes;
 
-/// <summary>
-/// 实时数据服务
-/// </summary>
+/// <summary>实时数据服务</summary>
 public interface IRealtimeAppService
 {
-    /// <summary>
-    /// The latest reading of each requested tag, in request order; a tag without readings is left out.
-    /// </summary>
     Task<ListResultDto<RealtimeValueDto>> GetLastestAsync(GetLastestRequestDto input);
 }

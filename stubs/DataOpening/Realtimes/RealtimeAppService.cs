@@ -1,6 +1,5 @@
 // Stand-in for the maker's DataOpening service (realtime data, not available here):
 // the readings are those of stubs/data/realtime-values.json (read on each call); the latest per tag wins.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

@@ -4,9 +4,7 @@ using DataPipeline.Application.Contracts.OrgaizationUnits;
 
 namespace DataPipeline.OrgaizationUnits;
 
-/// <summary>
-/// 组织机构列表缓存项
-/// </summary>
+/// <summary>组织机构列表缓存项</summary>
 public class OrganizationUnitWithDetailsDtoCollectionCacheItem
 {
     public List<OrganizationUnitWithDetailsDto> Items { get; set; } = new();

@@ -9,9 +9,6 @@ using Volo.Abp.Domain.Entities;
 
 namespace Jalrinix.DeviceModelManagement.DeviceModels
 {
-    /// <summary>
-    /// Reads data/device-models.json (next to the running assembly) on every call, so edits to the file count at once.
-    /// </summary>
     internal static class DeviceModelDataFile
     {
         public static string FilePath => Path.Combine(AppContext.BaseDirectory, "data", "device-models.json");
@@ -27,9 +24,7 @@ namespace Jalrinix.DeviceModelManagement.DeviceModels
             return content?.DeviceModels ?? new List<DeviceModelData>();
         }
 
-        /// <summary>
-        /// The model with that id; EntityNotFoundException when there is none.
-        /// </summary>
+        /// <summary>The model with that id; EntityNotFoundException when there is none.</summary>
         public static DeviceModelData Get(Guid id)
         {
             return ReadAll().FirstOrDefault(x => x.Id == id)

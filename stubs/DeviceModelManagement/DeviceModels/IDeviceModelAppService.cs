@@ -8,9 +8,7 @@ namespace Jalrinix.DeviceModelManagement.DeviceModels
 {
     public interface IDeviceModelAppService : IApplicationService
     {
-        /// <summary>
-        /// The device model; EntityNotFoundException when there is none with that id.
-        /// </summary>
+        /// <summary>The device model; EntityNotFoundException when there is none with that id.</summary>
         Task<DeviceModelDto> GetAsync(Guid id);
     }
 }

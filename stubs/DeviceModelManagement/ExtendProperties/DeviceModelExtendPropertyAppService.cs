@@ -65,7 +65,6 @@ namespace Jalrinix.DeviceModelManagement.ExtendProperties
                     };
                     foreach (var extra in x.ExtraProperties ?? new())
                     {
-                        // Plain JSON values become plain CLR values; objects and arrays stay as JSON text.
                         dto.ExtraProperties[extra.Key] = extra.Value is JValue jValue ? jValue.Value
                             : extra.Value is JToken jToken ? jToken.ToString(Newtonsoft.Json.Formatting.None)
                             : extra.Value;

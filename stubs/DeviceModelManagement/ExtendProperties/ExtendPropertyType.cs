@@ -1,9 +1,7 @@
 // Stand-in for the DeviceModelManagement module's property-type enum (the maker's module is not available here).
 namespace Jalrinix.DeviceModelManagement.ExtendProperties
 {
-    /// <summary>
-    /// Kind of an extend property (or of a property group).
-    /// </summary>
+    /// <summary>Kind of an extend property (or of a property group).</summary>
     public enum ExtendPropertyType
     {
         /// <summary>Plain (static) property.</summary>

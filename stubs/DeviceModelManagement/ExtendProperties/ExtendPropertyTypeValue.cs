@@ -3,14 +3,9 @@ using System;
 
 namespace Jalrinix.DeviceModelManagement.ExtendProperties
 {
-    /// <summary>
-    /// Reads an <see cref="ExtendPropertyType"/> from a stored value: the enum itself, its name, or its number.
-    /// </summary>
     internal static class ExtendPropertyTypeValue
     {
-        /// <summary>
-        /// Key under which the property type is kept in ExtraProperties.
-        /// </summary>
+        /// <summary>Key under which the property type is kept in ExtraProperties.</summary>
         public const string ExtraPropertyName = "PropertyType";
 
         public static bool TryParse(object value, out ExtendPropertyType propertyType)
@@ -27,7 +22,6 @@ namespace Jalrinix.DeviceModelManagement.ExtendProperties
                 return true;
             }
 
-            // Names are matched case-insensitively; numbers (as numbers or text) must name a defined value.
             var text = value.ToString()?.Trim().Trim('"');
             if (string.IsNullOrEmpty(text)
                 || !Enum.TryParse(text, true, out ExtendPropertyType parsed)

@@ -9,14 +9,8 @@ namespace Jalrinix.DeviceModelManagement.ExtendProperties
 {
     public interface IDeviceModelExtendPropertyAppService : IApplicationService
     {
-        /// <summary>
-        /// The property groups of a device model, ordered by name; EntityNotFoundException for an unknown model.
-        /// </summary>
         Task<ListResultDto<DeviceModelExtendPropertyGroupDto>> GetDeviceModelExtendPropertyGroupsAsync(Guid deviceModelId);
 
-        /// <summary>
-        /// The properties of a device model, ordered by Sort; EntityNotFoundException for an unknown model.
-        /// </summary>
         Task<ListResultDto<DeviceModelExtendPropertyDto>> GetDeviceModelPropertiesAsync(GetDeviceModelPropertiesRequestDto input);
     }
 }

@@ -12,9 +12,6 @@ public class EarlyWarningConfigureStore : ISingletonDependency
 {
     private readonly List<Entry> _entries = new();
 
-    /// <summary>
-    /// Copies of the rules of one tenant (null: the host), in the order they were created.
-    /// </summary>
     public List<EarlyWarningConfigureDto> GetAll(Guid? tenantId)
     {
         lock (_entries)
@@ -40,9 +37,7 @@ public class EarlyWarningConfigureStore : ISingletonDependency
         }
     }
 
-    /// <summary>
-    /// Replaces the stored rule with the same id; false when there is none.
-    /// </summary>
+    /// <summary>Replaces the stored rule with the same id; false when there is none.</summary>
     public bool Update(Guid? tenantId, EarlyWarningConfigureDto rule)
     {
         lock (_entries)

@@ -6,31 +6,21 @@ using Volo.Abp.Application.Dtos;
 
 namespace Jalrinix.EarlyWarningConfiguration.EarlyWarnings;
 
-/// <summary>
-/// 预警配置服务
-/// </summary>
+/// <summary>预警配置服务</summary>
 public interface IEarlyWarningConfigureAppService
 {
-    /// <summary>
-    /// The rule of that entity with that name, or null.
-    /// </summary>
+    /// <summary>The rule of that entity with that name, or null.</summary>
     Task<EarlyWarningConfigureDto> FindAsync(string entityTypeName, string entityId, string name);
 
-    /// <summary>
-    /// The rule with that id, or null.
-    /// </summary>
+    /// <summary>The rule with that id, or null.</summary>
     Task<EarlyWarningConfigureDto> FindByIdAsync(Guid id);
 
     Task<EarlyWarningConfigureDto> CreateAsync(EarlyWarningConfigureCreateDto input);
 
-    /// <summary>
-    /// Changes name and condition; an unknown id throws EntityNotFoundException.
-    /// </summary>
+    /// <summary>Changes name and condition; an unknown id throws EntityNotFoundException.</summary>
     Task<EarlyWarningConfigureDto> UpdateAsync(Guid id, EarlyWarningConfigureUpdateDto input);
 
-    /// <summary>
-    /// Deletes the rule; an unknown id does nothing.
-    /// </summary>
+    /// <summary>Deletes the rule; an unknown id does nothing.</summary>
     Task DeleteAsync(Guid id);
 
     Task<PagedResultDto<EarlyWarningConfigureDto>> GetListAsync(GetEarlyWarningConfigureRequestDto input);

@@ -7,10 +7,6 @@ using Volo.Abp.MultiTenancy;
 
 namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
 {
-    /// <summary>
-    /// An extend property of some entity: the owner is named by EntityTypeName and EntityId (a compact JSON key),
-    /// or, for properties made from a template, by ForeignTableName and ForeignKeyId.
-    /// </summary>
     public class ExtendProperty : FullAuditedAggregateRoot<Guid>, IMultiTenant, ISoftDelete
     {
         private const string IsLockedName = "IsLocked";
@@ -101,9 +97,6 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
             TenantId = tenantId;
         }
 
-        /// <summary>
-        /// Replaces every descriptive field; <paramref name="id"/> must be this property's id.
-        /// </summary>
         public virtual void Update(
             Guid id,
             string fieldName,
@@ -144,9 +137,7 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
             Unit = unit;
         }
 
-        /// <summary>
-        /// Ties a property made from a template to its owner row.
-        /// </summary>
+        /// <summary>Ties a property made from a template to its owner row.</summary>
         internal void SetForeign(string foreignTableName, Guid foreignKeyId, Guid templateId, string name)
         {
             ForeignTableName = foreignTableName;
@@ -155,9 +146,7 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
             Name = name;
         }
 
-        /// <summary>
-        /// Sets the value (and name) of a property made from a template.
-        /// </summary>
+        /// <summary>Sets the value (and name) of a property made from a template.</summary>
         internal void SetTemplateValue(string name, string value)
         {
             Name = name;
@@ -170,9 +159,6 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
             return this;
         }
 
-        /// <summary>
-        /// The stored property type; <see cref="ExtendPropertyType.property"/> when none is stored.
-        /// </summary>
         public virtual ExtendPropertyType GetPropertyType()
         {
             return ExtraProperties.TryGetValue(ExtendPropertyTypeValue.ExtraPropertyName, out var value)
@@ -181,9 +167,7 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
                 : ExtendPropertyType.property;
         }
 
-        /// <summary>
-        /// A realtime property (type History) takes its value from a data-source tag.
-        /// </summary>
+        /// <summary>A realtime property (type History) takes its value from a data-source tag.</summary>
         public virtual bool IsRealtimeProperty()
         {
             return GetPropertyType() == ExtendPropertyType.History;

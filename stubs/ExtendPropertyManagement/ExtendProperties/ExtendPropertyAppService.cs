@@ -13,7 +13,6 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
 {
     public class ExtendPropertyAppService : ApplicationService, IExtendPropertyAppService, ITransientDependency
     {
-        /// <summary>Owner entity type of the BasalsAssetDevice range (the EquipmentManagement module's devices).</summary>
         private const string DeviceEntityTypeName = "Jalrinix.EquipmentManagement.Devices.Device";
 
         private readonly IExtendPropertyRepository _propertyRepository;
@@ -84,10 +83,6 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
                 .Where(x => fieldName == null || fieldName == "" || x.FieldName == fieldName);
         }
 
-        /// <summary>
-        /// Properties of one owner kind (range): BasalsAssetDevice = properties of devices; any other value = properties of that type.
-        /// The store is LINQ to objects, so members kept in ExtraProperties can be queried.
-        /// </summary>
         protected virtual async Task<IQueryable<ExtendProperty>> GetRangeQueryableAsync(ExtendPropertyType rangeType)
         {
             var query = await _propertyRepository.GetQueryableAsync();

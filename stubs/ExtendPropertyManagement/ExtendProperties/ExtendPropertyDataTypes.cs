@@ -1,9 +1,7 @@
 // Stand-in for the ExtendPropertyManagement module's data-type names of an extend property (the maker's module is not available here).
 namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
 {
-    /// <summary>
-    /// Values of ExtendProperty.DataType.
-    /// </summary>
+    /// <summary>Values of ExtendProperty.DataType.</summary>
     public static class ExtendPropertyDataTypes
     {
         public const string String = "String";
@@ -19,7 +17,6 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
         /// <summary>A choice from a list (ExtendProperty.ListId).</summary>
         public const string List = "List";
 
-        /// <summary>A choice from base data named by ExtendProperty.DataTypeId (JSON {"typeId":..,"groupId":..}).</summary>
         public const string DataSource = "DataSource";
     }
 }

@@ -8,7 +8,6 @@ using Jalrinix.ExtendPropertyManagement.ExtendProperties.Dtos;
 using Newtonsoft.Json;
 using Volo.Abp;
 using Volo.Abp.DependencyInjection;
-using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Guids;
 using Volo.Abp.MultiTenancy;
 
@@ -16,7 +15,6 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
 {
     public class ExtendPropertyManager : IExtendPropertyManager, ITransientDependency
     {
-        // Own settings, not JsonConvert.DefaultSettings: the key must stay compact and keep its key names.
         private static readonly JsonSerializer KeySerializer =
             JsonSerializer.Create(new JsonSerializerSettings { Formatting = Formatting.None });
 
@@ -109,10 +107,6 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
             return await _templateRepository.GetAsync(templateId.Value);
         }
 
-        /// <summary>
-        /// A property of the row <paramref name="foreignKeyId"/> of <paramref name="foreignTableName"/>, shaped by the template:
-        /// field name = template name, data type = form type, required as the template says.
-        /// </summary>
         private ExtendProperty CreateFromTemplate(ExtendPropertyTemplate template, string foreignTableName, Guid foreignKeyId,
             string name, string value)
         {

@@ -4,9 +4,6 @@ using Volo.Abp.Domain.Entities;
 
 namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
 {
-    /// <summary>
-    /// A named form that groups templates (ExtendPropertyTemplate.ExtendPropertyModelId).
-    /// </summary>
     public class ExtendPropertyModel : Entity<Guid>
     {
         public virtual string Name { get; protected set; }

@@ -9,10 +9,6 @@ using Volo.Abp.MultiTenancy;
 
 namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
 {
-    /// <summary>
-    /// A template: used as a property group of an entity (EntityTypeName, Properties) or, for a foreign table,
-    /// as the form item from which properties are made (ForeignTableName, FormType, ...).
-    /// </summary>
     public class ExtendPropertyTemplate : FullAuditedAggregateRoot<Guid>, IMultiTenant, ISoftDelete
     {
         private const string ParentIdName = "ParentId";
@@ -77,9 +73,6 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
             return this;
         }
 
-        /// <summary>
-        /// Adds a property at <paramref name="sort"/>; a property already in the group only moves there.
-        /// </summary>
         public virtual ExtendPropertyTemplate AddProperty(Guid propertyId, int sort)
         {
             var relation = Properties.FirstOrDefault(x => x.PropertyId == propertyId);
@@ -109,9 +102,6 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
             return this;
         }
 
-        /// <summary>
-        /// Records the group's property type, the device model it was copied from and the model group (parent) it copies.
-        /// </summary>
         public virtual ExtendPropertyTemplate SetProperties(ExtendPropertyType propertyType, Guid deviceModelId, Guid parentId)
         {
             ExtraProperties[ExtendPropertyTypeValue.ExtraPropertyName] = propertyType.ToString();
@@ -120,17 +110,12 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
             return this;
         }
 
-        /// <summary>
-        /// The model group this group was copied from, if any.
-        /// </summary>
+        /// <summary>The model group this group was copied from, if any.</summary>
         public virtual Guid? GetParentId()
         {
             return ExtraPropertyValues.GetGuid(ExtraProperties, ParentIdName);
         }
 
-        /// <summary>
-        /// The stored property type; else the one named by EntityTypeName ("type|id|propertyType"); else property.
-        /// </summary>
         public virtual ExtendPropertyType GetPropertyType()
         {
             if (ExtraProperties.TryGetValue(ExtendPropertyTypeValue.ExtraPropertyName, out var value)

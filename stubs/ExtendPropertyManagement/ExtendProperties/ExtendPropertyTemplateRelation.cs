@@ -3,9 +3,7 @@ using System;
 
 namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
 {
-    /// <summary>
-    /// A property held by a template (property group), with its place in the group.
-    /// </summary>
+    /// <summary>A property held by a template (property group), with its place in the group.</summary>
     public class ExtendPropertyTemplateRelation
     {
         public virtual Guid PropertyId { get; protected set; }

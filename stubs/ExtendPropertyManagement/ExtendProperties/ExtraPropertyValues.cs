@@ -4,9 +4,6 @@ using System.Collections.Generic;
 
 namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
 {
-    /// <summary>
-    /// Values in ExtraProperties may be stored typed or as text (also JSON-quoted text); these read them back.
-    /// </summary>
     internal static class ExtraPropertyValues
     {
         public static bool? GetBool(IDictionary<string, object> extraProperties, string name)

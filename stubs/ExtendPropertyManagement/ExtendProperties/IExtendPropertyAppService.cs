@@ -17,16 +17,9 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
 
         Task DeleteAsync(Guid id);
 
-        /// <summary>
-        /// Properties of the owner kind <paramref name="rangeType"/> whose EntityId is in <paramref name="entityIds"/>,
-        /// only realtime ones when <paramref name="onlyRealtime"/>, ordered by id; with <paramref name="filterMinId"/> only ids after it.
-        /// </summary>
         Task<List<ExtendProperty>> GetExtendPropertysWithBool(ExtendPropertyType rangeType, List<string> entityIds,
             bool onlyRealtime, Guid? filterMinId = null);
 
-        /// <summary>
-        /// Query over the realtime properties of the owner kind <paramref name="rangeType"/>; with <paramref name="fieldName"/> only that field.
-        /// </summary>
         Task<IQueryable<ExtendProperty>> GetExtendPropertyQueryables(ExtendPropertyType rangeType, string fieldName);
     }
 }

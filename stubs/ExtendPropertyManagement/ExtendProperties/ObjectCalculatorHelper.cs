@@ -8,10 +8,6 @@ using Volo.Abp;
 
 namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
 {
-    /// <summary>
-    /// Builds an object whose properties are form items: each AddPropertyAsync adds a property named after the item,
-    /// typed by its form type; CreateInstanceAsync makes an instance of that runtime type.
-    /// </summary>
     public class ObjectCalculatorHelper
     {
         private readonly List<DynamicProperty> _properties = new();
@@ -20,7 +16,6 @@ namespace Jalrinix.ExtendPropertyManagement.ExtendProperties
         {
             Check.NotNullOrWhiteSpace(name, nameof(name));
 
-            // A second item with the same name replaces the first.
             _properties.RemoveAll(x => x.Name == name);
             _properties.Add(new DynamicProperty(name, GetPropertyType(formType)));
             return Task.CompletedTask;

@@ -1,6 +1,5 @@
-// Stand-in for the maker's FileManagement module (Jalrizo.FileManagement, not available here):
-// "uploading" copies the file into a local folder (configuration key FileManagement:Folder,
-// default <app>/files) under a new token, and returns the token.
+// Stand-in for the maker's FileManagement module (Jalrizo.FileManagement, not available here): "uploading"
+// copies the file into FileManagement:Folder (default <app>/files) under a new token, returned.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -10,9 +9,7 @@ using Volo.Abp.DependencyInjection;
 
 namespace Jalrizo.FileManagement.Files;
 
-/// <summary>
-/// 文件上传助手
-/// </summary>
+/// <summary>文件上传助手</summary>
 public class RemoteFileHelper : ITransientDependency
 {
     public const string FolderConfigurationKey = "FileManagement:Folder";
@@ -24,9 +21,7 @@ public class RemoteFileHelper : ITransientDependency
         _configuration = configuration;
     }
 
-    /// <summary>
-    /// The folder files are stored in.
-    /// </summary>
+    /// <summary>The folder files are stored in.</summary>
     public string Folder
     {
         get
@@ -36,9 +31,6 @@ public class RemoteFileHelper : ITransientDependency
         }
     }
 
-    /// <summary>
-    /// Copies <paramref name="filePath"/> to &lt;Folder&gt;/&lt;token&gt;/&lt;fileName&gt; and returns the token.
-    /// </summary>
     public async Task<string> UploadAsync(string filePath, string fileName)
     {
         Check.NotNullOrWhiteSpace(filePath, nameof(filePath));
@@ -47,7 +39,6 @@ public class RemoteFileHelper : ITransientDependency
             throw new FileNotFoundException($"File to upload not found: {filePath}", filePath);
         }
 
-        // Only the name part is kept, so a file name cannot point outside the token folder.
         var name = Path.GetFileName(string.IsNullOrWhiteSpace(fileName) ? filePath : fileName);
         var token = Guid.NewGuid().ToString("N");
         var targetFolder = Path.Combine(Folder, token);

@@ -3,9 +3,7 @@ using System.Threading.Tasks;
 
 namespace Jalrizo.Abp.Notification.Notifications;
 
-/// <summary>
-/// 通知管理服务
-/// </summary>
+/// <summary>通知管理服务</summary>
 public interface INotificationManagementAppService
 {
     Task SendAsync(SendNotificationDto input);

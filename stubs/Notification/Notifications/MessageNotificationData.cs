@@ -3,23 +3,17 @@ using System.Collections.Generic;
 
 namespace Jalrizo.Abp.Notification.Notifications;
 
-/// <summary>
-/// 文字通知数据
-/// </summary>
+/// <summary>文字通知数据</summary>
 public class MessageNotificationData
 {
     public string Title { get; set; }
 
     public string Message { get; set; }
 
-    /// <summary>
-    /// 业务类型，例如 FileDownloadNotice
-    /// </summary>
+    /// <summary>业务类型，例如 FileDownloadNotice</summary>
     public string BusinessType { get; set; }
 
-    /// <summary>
-    /// Extra values sent with the message (see <see cref="WithProp"/>).
-    /// </summary>
+    /// <summary>Extra values sent with the message (see <see cref="WithProp"/>).</summary>
     public Dictionary<string, object> Properties { get; set; } = new();
 
     public MessageNotificationData(string title, string message)
@@ -28,9 +22,7 @@ public class MessageNotificationData
         Message = message;
     }
 
-    /// <summary>
-    /// Sets an extra value and returns this data.
-    /// </summary>
+    /// <summary>Sets an extra value and returns this data.</summary>
     public MessageNotificationData WithProp(string key, object value)
     {
         Properties[key] = value;

@@ -5,9 +5,7 @@ public static class NotificationDefinitionConsts
 {
     public static class SystemNotificationDefinitionKeys
     {
-        /// <summary>
-        /// 系统通知
-        /// </summary>
+        /// <summary>系统通知</summary>
         public const string NotificationName = "Notification.System";
     }
 }

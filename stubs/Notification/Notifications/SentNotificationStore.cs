@@ -9,9 +9,7 @@ public class SentNotificationStore : ISingletonDependency
 {
     private readonly List<SendNotificationDto> _sent = new();
 
-    /// <summary>
-    /// A copy of the notifications sent so far, oldest first.
-    /// </summary>
+    /// <summary>A copy of the notifications sent so far, oldest first.</summary>
     public IReadOnlyList<SendNotificationDto> Sent
     {
         get

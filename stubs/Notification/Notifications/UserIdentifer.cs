@@ -3,9 +3,7 @@ using System;
 
 namespace Jalrizo.Abp.Notification.Notifications;
 
-/// <summary>
-/// 用户标识
-/// </summary>
+/// <summary>用户标识</summary>
 public class UserIdentifer
 {
     public Guid UserId { get; set; }

@@ -4,13 +4,9 @@ using System.Threading.Tasks;
 
 namespace Jalrinix.PositionManagement.Positions;
 
-/// <summary>
-/// 岗位业务提供者
-/// </summary>
+/// <summary>岗位业务提供者</summary>
 public interface IPositionBusinessProvider
 {
-    /// <summary>
-    /// Adds this module's business groups to the context.
-    /// </summary>
+    /// <summary>Adds this module's business groups to the context.</summary>
     Task CreateAsync(PositionBusinessContext context);
 }

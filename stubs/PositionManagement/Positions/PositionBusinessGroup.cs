@@ -3,9 +3,7 @@ using System.Collections.Generic;
 
 namespace Jalrinix.PositionManagement.Positions;
 
-/// <summary>
-/// 岗位业务分组
-/// </summary>
+/// <summary>岗位业务分组</summary>
 public class PositionBusinessGroup
 {
     public string Name { get; }

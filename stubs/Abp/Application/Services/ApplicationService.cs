@@ -26,7 +26,6 @@ public abstract class ApplicationService : IApplicationService, ITransientDepend
 
     public IAbpLazyServiceProvider LazyServiceProvider { get; set; } = default!;
 
-    /// <summary>The module whose IObjectMapper&lt;TContext&gt; ObjectMapper uses; null: the default IObjectMapper.</summary>
     protected Type ObjectMapperContext { get; set; }
 
     protected IObjectMapper ObjectMapper => LazyServiceProvider.LazyGetService<IObjectMapper>(provider =>

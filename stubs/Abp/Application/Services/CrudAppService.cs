@@ -1,6 +1,4 @@
 // Stand-in for the ABP framework's CRUD application service (Volo.Abp.Ddd.Application is not served).
-// Get / GetList (filter hook, dynamic-LINQ sorting, paging, total) / Create / Update / Delete over an
-// IRepository; a set Get/GetList/Create/Update/DeletePolicyName means the call needs a signed-in user.
 using System;
 using System.Collections.Generic;
 using System.Linq;

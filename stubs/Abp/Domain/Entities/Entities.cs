@@ -54,10 +54,6 @@ public abstract class Entity<TKey> : Entity, IEntity<TKey>
     public override object[] GetKeys() => new object[] { Id! };
 }
 
-/// <summary>
-/// Aggregate root with extra properties and a concurrency stamp. The extra-property helpers are
-/// instance members so callers need no extra using.
-/// </summary>
 [Serializable]
 public abstract class AggregateRoot<TKey> : Entity<TKey>, IAggregateRoot<TKey>, IHasExtraProperties, IHasConcurrencyStamp
 {

@@ -1,6 +1,5 @@
-// Stand-in for the ABP framework's repository contracts (Volo.Abp.Ddd.Domain is not served). The queryable
-// helpers ABP offers as extension methods (FirstOrDefaultAsync, AnyAsync, EnsureCollectionLoadedAsync,
-// HardDeleteAsync, GetQueryable) are interface members here, so every caller sees them.
+// Stand-in for the ABP framework's repository contracts (Volo.Abp.Ddd.Domain is not served); ABP's
+// queryable extension helpers are interface members here.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,8 +35,6 @@ public interface IReadOnlyRepository<TEntity> : IRepository where TEntity : clas
 
     Task<long> GetCountAsync(CancellationToken cancellationToken = default);
 
-    Task<List<TEntity>> GetPagedListAsync(int skipCount, int maxResultCount, string sorting, bool includeDetails = false, CancellationToken cancellationToken = default);
-
     Task<TEntity> FindAsync(Expression<Func<TEntity, bool>> predicate, bool includeDetails = true, CancellationToken cancellationToken = default);
 
     Task<TEntity> GetAsync(Expression<Func<TEntity, bool>> predicate, bool includeDetails = true, CancellationToken cancellationToken = default);
@@ -48,10 +45,6 @@ public interface IReadOnlyRepository<TEntity> : IRepository where TEntity : clas
 
     /// <summary>Collections of in-memory entities are always loaded: completes at once.</summary>
     Task EnsureCollectionLoadedAsync<TProperty>(TEntity entity, Expression<Func<TEntity, IEnumerable<TProperty>>> propertyExpression,
-        CancellationToken cancellationToken = default) where TProperty : class;
-
-    /// <summary>Navigation properties of in-memory entities are always loaded: completes at once.</summary>
-    Task EnsurePropertyLoadedAsync<TProperty>(TEntity entity, Expression<Func<TEntity, TProperty>> propertyExpression,
         CancellationToken cancellationToken = default) where TProperty : class;
 }
 

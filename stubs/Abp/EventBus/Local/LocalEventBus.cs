@@ -30,7 +30,6 @@ public class LocalEventBus : ILocalEventBus, ISingletonDependency
 
     public async Task PublishAsync(Type eventType, object eventData, bool onUnitOfWorkComplete = true)
     {
-        // Handlers run at once (the in-memory store has nothing to commit first).
         foreach (var (handlerType, handlerInterface) in _registry.Find(typeof(ILocalEventHandler<>), eventType))
         {
             using var scope = _scopeFactory.CreateScope();

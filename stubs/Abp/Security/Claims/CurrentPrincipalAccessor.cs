@@ -1,7 +1,5 @@
 // Stand-in for the ABP framework's current-principal accessor (Volo.Abp.Security is not served): the principal
-// of the current call lives in an AsyncLocal. The host signs a request in with
-// `using var _ = accessor.Change(new ClaimsPrincipal(new ClaimsIdentity(claims, "X-User-Id")))`, claims typed
-// AbpClaimTypes.UserId / TenantId / UserName / Role; ICurrentUser and ICurrentTenant read them.
+// of the current call lives in an AsyncLocal.
 using System;
 using System.Security.Claims;
 using System.Threading;

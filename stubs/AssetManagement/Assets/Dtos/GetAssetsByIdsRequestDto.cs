@@ -4,9 +4,7 @@ using System.Collections.Generic;
 
 namespace Jalrinix.AssetManagement.Assets.Dtos;
 
-/// <summary>
-/// 按Id批量获取资产
-/// </summary>
+/// <summary>按Id批量获取资产</summary>
 public class GetAssetsByIdsRequestDto
 {
     public List<Guid> Ids { get; set; } = new();

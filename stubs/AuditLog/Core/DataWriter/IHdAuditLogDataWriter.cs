@@ -2,9 +2,7 @@
 // the audit data writer this module takes in; it calls none of its members, so none are given.
 namespace Jalrinix.AuditLog.Core.DataWriter;
 
-/// <summary>
-/// 审计日志数据写入
-/// </summary>
+/// <summary>审计日志数据写入</summary>
 public interface IHdAuditLogDataWriter
 {
 }

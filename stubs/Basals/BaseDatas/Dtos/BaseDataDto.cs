@@ -4,14 +4,10 @@ using Volo.Abp.Application.Dtos;
 
 namespace Jalrinix.Basals.BaseDatas.Dtos;
 
-/// <summary>
-/// 基础数据
-/// </summary>
+/// <summary>基础数据</summary>
 public class BaseDataDto : EntityDto<Guid>
 {
-    /// <summary>
-    /// 分类，例如 DeviceState
-    /// </summary>
+    /// <summary>分类，例如 DeviceState</summary>
     public string Category { get; set; }
 
     public string Name { get; set; }

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 
 namespace DataOpening.Realtimes.Dtos;
 
-/// <summary>
-/// 获取最新值请求
-/// </summary>
+/// <summary>获取最新值请求</summary>
 public class GetLastestRequestDto
 {
     public List<string> TagIds { get; set; } = new();

@@ -3,9 +3,7 @@ using System;
 
 namespace DataOpening.Realtimes.Dtos;
 
-/// <summary>
-/// 实时值
-/// </summary>
+/// <summary>实时值</summary>
 public class RealtimeValueDto
 {
     public string TagId { get; set; }

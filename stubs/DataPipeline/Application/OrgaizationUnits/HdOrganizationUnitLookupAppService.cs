@@ -28,7 +28,6 @@ public class HdOrganizationUnitLookupAppService : IHdOrganizationUnitLookupAppSe
             return new ListResultDto<OrganizationUnitWithDetailsDto>(GetChildren(ReadAll(), parentId, recursive));
         }
 
-        // The file's write time is part of the key, so an edited file is never answered from the cache.
         var key = $"OrganizationUnits:{parentId?.ToString() ?? "root"}:{recursive}:{JsonDataFile.VersionOf(DataFileName)}";
         var item = await cache.GetOrAddAsync(
             key,
@@ -64,10 +63,6 @@ public class HdOrganizationUnitLookupAppService : IHdOrganizationUnitLookupAppSe
         return Task.FromResult(new ListResultDto<OrganizationUnitWithDetailsDto>(result));
     }
 
-    /// <summary>
-    /// Children of a unit (roots for null), breadth first; with recursive, all descendants.
-    /// A unit is listed once even if the data file has a cycle.
-    /// </summary>
     private static List<OrganizationUnitWithDetailsDto> GetChildren(
         List<OrganizationUnitWithDetailsDto> all, Guid? parentId, bool recursive)
     {

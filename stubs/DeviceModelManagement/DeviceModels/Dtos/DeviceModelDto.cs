@@ -4,9 +4,7 @@ using Volo.Abp.Application.Dtos;
 
 namespace Jalrinix.DeviceModelManagement.DeviceModels.Dtos
 {
-    /// <summary>
-    /// A device model (served from data/device-models.json).
-    /// </summary>
+    /// <summary>A device model (served from data/device-models.json).</summary>
     public class DeviceModelDto : EntityDto<Guid>
     {
         public string Name { get; set; }

@@ -5,9 +5,6 @@ using Volo.Abp.Json;
 
 namespace Jalrinix.DeviceModelManagement.ExtendProperties.Dtos
 {
-    /// <summary>
-    /// An extend property of a device model. Its property type is kept in ExtraProperties["PropertyType"].
-    /// </summary>
     public class DeviceModelExtendPropertyDto : ExtensibleEntityDto<Guid>
     {
         public string FieldName { get; set; }
@@ -36,9 +33,6 @@ namespace Jalrinix.DeviceModelManagement.ExtendProperties.Dtos
 
         public decimal? MinLimit { get; set; }
 
-        /// <summary>
-        /// The property type kept in ExtraProperties (a name or a number, possibly JSON-quoted text); property when none.
-        /// </summary>
         public ExtendPropertyType GetPropertyType(IJsonSerializer serializer)
         {
             if (ExtraProperties == null
@@ -48,7 +42,6 @@ namespace Jalrinix.DeviceModelManagement.ExtendProperties.Dtos
                 return ExtendPropertyType.property;
             }
 
-            // A JSON-quoted text such as "\"History\"" is read as JSON first.
             if (value is string text && text.TrimStart().StartsWith("\""))
             {
                 value = serializer.Deserialize<string>(text);

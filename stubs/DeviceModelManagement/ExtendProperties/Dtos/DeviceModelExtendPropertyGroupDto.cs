@@ -6,9 +6,6 @@ using Volo.Abp.Application.Dtos;
 
 namespace Jalrinix.DeviceModelManagement.ExtendProperties.Dtos
 {
-    /// <summary>
-    /// A property group of a device model: its properties (model property ids) with their places.
-    /// </summary>
     public class DeviceModelExtendPropertyGroupDto : EntityDto<Guid>
     {
         public string Name { get; set; }

@@ -5,13 +5,9 @@ namespace Jalrinix.EarlyWarningConfiguration.EarlyWarnings.Dtos;
 
 public class GetEarlyWarningConfigureRequestDto : PagedAndSortedResultRequestDto
 {
-    /// <summary>
-    /// Only rules of this entity type (all when empty).
-    /// </summary>
+    /// <summary>Only rules of this entity type (all when empty).</summary>
     public string EntityTypeName { get; set; }
 
-    /// <summary>
-    /// Only rules of this entity id, compared as text (all when empty).
-    /// </summary>
+    /// <summary>Only rules of this entity id, compared as text (all when empty).</summary>
     public string EntityId { get; set; }
 }

@@ -5,10 +5,6 @@ using Volo.Abp.Data;
 
 namespace Jalrinix.ExtendPropertyManagement.ExtendProperties.Dtos
 {
-    /// <summary>
-    /// Input of IExtendPropertyAppService.UpdateAsync. EntityId holds the owner's key parts (e.g. {"Id": id});
-    /// the service turns them into the stored JSON key.
-    /// </summary>
     public class CreateUpdateExtendPropertyDto
     {
         public string FieldName { get; set; }

@@ -3,10 +3,6 @@ using System;
 
 namespace Jalrinix.ExtendPropertyManagement.ExtendProperties.Dtos
 {
-    /// <summary>
-    /// A property made from a template for a row of a foreign table: updated when Id names an existing property,
-    /// else created (see IExtendPropertyManager.CreatesOrUpdateByTemplateAsync).
-    /// </summary>
     public class ExtendPropertyCreateOrUpdateDto
     {
         public Guid? Id { get; set; }

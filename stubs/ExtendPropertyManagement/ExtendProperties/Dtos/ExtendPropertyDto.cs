@@ -4,9 +4,6 @@ using Volo.Abp.Application.Dtos;
 
 namespace Jalrinix.ExtendPropertyManagement.ExtendProperties.Dtos
 {
-    /// <summary>
-    /// An extend property as the module returns it (mapped from <see cref="ExtendProperty"/>).
-    /// </summary>
     public class ExtendPropertyDto : ExtensibleFullAuditedEntityDto<Guid>
     {
         public Guid? TenantId { get; set; }

@@ -5,9 +5,7 @@ using Volo.Abp;
 
 namespace Jalrinix.ExtendPropertyManagement.ExtendProperties.Dtos
 {
-    /// <summary>
-    /// One form item: a template with its form type.
-    /// </summary>
+    /// <summary>One form item: a template with its form type.</summary>
     public class ExtendPropertyFormItemDto
     {
         public Guid TemplateId { get; set; }

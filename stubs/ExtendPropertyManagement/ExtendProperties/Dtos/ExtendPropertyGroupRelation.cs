@@ -3,9 +3,7 @@ using System;
 
 namespace Jalrinix.ExtendPropertyManagement.ExtendProperties.Dtos
 {
-    /// <summary>
-    /// A property in a property group, with its place in the group.
-    /// </summary>
+    /// <summary>A property in a property group, with its place in the group.</summary>
     public class ExtendPropertyGroupRelation
     {
         public Guid PropertyId { get; set; }

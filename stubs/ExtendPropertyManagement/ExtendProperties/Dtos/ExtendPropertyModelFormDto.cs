@@ -3,9 +3,7 @@ using System.Collections.Generic;
 
 namespace Jalrinix.ExtendPropertyManagement.ExtendProperties.Dtos
 {
-    /// <summary>
-    /// A form built from the templates of one property model.
-    /// </summary>
+    /// <summary>A form built from the templates of one property model.</summary>
     public class ExtendPropertyModelFormDto
     {
         /// <summary>Name of the property model.</summary>

@@ -3,9 +3,7 @@ using System;
 
 namespace Jalrinix.ExtendPropertyManagement.ExtendProperties.Dtos
 {
-    /// <summary>
-    /// Short form of a property made from a template: id, name and value.
-    /// </summary>
+    /// <summary>Short form of a property made from a template: id, name and value.</summary>
     public class ExtendPropertyTagDto
     {
         public Guid Id { get; set; }

@@ -1,5 +1,4 @@
 // Stand-in for the ABP framework's audited entity / aggregate base classes (Volo.Abp.Ddd.Domain is not served).
-// The repository fills the audit fields (InMemoryRepository); entities only carry them.
 using System;
 using Volo.Abp.Auditing;
 

@@ -14,7 +14,6 @@ public class EntityEventData<TEntity>
     }
 }
 
-/// <summary>Published on the local event bus by the repository's UpdateAsync / UpdateManyAsync.</summary>
 [Serializable]
 public class EntityUpdatedEventData<TEntity> : EntityEventData<TEntity>
 {

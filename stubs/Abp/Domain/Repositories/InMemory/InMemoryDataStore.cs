@@ -1,8 +1,5 @@
 // Stand-in for the ABP framework's database side (no EF Core / database here): one in-memory set per entity
-// type for the life of the process. A child collection of an aggregate (a collection of TChild where TChild is an
-// entity with a "<Parent>Id" property) and TChild's own set are one store: the children in the parents'
-// collections are part of TChild's set, a TChild added through its repository joins its parent's collection,
-// and a removed one leaves it.
+// type for the life of the process; an aggregate's child collections and the child's set are one store.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -21,7 +18,6 @@ public class InMemoryDataStore : ISingletonDependency
     private readonly object _lock = new();
     private readonly Dictionary<Type, List<object>> _sets = new();
 
-    /// <summary>Every stored <typeparamref name="TEntity"/> (unfiltered), including children held by parents.</summary>
     public List<TEntity> GetAll<TEntity>() where TEntity : class
     {
         lock (_lock)
@@ -71,7 +67,6 @@ public class InMemoryDataStore : ISingletonDependency
         }
     }
 
-    /// <summary>Called after a parent changed: children that name it and wait in their own set join its collection.</summary>
     public void Refresh<TEntity>(TEntity entity) where TEntity : class
     {
         lock (_lock)
@@ -116,7 +111,6 @@ public class InMemoryDataStore : ISingletonDependency
         }
     }
 
-    /// <summary>The entities held in the collections of <paramref name="parent"/> (for insert/update defaults).</summary>
     public IEnumerable<object> GetChildren(object parent) =>
         GetChildCollections(parent.GetType())
             .SelectMany(c => (c.Collection.GetValue(parent) as IEnumerable)?.Cast<object>().ToList() ?? new List<object>());

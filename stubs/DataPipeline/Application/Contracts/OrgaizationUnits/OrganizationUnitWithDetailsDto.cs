@@ -4,14 +4,10 @@ using Volo.Abp.Application.Dtos;
 
 namespace DataPipeline.Application.Contracts.OrgaizationUnits;
 
-/// <summary>
-/// 组织机构
-/// </summary>
+/// <summary>组织机构</summary>
 public class OrganizationUnitWithDetailsDto : EntityDto<Guid>
 {
-    /// <summary>
-    /// 上级组织机构，根为 null
-    /// </summary>
+    /// <summary>上级组织机构，根为 null</summary>
     public Guid? ParentId { get; set; }
 
     public string Code { get; set; }
