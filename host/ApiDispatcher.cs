@@ -45,8 +45,10 @@ public class ApiDispatcher
             return Error(404, $"No application service '{service}'.");
         }
 
-        var target = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
-            .Where(m => !m.IsSpecialName && m.DeclaringType != typeof(object))
+        // As ABP's API: the methods of the service's application-service interfaces.
+        var target = type.GetInterfaces()
+            .Where(i => typeof(IApplicationService).IsAssignableFrom(i))
+            .SelectMany(i => type.GetInterfaceMap(i).TargetMethods)
             .Where(m => string.Equals(m.Name, method, StringComparison.OrdinalIgnoreCase)
                         || string.Equals(m.Name, method + "Async", StringComparison.OrdinalIgnoreCase))
             .Where(m => argNames.All(a => m.GetParameters().Any(p => string.Equals(p.Name, a, StringComparison.OrdinalIgnoreCase))))
