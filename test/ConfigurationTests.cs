@@ -66,7 +66,11 @@ public class ConfigurationTests : IClassFixture<TestApp>
     [Fact]
     public async Task Position_providers_give_the_equipment_device_list()
     {
-        var context = await _app.Get<PositionBusinessDefinitionManager>().CreateContextAsync();
+        var context = new PositionBusinessContext();
+        foreach (var provider in _app.Get<IEnumerable<IPositionBusinessProvider>>())
+        {
+            await provider.CreateAsync(context);
+        }
         var group = Assert.Single(context.Groups, g => g.Name == "EquipmentManagement");
         Assert.Equal("EquipmentManagement.DeviceList", Assert.Single(group.Data).Name);
     }
