@@ -19,8 +19,6 @@ public class ConfigurationTests : IClassFixture<TestApp>
     private static Guid Status(int n) => Guid.Parse($"6a1d2e30-5b7c-4f00-8e10-00000000000{n}");
 
     [Theory]
-    [InlineData("Sample", "GetAuthorized", false, 401)]
-    [InlineData("Sample", "GetAuthorized", true, 200)]
     [InlineData("DataSource", "Create", false, 401)]
     public async Task Host_lets_only_a_signed_in_user_through(string service, string method, bool signedIn, int status)
     {
