@@ -37,7 +37,15 @@ public class ApiDispatcher
     public async Task<IResult> HandleAsync(HttpContext http, string service, string method)
     {
         var body = await new StreamReader(http.Request.Body).ReadToEndAsync();
-        var args = string.IsNullOrWhiteSpace(body) ? new JObject() : JObject.Parse(body);
+        JObject args;
+        try
+        {
+            args = string.IsNullOrWhiteSpace(body) ? new JObject() : JObject.Parse(body);
+        }
+        catch (JsonException ex)
+        {
+            return Error(400, ex.Message);
+        }
         var argNames = args.Properties().Select(p => p.Name).ToList();
 
         if (!_services.TryGetValue(service, out var type))

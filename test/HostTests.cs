@@ -19,7 +19,7 @@ public class HostTests : IClassFixture<TestApp>
     {
         using var scope = _app.Services.CreateScope();
         var http = new DefaultHttpContext { RequestServices = scope.ServiceProvider };
-        http.Request.Body = new MemoryStream(Encoding.UTF8.GetBytes(args == null ? "" : JsonConvert.SerializeObject(args)));
+        http.Request.Body = new MemoryStream(Encoding.UTF8.GetBytes(args == null ? "" : args as string ?? JsonConvert.SerializeObject(args)));
         http.Response.Body = new MemoryStream();
         if (userId != null)
         {
@@ -54,6 +54,7 @@ public class HostTests : IClassFixture<TestApp>
     public async Task Errors_map_to_status_codes()
     {
         Assert.Equal(404, (await PostAsync("Nothing", "Get")).Status);
+        Assert.Equal(400, (await PostAsync("Sample", "Get", "{")).Status);
         Assert.Equal(404, (await PostAsync("Sample", "Get", new { unknown = 1 })).Status);
         Assert.Equal(404, (await PostAsync("Device", "Get", new { id = Guid.NewGuid() })).Status);
         var refused = await PostAsync("Device", "GetDeviceByCode", new { code = "none" });
