@@ -743,7 +743,7 @@ namespace Jalrinix.EquipmentManagement.ExtendProperties
         )
         {
             var propertyTag = await _extendPropertyRepository.GetQueryableAsync();
-            List<string> ids = propertyTag.WhereIf(propertyType.HasValue, x => (x.EntityTypeName.Contains(propertyType.ToString()))).Select(p => p.EntityId).Distinct().ToList();
+            List<string> ids = propertyTag.WhereIf(propertyType.HasValue, x => x.GetPropertyType() == propertyType).Select(p => p.EntityId).Distinct().ToList();
             ids = ids.Select(x => x.Split('"')[3]).ToList();
 
             var device = await _deviceRepository.GetQueryableAsync();
@@ -766,7 +766,7 @@ namespace Jalrinix.EquipmentManagement.ExtendProperties
         )
         {
             var propertyTag = await _extendPropertyRepository.GetQueryableAsync();
-            List<string> ids = propertyTag.WhereIf(propertyType.HasValue, x => (x.EntityTypeName.Contains(propertyType.ToString()))).Select(p => p.EntityId).Distinct().ToList();
+            List<string> ids = propertyTag.WhereIf(propertyType.HasValue, x => x.GetPropertyType() == propertyType).Select(p => p.EntityId).Distinct().ToList();
             
             ids = ids.Select(x => x.Split('"')[3]).ToList();
 
