@@ -87,7 +87,7 @@ namespace Jalrinix.EquipmentManagement.Devices
             // OnlyUnBindTag true keeps properties without a tag, false keeps only bound ones, and
             // null applies neither rule.
             query = query.WhereIf(input.OnlyUnBindTag == true, x => x.dt == null)
-            .WhereIf(!input.TagId.IsNullOrEmpty(), x => x.dt.TagId.Contains(input.TagId))
+            .WhereIf(!input.TagId.IsNullOrEmpty(), x => x.dt != null && x.dt.TagId != null && x.dt.TagId.Contains(input.TagId))
             .WhereIf(input.OnlyUnBindTag == false, x => x.dt != null);
 
             // Counted before paging so the total reflects every filtered row.

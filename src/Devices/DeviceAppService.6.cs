@@ -84,9 +84,9 @@ public partial class DeviceAppService :
     /// <returns></returns>
     public async Task<PagedResultDto<DeviceDataSourceTagWithPropertyDto>> GetDeviceToDataSourceTagListAsync(GetDeviceDataSourceTagsDto input)
     {
-        // Each filter applies only when its input is set. With none set, every device-tag link for
-        // every device is returned.
-        var query = _deviceDataSourceTagRepository.WithDetails(x => x.DataSourceTag).WhereIf(!input.Filter.IsNullOrEmpty(), x => x.DataSourceTag.Name.Contains(input.Filter))
+        // Each filter applies only when its input is set. With none set, every device-tag link that
+        // has a data-source tag, for every device, is returned.
+        var query = _deviceDataSourceTagRepository.WithDetails(x => x.DataSourceTag).Where(x => x.DataSourceTag != null).WhereIf(!input.Filter.IsNullOrEmpty(), x => x.DataSourceTag.Name.Contains(input.Filter))
                 .WhereIf(input.DataSourceId != null, x => x.DataSourceTag.DataSourceId == input.DataSourceId)
                 .WhereIf(input.DataProtocolTypeId != null, x => x.DataSourceTag.DataSourceProtocol == input.DataProtocolTypeId)
                 .WhereIf(input.DeviceId != null, x => x.DeviceId == input.DeviceId);
@@ -102,7 +102,7 @@ public partial class DeviceAppService :
             join extendProperty in extendPropertyQuery  on  deviceDataSourceTag.Id equals extendProperty.ForeignKeyId 
                 into pro1
             from pt in pro1.DefaultIfEmpty()
-            join extendPropertyTemplate in extendPropertyTemplateQuery on pt.ExtendPropertyTemplateId equals
+            join extendPropertyTemplate in extendPropertyTemplateQuery on (pt == null ? null : pt.ExtendPropertyTemplateId) equals
                 extendPropertyTemplate.Id into pro2
             from ep in pro2.DefaultIfEmpty()
      
@@ -127,7 +127,7 @@ public partial class DeviceAppService :
             {
                Id = g.First().Id,
                DataSourceTag = g.First().DataSourceTag,
-               ExtendPropertyTags = g.Select(x=>x.ExtendProperty).Select(x=>new ExtendPropertyTagDto
+               ExtendPropertyTags = g.Select(x=>x.ExtendProperty).Where(x => x != null).Select(x=>new ExtendPropertyTagDto
                {
                    Id = x.Id,
                    Name = x.Name,
