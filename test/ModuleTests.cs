@@ -1,4 +1,3 @@
-using Jalrinix.EquipmentManagement.Samples;
 using Volo.Abp.Application.Services;
 using Xunit;
 
@@ -19,11 +18,5 @@ public class ModuleTests : IClassFixture<TestApp>
 
         Assert.True(services.Count >= 6);
         Assert.All(services, t => Assert.NotNull(_app.Services.GetService(t)));
-    }
-
-    [Fact]
-    public async Task Sample_answers_42()
-    {
-        Assert.Equal(42, (await _app.Get<ISampleAppService>().GetAsync()).Value);
     }
 }
