@@ -14,18 +14,14 @@ public interface IMultiTenant
 
 public interface ICurrentTenant
 {
-    bool IsAvailable { get; }
-
     Guid? Id { get; }
 
-    string Name { get; }
-
-    IDisposable Change(Guid? id, string name = null);
+    IDisposable Change(Guid? id);
 }
 
 public class CurrentTenant : ICurrentTenant, ISingletonDependency
 {
-    private sealed record TenantState(Guid? Id, string Name);
+    private sealed record TenantState(Guid? Id);
 
     private static readonly AsyncLocal<TenantState> State = new();
 
@@ -36,18 +32,14 @@ public class CurrentTenant : ICurrentTenant, ISingletonDependency
         _principalAccessor = principalAccessor;
     }
 
-    public bool IsAvailable => Id.HasValue;
-
     public Guid? Id => State.Value != null
         ? State.Value.Id
         : Guid.TryParse(_principalAccessor.Principal?.FindFirst(AbpClaimTypes.TenantId)?.Value, out var id) ? id : null;
 
-    public string Name => State.Value?.Name;
-
-    public IDisposable Change(Guid? id, string name = null)
+    public IDisposable Change(Guid? id)
     {
         var previous = State.Value;
-        State.Value = new TenantState(id, name);
+        State.Value = new TenantState(id);
         return new DisposeAction(() => State.Value = previous);
     }
 }

@@ -7,17 +7,9 @@ namespace Volo.Abp.Timing;
 public interface IClock
 {
     DateTime Now { get; }
-
-    DateTimeKind Kind { get; }
-
-    bool SupportsMultipleTimezone { get; }
 }
 
 public class Clock : IClock, ISingletonDependency
 {
     public DateTime Now => DateTime.Now;
-
-    public DateTimeKind Kind => DateTimeKind.Unspecified;
-
-    public bool SupportsMultipleTimezone => false;
 }

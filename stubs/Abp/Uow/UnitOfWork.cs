@@ -11,11 +11,7 @@ namespace Volo.Abp.Uow;
 
 public interface IUnitOfWork : IDisposable
 {
-    Guid Id { get; }
-
     IUnitOfWork Outer { get; }
-
-    bool IsCompleted { get; }
 
     Task CompleteAsync(CancellationToken cancellationToken = default);
 
@@ -35,18 +31,6 @@ public interface IUnitOfWorkManager
 [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method | AttributeTargets.Interface)]
 public class UnitOfWorkAttribute : Attribute
 {
-    public bool? IsTransactional { get; set; }
-
-    public bool IsDisabled { get; set; }
-
-    public UnitOfWorkAttribute()
-    {
-    }
-
-    public UnitOfWorkAttribute(bool isTransactional)
-    {
-        IsTransactional = isTransactional;
-    }
 }
 
 public class UnitOfWork : IUnitOfWork
@@ -55,11 +39,7 @@ public class UnitOfWork : IUnitOfWork
     private readonly CurrentUser _currentUser;
     private readonly Action<UnitOfWork> _onDispose;
 
-    public Guid Id { get; } = Guid.NewGuid();
-
     public IUnitOfWork Outer { get; }
-
-    public bool IsCompleted { get; private set; }
 
     public bool IsDisposed { get; private set; }
 
@@ -71,11 +51,7 @@ public class UnitOfWork : IUnitOfWork
         _onDispose = onDispose;
     }
 
-    public Task CompleteAsync(CancellationToken cancellationToken = default)
-    {
-        IsCompleted = true;
-        return Task.CompletedTask;
-    }
+    public Task CompleteAsync(CancellationToken cancellationToken = default) => Task.CompletedTask;
 
     public IDisposable SetTenantId(Guid? tenantId) => _currentTenant.Change(tenantId);
 

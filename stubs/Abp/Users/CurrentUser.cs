@@ -14,12 +14,6 @@ public interface ICurrentUser
     bool IsAuthenticated { get; }
 
     Guid? Id { get; }
-
-    string UserName { get; }
-
-    Guid? TenantId { get; }
-
-    string[] Roles { get; }
 }
 
 [ExposeServices(typeof(ICurrentUser), typeof(CurrentUser))]
@@ -34,30 +28,7 @@ public class CurrentUser : ICurrentUser, ISingletonDependency
 
     public bool IsAuthenticated => Id.HasValue;
 
-    public Guid? Id => Guid.TryParse(FindClaimValue(AbpClaimTypes.UserId), out var id) ? id : null;
-
-    public string UserName => FindClaimValue(AbpClaimTypes.UserName);
-
-    public Guid? TenantId => Guid.TryParse(FindClaimValue(AbpClaimTypes.TenantId), out var id) ? id : null;
-
-    public string[] Roles => _principalAccessor.Principal?.FindAll(AbpClaimTypes.Role).Select(c => c.Value).Distinct().ToArray() ?? Array.Empty<string>();
-
-    private string FindClaimValue(string claimType) => _principalAccessor.Principal?.FindFirst(claimType)?.Value;
-
-    public IDisposable Change(Guid? userId, Guid? tenantId = null, string userName = null)
-    {
-        var claims = new List<Claim>();
-        if (userId != null)
-        {
-            claims.Add(new Claim(AbpClaimTypes.UserId, userId.ToString()!));
-            claims.Add(new Claim(AbpClaimTypes.UserName, userName ?? userId.ToString()!));
-        }
-        if (tenantId != null)
-        {
-            claims.Add(new Claim(AbpClaimTypes.TenantId, tenantId.ToString()!));
-        }
-        return _principalAccessor.Change(new ClaimsPrincipal(new ClaimsIdentity(claims, userId == null ? null : "StandIn")));
-    }
+    public Guid? Id => Guid.TryParse(_principalAccessor.Principal?.FindFirst(AbpClaimTypes.UserId)?.Value, out var id) ? id : null;
 
     /// <summary>Replaces only the user id claim (used by IUnitOfWork.SetUserId).</summary>
     public IDisposable ChangeUserId(Guid? userId)

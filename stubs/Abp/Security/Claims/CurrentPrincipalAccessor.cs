@@ -11,10 +11,6 @@ public static class AbpClaimTypes
 {
     public static string UserId { get; set; } = ClaimTypes.NameIdentifier;
 
-    public static string UserName { get; set; } = ClaimTypes.Name;
-
-    public static string Role { get; set; } = ClaimTypes.Role;
-
     public static string TenantId { get; set; } = "tenantid";
 }
 
