@@ -22,11 +22,6 @@ public enum BackgroundJobPriority : byte
     High = 25
 }
 
-public interface IBackgroundJob<in TArgs>
-{
-    void Execute(TArgs args);
-}
-
 public interface IAsyncBackgroundJob<in TArgs>
 {
     Task ExecuteAsync(TArgs args);
@@ -65,9 +60,7 @@ public class BackgroundJobManager : IBackgroundJobManager, ISingletonDependency
 
     public Task<string> EnqueueAsync<TArgs>(TArgs args, BackgroundJobPriority priority = BackgroundJobPriority.Normal, TimeSpan? delay = null)
     {
-        var (jobType, jobInterface) = _registry.Find(typeof(IAsyncBackgroundJob<>), typeof(TArgs))
-            .Concat(_registry.Find(typeof(IBackgroundJob<>), typeof(TArgs)))
-            .FirstOrDefault();
+        var (jobType, jobInterface) = _registry.Find(typeof(IAsyncBackgroundJob<>), typeof(TArgs)).FirstOrDefault();
         if (jobType == null)
         {
             throw new AbpException("No background job is registered for args type " + typeof(TArgs).AssemblyQualifiedName);
@@ -86,8 +79,7 @@ public class BackgroundJobManager : IBackgroundJobManager, ISingletonDependency
                     }
                     using var scope = _scopeFactory.CreateScope();
                     var job = EventHandlerTypeRegistry.Resolve(scope.ServiceProvider, jobType);
-                    var isAsync = jobInterface.GetGenericTypeDefinition() == typeof(IAsyncBackgroundJob<>);
-                    await EventHandlerTypeRegistry.InvokeAsync(jobInterface, isAsync ? "ExecuteAsync" : "Execute", job, args).ConfigureAwait(false);
+                    await EventHandlerTypeRegistry.InvokeAsync(jobInterface, "ExecuteAsync", job, args).ConfigureAwait(false);
                 }
                 catch (Exception e)
                 {

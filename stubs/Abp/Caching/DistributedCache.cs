@@ -11,20 +11,14 @@ namespace Volo.Abp.Caching;
 
 public interface IDistributedCache<TCacheItem> where TCacheItem : class
 {
-    TCacheItem Get(string key);
-
     Task<TCacheItem> GetAsync(string key, CancellationToken token = default);
 
     Task<TCacheItem> GetOrAddAsync(string key, Func<Task<TCacheItem>> factory,
         Func<DistributedCacheEntryOptions> optionsFactory = null, CancellationToken token = default);
 
-    void Set(string key, TCacheItem value, DistributedCacheEntryOptions options = null);
-
     Task SetAsync(string key, TCacheItem value, DistributedCacheEntryOptions options = null, CancellationToken token = default);
 
     void Remove(string key);
-
-    Task RemoveAsync(string key, CancellationToken token = default);
 }
 
 public class DistributedCache<TCacheItem> : IDistributedCache<TCacheItem> where TCacheItem : class
@@ -43,8 +37,6 @@ public class DistributedCache<TCacheItem> : IDistributedCache<TCacheItem> where 
     protected virtual string NormalizeKey(string key) =>
         $"t:{_currentTenant.Id},c:{typeof(TCacheItem).FullName},k:{key}";
 
-    public TCacheItem Get(string key) => Deserialize(_cache.GetString(NormalizeKey(key)));
-
     public async Task<TCacheItem> GetAsync(string key, CancellationToken token = default) =>
         Deserialize(await _cache.GetStringAsync(NormalizeKey(key), token).ConfigureAwait(false));
 
@@ -61,15 +53,10 @@ public class DistributedCache<TCacheItem> : IDistributedCache<TCacheItem> where 
         return value;
     }
 
-    public void Set(string key, TCacheItem value, DistributedCacheEntryOptions options = null) =>
-        _cache.SetString(NormalizeKey(key), JsonConvert.SerializeObject(value), options ?? DefaultOptions);
-
     public Task SetAsync(string key, TCacheItem value, DistributedCacheEntryOptions options = null, CancellationToken token = default) =>
         _cache.SetStringAsync(NormalizeKey(key), JsonConvert.SerializeObject(value), options ?? DefaultOptions, token);
 
     public void Remove(string key) => _cache.Remove(NormalizeKey(key));
-
-    public Task RemoveAsync(string key, CancellationToken token = default) => _cache.RemoveAsync(NormalizeKey(key), token);
 
     private static TCacheItem Deserialize(string json) => json == null ? null : JsonConvert.DeserializeObject<TCacheItem>(json);
 }

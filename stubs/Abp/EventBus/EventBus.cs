@@ -44,8 +44,7 @@ public class EventHandlerTypeRegistry
 
     private static bool IsInteresting(Type i) =>
         i.IsGenericType && (i.GetGenericTypeDefinition() == typeof(ILocalEventHandler<>)
-                            || i.GetGenericTypeDefinition() == typeof(BackgroundJobs.IAsyncBackgroundJob<>)
-                            || i.GetGenericTypeDefinition() == typeof(BackgroundJobs.IBackgroundJob<>));
+                            || i.GetGenericTypeDefinition() == typeof(BackgroundJobs.IAsyncBackgroundJob<>));
 
     public IEnumerable<(Type Type, Type Interface)> Find(Type genericInterface, Type argumentType) =>
         from type in Types

@@ -153,8 +153,6 @@ public class LimitedResultRequestDto : ILimitedResultRequest
 {
     public static int DefaultMaxResultCount { get; set; } = 10;
 
-    public static int MaxMaxResultCount { get; set; } = 1000;
-
     [Range(1, int.MaxValue)]
     public virtual int MaxResultCount { get; set; } = DefaultMaxResultCount;
 }
