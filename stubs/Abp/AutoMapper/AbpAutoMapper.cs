@@ -99,24 +99,11 @@ public static class AbpAutoMapperServiceCollectionExtensions
         services.Replace(ServiceDescriptor.Transient<IObjectMapper<TContext>, AutoMapperObjectMapper<TContext>>());
         return services;
     }
-
-    /// <summary>Makes the default IObjectMapper map with AutoMapper.</summary>
-    public static IServiceCollection AddAutoMapperObjectMapper(this IServiceCollection services)
-    {
-        services.Replace(ServiceDescriptor.Transient<IObjectMapper, AutoMapperObjectMapper>());
-        return services;
-    }
 }
 
 [DependsOn(typeof(Volo.Abp.Domain.AbpDddDomainModule))]
 public class AbpAutoMapperModule : AbpModule
 {
-    public override void ConfigureServices(ServiceConfigurationContext context)
-    {
-        context.Services.AddAutoMapperObjectMapper();
-        context.Services.TryAdd(ServiceDescriptor.Transient(typeof(IObjectMapper<>), typeof(AutoMapperObjectMapper<>)));
-    }
-
     public override void OnApplicationInitialization(ApplicationInitializationContext context)
     {
         _ = context.ServiceProvider.GetRequiredService<AbpAutoMapperConfiguration>().Mapper;
