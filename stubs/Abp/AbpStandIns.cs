@@ -11,6 +11,7 @@ using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Domain.Repositories.InMemory;
 using Volo.Abp.EventBus;
 using Volo.Abp.Localization;
+using Volo.Abp.Modularity;
 using Volo.Abp.ObjectMapping;
 
 namespace Volo.Abp;
@@ -55,4 +56,14 @@ public static class AbpStandIns
         services.GetSingletonInstance<EventHandlerTypeRegistry>().AddFrom(services);
         AbpPropertyInjection.Apply(services);
     }
+}
+
+/// <summary>Base of the ABP stand-in modules: each registers the shared stand-ins above.</summary>
+public abstract class AbpStandInModule : AbpModule
+{
+    public override void PreConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PreConfigure(context.Services);
+
+    public override void ConfigureServices(ServiceConfigurationContext context) => AbpStandIns.Configure(context.Services);
+
+    public override void PostConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PostConfigure(context.Services);
 }

@@ -7,21 +7,11 @@ using Volo.Abp.Modularity;
 namespace Volo.Abp.Application;
 
 [DependsOn(typeof(AbpLocalizationModule))]
-public class AbpDddApplicationContractsModule : AbpModule
+public class AbpDddApplicationContractsModule : AbpStandInModule
 {
-    public override void PreConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PreConfigure(context.Services);
-
-    public override void ConfigureServices(ServiceConfigurationContext context) => AbpStandIns.Configure(context.Services);
-
-    public override void PostConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PostConfigure(context.Services);
 }
 
 [DependsOn(typeof(AbpDddDomainModule), typeof(AbpDddApplicationContractsModule), typeof(AbpAutoMapperModule))]
-public class AbpDddApplicationModule : AbpModule
+public class AbpDddApplicationModule : AbpStandInModule
 {
-    public override void PreConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PreConfigure(context.Services);
-
-    public override void ConfigureServices(ServiceConfigurationContext context) => AbpStandIns.Configure(context.Services);
-
-    public override void PostConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PostConfigure(context.Services);
 }

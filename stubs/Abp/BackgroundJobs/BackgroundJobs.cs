@@ -9,7 +9,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.EventBus;
-using Volo.Abp.Modularity;
 
 namespace Volo.Abp.BackgroundJobs;
 
@@ -91,11 +90,6 @@ public class BackgroundJobManager : IBackgroundJobManager, ISingletonDependency
     }
 }
 
-public class AbpBackgroundJobsModule : AbpModule
+public class AbpBackgroundJobsModule : AbpStandInModule
 {
-    public override void PreConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PreConfigure(context.Services);
-
-    public override void ConfigureServices(ServiceConfigurationContext context) => AbpStandIns.Configure(context.Services);
-
-    public override void PostConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PostConfigure(context.Services);
 }

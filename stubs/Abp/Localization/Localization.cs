@@ -9,7 +9,6 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Options;
-using Volo.Abp.Modularity;
 using Volo.Abp.VirtualFileSystem;
 
 namespace Volo.Abp.Localization;
@@ -179,11 +178,6 @@ public class JsonStringLocalizer : IStringLocalizer
     }
 }
 
-public class AbpLocalizationModule : AbpModule
+public class AbpLocalizationModule : AbpStandInModule
 {
-    public override void PreConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PreConfigure(context.Services);
-
-    public override void ConfigureServices(ServiceConfigurationContext context) => AbpStandIns.Configure(context.Services);
-
-    public override void PostConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PostConfigure(context.Services);
 }
