@@ -15,23 +15,4 @@ public class ExtensibleObject : IHasExtraProperties
     public ExtensibleObject()
     {
     }
-
-    public object GetProperty(string name, object defaultValue = null) => ExtraProperties.GetValueOrDefault(name) ?? defaultValue;
-
-    public TProperty GetProperty<TProperty>(string name, TProperty defaultValue = default) =>
-        ExtraPropertyDictionary.ConvertValue(ExtraProperties.GetValueOrDefault(name), defaultValue);
-
-    public ExtensibleObject SetProperty(string name, object value)
-    {
-        ExtraProperties[name] = value;
-        return this;
-    }
-
-    public bool HasProperty(string name) => ExtraProperties.ContainsKey(name);
-
-    public ExtensibleObject RemoveProperty(string name)
-    {
-        ExtraProperties.Remove(name);
-        return this;
-    }
 }
