@@ -5,6 +5,7 @@ using System.Linq;
 using System.Linq.Dynamic.Core;
 using System.Linq.Dynamic.Core.Exceptions;
 using System.Threading.Tasks;
+using Jalrinix.AbpExtensions.Query;
 using Jalrinix.EarlyWarningConfiguration.EarlyWarnings.Dtos;
 using Volo.Abp;
 using Volo.Abp.Application.Dtos;
@@ -88,7 +89,6 @@ public class EarlyWarningConfigureAppService : IEarlyWarningConfigureAppService,
             .WhereIf(!string.IsNullOrEmpty(input.EntityTypeName), x => x.EntityTypeName == input.EntityTypeName)
             .WhereIf(!string.IsNullOrEmpty(input.EntityId), x => x.EntityId == input.EntityId);
 
-        var totalCount = query.LongCount();
         if (!string.IsNullOrWhiteSpace(input.Sorting))
         {
             try
@@ -101,7 +101,6 @@ public class EarlyWarningConfigureAppService : IEarlyWarningConfigureAppService,
             }
         }
 
-        var items = query.Skip(Math.Max(input.SkipCount, 0)).Take(Math.Max(input.MaxResultCount, 0)).ToList();
-        return Task.FromResult(new PagedResultDto<EarlyWarningConfigureDto>(totalCount, items));
+        return query.PageResult(input.SkipCount, input.MaxResultCount);
     }
 }
