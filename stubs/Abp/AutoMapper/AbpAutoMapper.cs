@@ -1,5 +1,6 @@
 // Stand-in for the ABP framework's AutoMapper integration (Volo.Abp.AutoMapper is not served): one AutoMapper
 // 14 configuration made of the profiles of every assembly named by AbpAutoMapperOptions.AddMaps<TModule>();
+// with validate: true, those profiles' maps are asserted when the application starts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
