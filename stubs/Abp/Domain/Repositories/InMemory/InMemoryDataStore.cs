@@ -104,9 +104,9 @@ public class InMemoryDataStore : ISingletonDependency
     /// <summary>Keeps the entity in its own set only (used for soft-deleted children).</summary>
     public void Detach<TEntity>(TEntity entity) where TEntity : class
     {
-        Remove(entity);
         lock (_lock)
         {
+            Remove(entity);
             Set(typeof(TEntity)).Add(entity);
         }
     }
