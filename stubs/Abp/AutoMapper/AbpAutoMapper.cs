@@ -1,5 +1,6 @@
 // Stand-in for the ABP framework's AutoMapper integration (Volo.Abp.AutoMapper is not served): one AutoMapper
 // 14 configuration made of the profiles of every assembly named by AbpAutoMapperOptions.AddMaps<TModule>();
+// with validate: true, those profiles' maps are asserted when the application starts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -99,24 +100,11 @@ public static class AbpAutoMapperServiceCollectionExtensions
         services.Replace(ServiceDescriptor.Transient<IObjectMapper<TContext>, AutoMapperObjectMapper<TContext>>());
         return services;
     }
-
-    /// <summary>Makes the default IObjectMapper map with AutoMapper.</summary>
-    public static IServiceCollection AddAutoMapperObjectMapper(this IServiceCollection services)
-    {
-        services.Replace(ServiceDescriptor.Transient<IObjectMapper, AutoMapperObjectMapper>());
-        return services;
-    }
 }
 
 [DependsOn(typeof(Volo.Abp.Domain.AbpDddDomainModule))]
 public class AbpAutoMapperModule : AbpModule
 {
-    public override void ConfigureServices(ServiceConfigurationContext context)
-    {
-        context.Services.AddAutoMapperObjectMapper();
-        context.Services.TryAdd(ServiceDescriptor.Transient(typeof(IObjectMapper<>), typeof(AutoMapperObjectMapper<>)));
-    }
-
     public override void OnApplicationInitialization(ApplicationInitializationContext context)
     {
         _ = context.ServiceProvider.GetRequiredService<AbpAutoMapperConfiguration>().Mapper;

@@ -9,7 +9,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.EventBus;
-using Volo.Abp.Modularity;
 
 namespace Volo.Abp.BackgroundJobs;
 
@@ -20,11 +19,6 @@ public enum BackgroundJobPriority : byte
     Normal = 15,
     AboveNormal = 20,
     High = 25
-}
-
-public interface IBackgroundJob<in TArgs>
-{
-    void Execute(TArgs args);
 }
 
 public interface IAsyncBackgroundJob<in TArgs>
@@ -65,9 +59,7 @@ public class BackgroundJobManager : IBackgroundJobManager, ISingletonDependency
 
     public Task<string> EnqueueAsync<TArgs>(TArgs args, BackgroundJobPriority priority = BackgroundJobPriority.Normal, TimeSpan? delay = null)
     {
-        var (jobType, jobInterface) = _registry.Find(typeof(IAsyncBackgroundJob<>), typeof(TArgs))
-            .Concat(_registry.Find(typeof(IBackgroundJob<>), typeof(TArgs)))
-            .FirstOrDefault();
+        var (jobType, jobInterface) = _registry.Find(typeof(IAsyncBackgroundJob<>), typeof(TArgs)).FirstOrDefault();
         if (jobType == null)
         {
             throw new AbpException("No background job is registered for args type " + typeof(TArgs).AssemblyQualifiedName);
@@ -86,8 +78,7 @@ public class BackgroundJobManager : IBackgroundJobManager, ISingletonDependency
                     }
                     using var scope = _scopeFactory.CreateScope();
                     var job = EventHandlerTypeRegistry.Resolve(scope.ServiceProvider, jobType);
-                    var isAsync = jobInterface.GetGenericTypeDefinition() == typeof(IAsyncBackgroundJob<>);
-                    await EventHandlerTypeRegistry.InvokeAsync(jobInterface, isAsync ? "ExecuteAsync" : "Execute", job, args).ConfigureAwait(false);
+                    await EventHandlerTypeRegistry.InvokeAsync(jobInterface, "ExecuteAsync", job, args).ConfigureAwait(false);
                 }
                 catch (Exception e)
                 {
@@ -99,11 +90,6 @@ public class BackgroundJobManager : IBackgroundJobManager, ISingletonDependency
     }
 }
 
-public class AbpBackgroundJobsModule : AbpModule
+public class AbpBackgroundJobsModule : AbpStandInModule
 {
-    public override void PreConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PreConfigure(context.Services);
-
-    public override void ConfigureServices(ServiceConfigurationContext context) => AbpStandIns.Configure(context.Services);
-
-    public override void PostConfigureServices(ServiceConfigurationContext context) => AbpStandIns.PostConfigure(context.Services);
 }
