@@ -93,11 +93,11 @@ public class ApiDispatcher
             var instance = http.RequestServices.GetRequiredService(type);
             var values = target.GetParameters().Select(p => Bind(p, args)).ToArray();
             var returned = target.Invoke(instance, values);
-            object? result = null;
+            object? result = returned;
             if (returned is Task task)
             {
                 await task;
-                result = task.GetType().IsGenericType ? task.GetType().GetProperty("Result")!.GetValue(task) : null;
+                result = target.ReturnType.GetProperty("Result")?.GetValue(task);
             }
             return Results.Content(JsonConvert.SerializeObject(result, JsonSettings), "application/json");
         }
