@@ -1,4 +1,3 @@
-using System.Linq.Expressions;
 using Jalrinix.EquipmentManagement.DataSources;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Repositories.InMemory;
@@ -22,34 +21,11 @@ public class DeviceDataSourceTagRepository : InMemoryRepository<DeviceDataSource
         return base.ApplyDataFilters(entities).Where(x => deviceIds.Contains(x.DeviceId));
     }
 
-    public override IQueryable<DeviceDataSourceTag> WithDetails()
+    /// <summary>Every read comes with the data-source tag of each binding loaded.</summary>
+    public override IQueryable<DeviceDataSourceTag> GetQueryable()
     {
-        return LoadDetails(GetQueryable());
-    }
-
-    public override IQueryable<DeviceDataSourceTag> WithDetails(params Expression<Func<DeviceDataSourceTag, object>>[] propertySelectors)
-    {
-        return LoadDetails(GetQueryable());
-    }
-
-    public override Task<IQueryable<DeviceDataSourceTag>> WithDetailsAsync()
-    {
-        return Task.FromResult(WithDetails());
-    }
-
-    public override Task<IQueryable<DeviceDataSourceTag>> WithDetailsAsync(params Expression<Func<DeviceDataSourceTag, object>>[] propertySelectors)
-    {
-        return Task.FromResult(WithDetails());
-    }
-
-    protected virtual IQueryable<DeviceDataSourceTag> LoadDetails(IQueryable<DeviceDataSourceTag> query)
-    {
-        var tags = query.ToList();
-        var dataSourceTagIds = tags.Where(x => x.DataSourceTagId.HasValue).Select(x => x.DataSourceTagId!.Value).ToHashSet();
-        var dataSourceTags = dataSourceTagIds.Count == 0
-            ? new Dictionary<Guid, DataSourceTag>()
-            : DataSourceTagRepository.GetQueryable().Where(x => dataSourceTagIds.Contains(x.Id)).ToDictionary(x => x.Id);
-
+        var tags = base.GetQueryable().ToList();
+        var dataSourceTags = DataSourceTagRepository.GetQueryable().ToDictionary(x => x.Id);
         foreach (var tag in tags.Where(x => x.DataSourceTagId.HasValue))
         {
             tag.LoadDataSourceTag(dataSourceTags.GetValueOrDefault(tag.DataSourceTagId!.Value));
