@@ -40,23 +40,11 @@ public class DeviceDataSourceTag : Entity<Guid>, IHasCreationTime
 
     public DataSourceTagNames DataSourceTagNames
     {
-        get
+        get => new()
         {
-            var names = new List<string>();
-            foreach (var name in new[] { TagId, BindTagName, DataSourceTag?.Name })
-            {
-                if (!string.IsNullOrEmpty(name) && !names.Contains(name))
-                {
-                    names.Add(name);
-                }
-            }
-
-            return new DataSourceTagNames
-            {
-                Names = names,
-                RelatedTaxonId = DataSourceTag?.RelatedTaxonId
-            };
-        }
+            Names = new[] { TagId, BindTagName, DataSourceTag?.Name }.Where(x => !string.IsNullOrEmpty(x)).Distinct().ToList(),
+            RelatedTaxonId = DataSourceTag?.RelatedTaxonId
+        };
     }
 
     public DeviceDataSourceTag()
