@@ -22,11 +22,4 @@ public class DataSource : FullAuditedAggregateRoot<Guid>, IMultiTenant
     protected DataSource()
     {
     }
-
-    public DataSource(Guid id, string name, Guid? tenantId = null)
-        : base(id)
-    {
-        Name = name;
-        TenantId = tenantId;
-    }
 }
