@@ -5,37 +5,6 @@ using Volo.Abp.Auditing;
 namespace Volo.Abp.Domain.Entities.Auditing;
 
 [Serializable]
-public abstract class CreationAuditedEntity<TKey> : Entity<TKey>, ICreationAuditedObject
-{
-    public virtual DateTime CreationTime { get; protected set; }
-    public virtual Guid? CreatorId { get; protected set; }
-
-    protected CreationAuditedEntity() { }
-    protected CreationAuditedEntity(TKey id) : base(id) { }
-}
-
-[Serializable]
-public abstract class AuditedEntity<TKey> : CreationAuditedEntity<TKey>, IAuditedObject
-{
-    public virtual DateTime? LastModificationTime { get; set; }
-    public virtual Guid? LastModifierId { get; set; }
-
-    protected AuditedEntity() { }
-    protected AuditedEntity(TKey id) : base(id) { }
-}
-
-[Serializable]
-public abstract class FullAuditedEntity<TKey> : AuditedEntity<TKey>, IFullAuditedObject
-{
-    public virtual bool IsDeleted { get; set; }
-    public virtual Guid? DeleterId { get; set; }
-    public virtual DateTime? DeletionTime { get; set; }
-
-    protected FullAuditedEntity() { }
-    protected FullAuditedEntity(TKey id) : base(id) { }
-}
-
-[Serializable]
 public abstract class CreationAuditedAggregateRoot<TKey> : AggregateRoot<TKey>, ICreationAuditedObject
 {
     public virtual DateTime CreationTime { get; protected set; }
