@@ -10,17 +10,18 @@ namespace Jalrinix.EquipmentManagement.Tests;
 
 public class DeviceTests : IClassFixture<TestApp>
 {
-    const string M = "3a0f6a2e-1c4b-4f3e-9a51-6d2c0b7e1a0", A = "3f2b7c1e-0a11-4d6e-9a01-00000000000", O = "9c4e1f20-7d3a-4b5c-a000-00000000000";
-    static readonly Guid M1 = G(M + 1), M2 = G(M + 2), A1 = G(A + 1), A2 = G(A + 2), Ou1 = G(O + 1), Ou3 = G(O + 3);
+    // Ids of stubs/data: device models 冷水机组 and 冷却水泵, assets 1#空压机 and 2#空压机, organisation units 总部 and its grandchild 空压站.
+    static readonly Guid ChillerModel = Guid.Parse("3a0f6a2e-1c4b-4f3e-9a51-6d2c0b7e1a01"), PumpModel = Guid.Parse("3a0f6a2e-1c4b-4f3e-9a51-6d2c0b7e1a02"),
+        CompressorAsset = Guid.Parse("3f2b7c1e-0a11-4d6e-9a01-000000000001"), SecondCompressorAsset = Guid.Parse("3f2b7c1e-0a11-4d6e-9a01-000000000002"),
+        Headquarters = Guid.Parse("9c4e1f20-7d3a-4b5c-a000-000000000001"), CompressorStation = Guid.Parse("9c4e1f20-7d3a-4b5c-a000-000000000003");
     readonly TestApp _app;
     public DeviceTests(TestApp app) => _app = app;
-    IDeviceAppService S => _app.Get<IDeviceAppService>();
-    static Guid G(string s) => Guid.Parse(s);
+    IDeviceAppService Devices => _app.Get<IDeviceAppService>();
     IDisposable Tenant() => _app.SignIn(tenantId: Guid.NewGuid());
-    static string N(IEnumerable<DeviceDto> l) => string.Join(",", l.Select(x => x.Name));
+    static string Names(IEnumerable<DeviceDto> l) => string.Join(",", l.Select(x => x.Name));
 
     Task<DeviceDto> New(string name, string status = "运行", Guid? model = null, Guid? ou = null) =>
-        S.CreateAsync(new() { Name = name, Status = status, FromModelInstanceId = model, ManageOrganizationUnitId = ou });
+        Devices.CreateAsync(new() { Name = name, Status = status, FromModelInstanceId = model, ManageOrganizationUnitId = ou });
 
     async Task Edit(Guid id, Func<Device, Device> f)
     {
@@ -39,21 +40,21 @@ public class DeviceTests : IClassFixture<TestApp>
     [Fact]
     public async Task Create_needs_a_user_and_sets_code_status_position()
     {
-        foreach (var c in new Func<Task>[] { () => New("x"), () => S.UpdateAsync(A1, new()), () => S.DeleteAsync(A1) })
+        foreach (var c in new Func<Task>[] { () => New("x"), () => Devices.UpdateAsync(CompressorAsset, new()), () => Devices.DeleteAsync(CompressorAsset) })
             await Assert.ThrowsAsync<AbpAuthorizationException>(c);
         using var _ = Tenant();
-        var d = await S.CreateAsync(new() { Name = "P", Status = "运行", DeviceGroupId = A1, DeviceStatuId = A2, Position = new() { Map = "m", Geometry = "g" } });
+        var d = await Devices.CreateAsync(new() { Name = "P", Status = "运行", DeviceGroupId = CompressorAsset, DeviceStatuId = SecondCompressorAsset, Position = new() { Map = "m", Geometry = "g" } });
         Assert.Matches("^DC[0-9]{4}$", d.Code);
         Assert.NotEqual(d.Code, (await New("Q")).Code);
-        Assert.Equal(("运行", A1, A2, "m", "g"), (d.Status, d.DeviceGroupId, d.DeviceStatuId, d.Location, d.Geometry));
+        Assert.Equal(("运行", CompressorAsset, SecondCompressorAsset, "m", "g"), (d.Status, d.DeviceGroupId, d.DeviceStatuId, d.Location, d.Geometry));
     }
 
     [Fact]
     public async Task Update_sets_status_keeps_position()
     {
         using var _ = Tenant();
-        var d = await S.CreateAsync(new() { Name = "P", DeviceStatuId = A2, Position = new() { Map = "m" } });
-        var u = await S.UpdateAsync(d.Id, new() { Name = "P2", Status = "停机", Critical = true });
+        var d = await Devices.CreateAsync(new() { Name = "P", DeviceStatuId = SecondCompressorAsset, Position = new() { Map = "m" } });
+        var u = await Devices.UpdateAsync(d.Id, new() { Name = "P2", Status = "停机", Critical = true });
         Assert.Equal(("P2", "停机", null, "m", true, d.Code), (u.Name, u.Status, u.DeviceStatuId, u.Location, u.Critical, u.Code));
     }
 
@@ -63,28 +64,28 @@ public class DeviceTests : IClassFixture<TestApp>
         using var _ = Tenant();
         var a = await New("A");
         var b = await New("B");
-        await S.DeleteAsync(a.Id);
-        await Assert.ThrowsAsync<EntityNotFoundException>(() => S.GetAsync(a.Id));
-        Assert.Equal("B", (await S.GetAsync(b.Id)).Name);
+        await Devices.DeleteAsync(a.Id);
+        await Assert.ThrowsAsync<EntityNotFoundException>(() => Devices.GetAsync(a.Id));
+        Assert.Equal("B", (await Devices.GetAsync(b.Id)).Name);
     }
 
     [Fact]
     public async Task GetList_filters_sorts_pages_and_counts()
     {
         using var _ = Tenant();
-        var a = await New("Pump A", ou: Ou3);
-        var b = await New("Fan B", "停机", M1, Ou1);
+        var a = await New("Pump A", ou: CompressorStation);
+        var b = await New("Fan B", "停机", ChillerModel, Headquarters);
         await Edit(b.Id, x => x.SetCritical(true));
-        await Edit(a.Id, x => x.SetAssetId(A1));
+        await Edit(a.Id, x => x.SetAssetId(CompressorAsset));
         foreach (var (q, names) in new (GetDevcieRequestDto, string)[] {
             (new() { Filter = "Pump" }, "Pump A"), (new() { IsBound = true }, "Pump A"), (new() { IsBound = false }, "Fan B"),
-            (new() { DeviceModelId = M1 }, "Fan B"), (new() { Status = "停机" }, "Fan B"), (new() { IsCrucial = true }, "Fan B"),
-            (new() { ManageOrganizationUnitId = Ou1 }, "Fan B"),
-            (new() { ManageOrganizationUnitId = Ou1, IncludeOrganizationUnitChildrenIds = true, Sorting = "Name" }, "Fan B,Pump A"),
+            (new() { DeviceModelId = ChillerModel }, "Fan B"), (new() { Status = "停机" }, "Fan B"), (new() { IsCrucial = true }, "Fan B"),
+            (new() { ManageOrganizationUnitId = Headquarters }, "Fan B"),
+            (new() { ManageOrganizationUnitId = Headquarters, IncludeOrganizationUnitChildrenIds = true, Sorting = "Name" }, "Fan B,Pump A"),
             (new() { Sorting = "Name desc", SkipCount = 1 }, "Fan B") })
         {
-            var r = await S.GetListAsync(q);
-            Assert.Equal(names, N(r.Items));
+            var r = await Devices.GetListAsync(q);
+            Assert.Equal(names, Names(r.Items));
             Assert.Equal(q.SkipCount + r.Items.Count, r.TotalCount);
         }
     }
@@ -95,7 +96,7 @@ public class DeviceTests : IClassFixture<TestApp>
         using (Tenant()) await New("Other");
         using var _ = Tenant();
         await New("Mine");
-        var all = N((await S.GetListAllAsync(new())).Items);
+        var all = Names((await Devices.GetListAllAsync(new())).Items);
         Assert.Contains("Other", all);
         Assert.Contains("Mine", all);
     }
@@ -106,22 +107,22 @@ public class DeviceTests : IClassFixture<TestApp>
         using var _ = Tenant();
         await New("Free");
         await New("Scrap", "已报废");
-        await New("Mod", model: M1);
-        var r = new[] { await S.GetDevicesByModelIdAsync(null), await S.GetListByDeviceModelIdAsync(null),
-            await S.GetDevicesByModelIdAsync(M1), await S.GetListByDeviceModelIdAsync(M1) };
-        Assert.Equal("Free;Free;Mod;Mod", string.Join(";", r.Select(x => N(x.Items))));
+        await New("Mod", model: ChillerModel);
+        var r = new[] { await Devices.GetDevicesByModelIdAsync(null), await Devices.GetListByDeviceModelIdAsync(null),
+            await Devices.GetDevicesByModelIdAsync(ChillerModel), await Devices.GetListByDeviceModelIdAsync(ChillerModel) };
+        Assert.Equal("Free;Free;Mod;Mod", string.Join(";", r.Select(x => Names(x.Items))));
     }
 
     [Fact]
     public async Task Count_in_model_cached_until_update()
     {
         using var _ = Tenant();
-        await New("A", model: M1);
-        Assert.Equal(1, await S.GetCountInDeviceModelAsync(M1));
-        var b = await New("B", model: M1);
-        Assert.Equal(1, await S.GetCountInDeviceModelAsync(M1));
-        await S.UpdateAsync(b.Id, new() { Name = "B", FromModelInstanceId = M1 });
-        Assert.Equal(2, await S.GetCountInDeviceModelAsync(M1));
+        await New("A", model: ChillerModel);
+        Assert.Equal(1, await Devices.GetCountInDeviceModelAsync(ChillerModel));
+        var b = await New("B", model: ChillerModel);
+        Assert.Equal(1, await Devices.GetCountInDeviceModelAsync(ChillerModel));
+        await Devices.UpdateAsync(b.Id, new() { Name = "B", FromModelInstanceId = ChillerModel });
+        Assert.Equal(2, await Devices.GetCountInDeviceModelAsync(ChillerModel));
     }
 
     [Fact]
@@ -130,22 +131,22 @@ public class DeviceTests : IClassFixture<TestApp>
         using var _ = Tenant();
         var a = await New("L1");
         var b = await New("L2");
-        await Edit(a.Id, x => x.SetAssetId(A1));
-        Assert.True(await S.CheckDeviceIsExistAsync(b.Id));
-        Assert.False(await S.CheckDeviceIsExistAsync(A1));
-        Assert.Equal(b.Id, (await S.GetDeviceByCodeAsync(b.Code)).Id);
-        await Assert.ThrowsAsync<EntityNotFoundException>(() => S.GetDeviceByCodeAsync("none"));
-        Assert.Equal(a.Id, (await S.GetDeviceByAssetIdAsync(A1)).Id);
-        Assert.Null(await S.GetDeviceByAssetIdAsync(A2));
-        Assert.Equal([a.Id], await S.GetDeviceIdsAsync([A1, A2]));
-        Assert.Equal([A1], await S.GetAssetIdsAsync([a.Id, b.Id]));
-        Assert.Null(await S.GetDeviceIdsAsync([]));
-        Assert.Null(await S.GetAssetIdsAsync([]));
-        Assert.Equal("1#空压机", (await S.GetDeviceWithAssetAsync(a.Id)).Asset.Name);
-        Assert.Null((await S.GetDeviceWithAssetAsync(b.Id)).Asset);
-        Assert.Equal(a.Id, (await S.GetAssetAndDeviceAsync(A1)).Device.Id);
-        Assert.Null((await S.GetAssetAndDeviceAsync(A2)).Device);
-        var w = await S.GetDevicesWithAssetAsync(new() { Sorting = "Name" });
+        await Edit(a.Id, x => x.SetAssetId(CompressorAsset));
+        Assert.True(await Devices.CheckDeviceIsExistAsync(b.Id));
+        Assert.False(await Devices.CheckDeviceIsExistAsync(CompressorAsset));
+        Assert.Equal(b.Id, (await Devices.GetDeviceByCodeAsync(b.Code)).Id);
+        await Assert.ThrowsAsync<EntityNotFoundException>(() => Devices.GetDeviceByCodeAsync("none"));
+        Assert.Equal(a.Id, (await Devices.GetDeviceByAssetIdAsync(CompressorAsset)).Id);
+        Assert.Null(await Devices.GetDeviceByAssetIdAsync(SecondCompressorAsset));
+        Assert.Equal([a.Id], await Devices.GetDeviceIdsAsync([CompressorAsset, SecondCompressorAsset]));
+        Assert.Equal([CompressorAsset], await Devices.GetAssetIdsAsync([a.Id, b.Id]));
+        Assert.Null(await Devices.GetDeviceIdsAsync([]));
+        Assert.Null(await Devices.GetAssetIdsAsync([]));
+        Assert.Equal("1#空压机", (await Devices.GetDeviceWithAssetAsync(a.Id)).Asset.Name);
+        Assert.Null((await Devices.GetDeviceWithAssetAsync(b.Id)).Asset);
+        Assert.Equal(a.Id, (await Devices.GetAssetAndDeviceAsync(CompressorAsset)).Device.Id);
+        Assert.Null((await Devices.GetAssetAndDeviceAsync(SecondCompressorAsset)).Device);
+        var w = await Devices.GetDevicesWithAssetAsync(new() { Sorting = "Name" });
         Assert.Equal((2, "1#空压机", null), (w.TotalCount, w.Items[0].Asset.Name, w.Items[1].Asset));
     }
 
@@ -154,18 +155,18 @@ public class DeviceTests : IClassFixture<TestApp>
     {
         using var _ = Tenant();
         var d = await New("C");
-        await Assert.ThrowsAsync<EntityNotFoundException>(() => S.BindModelAsync(new() { ModelId = M1, AssetIds = { d.Id, A1 } }));
-        await S.BindModelAsync(new() { ModelId = M1, AssetIds = { d.Id } });
-        await S.SyncFromDeviceModelAsync(new() { DeviceModelId = M1 });
+        await Assert.ThrowsAsync<EntityNotFoundException>(() => Devices.BindModelAsync(new() { ModelId = ChillerModel, AssetIds = { d.Id, CompressorAsset } }));
+        await Devices.BindModelAsync(new() { ModelId = ChillerModel, AssetIds = { d.Id } });
+        await Devices.SyncFromDeviceModelAsync(new() { DeviceModelId = ChillerModel });
         var (ps, f) = await Props(d.Id);
         Assert.Equal("RatedPower0,SupplyWaterTemp1,Manufacturer2|2", f);
         ps[0].Sort = ps[1].Sort = 9;
         ps[1].SetIsLocked(false);
         await _app.Get<IExtendPropertyRepository>().UpdateManyAsync(ps);
-        await S.SyncFromDeviceModelAsync(new() { DeviceModelId = M1, DeviceIds = { d.Id } });
+        await Devices.SyncFromDeviceModelAsync(new() { DeviceModelId = ChillerModel, DeviceIds = { d.Id } });
         Assert.Equal("RatedPower0,Manufacturer2,SupplyWaterTemp9|2", (await Props(d.Id)).f);
-        await S.BindModelAsync(new() { ModelId = M2, AssetIds = { d.Id } });
-        await S.SyncFromDeviceModelAsync(new() { DeviceModelId = M2 });
+        await Devices.BindModelAsync(new() { ModelId = PumpModel, AssetIds = { d.Id } });
+        await Devices.SyncFromDeviceModelAsync(new() { DeviceModelId = PumpModel });
         Assert.Equal("Frequency0,RatedFlow1|1", (await Props(d.Id)).f);
     }
 
@@ -174,10 +175,10 @@ public class DeviceTests : IClassFixture<TestApp>
     {
         using var _ = Tenant();
         foreach (var call in new Func<Task>[] {
-            () => S.CreateDeviceFromModelAsync(new() { DeviceModelId = M1, Count = 2 }),
-            () => S.ImportFromLinkAsync(new() { Data = { new() { Id = A1 }, new() { Id = A2 } } }) })
+            () => Devices.CreateDeviceFromModelAsync(new() { DeviceModelId = ChillerModel, Count = 2 }),
+            () => Devices.ImportFromLinkAsync(new() { Data = { new() { Id = CompressorAsset }, new() { Id = SecondCompressorAsset } } }) })
             Assert.Equal(DeviceAuthChecker.RefusedMessage, (await Assert.ThrowsAsync<UserFriendlyException>(call)).Message);
-        Assert.Equal(0, (await S.GetListAsync(new())).TotalCount);
+        Assert.Equal(0, (await Devices.GetListAsync(new())).TotalCount);
         Assert.Equal(0, await _app.Get<IExtendPropertyRepository>().GetCountAsync());
     }
 }

@@ -6,7 +6,7 @@ using OfficeOpenXml;
 using Volo.Abp;
 using Volo.Abp.Domain.Entities;
 using Xunit;
-using PT = Jalrinix.DeviceModelManagement.ExtendProperties.ExtendPropertyType;
+using ExtendPropertyType = Jalrinix.DeviceModelManagement.ExtendProperties.ExtendPropertyType;
 
 namespace Jalrinix.EquipmentManagement.Tests;
 
@@ -25,7 +25,7 @@ public class ExtendPropertyTests : IClassFixture<TestApp>
     private static DeviceExtendPropertyCreateOrUpdateDto Input(Guid device, string field, int sort = 0, string tag = null) => new()
     {
         DeviceId = device, FieldName = field, DisplayName = field, DataType = "Number", Value = "12.5", Sort = sort,
-        PropertyType = tag == null ? PT.property : PT.History, DataSourceTagId = tag
+        PropertyType = tag == null ? ExtendPropertyType.property : ExtendPropertyType.History, DataSourceTagId = tag
     };
 
     // One property per field; '~' marks a History field bound to tag "T" + field.
@@ -38,7 +38,7 @@ public class ExtendPropertyTests : IClassFixture<TestApp>
         return (device, props);
     }
 
-    private Task<DeviceExtendPropertyGroupDto> Group(Guid device, string name = "G", PT type = PT.property) =>
+    private Task<DeviceExtendPropertyGroupDto> Group(Guid device, string name = "G", ExtendPropertyType type = ExtendPropertyType.property) =>
         Svc.CreateDeviceExtendPropertyGroupAsync(new() { DeviceId = device, Name = name, PropertyType = type });
 
     private Task Add(Guid group, List<Guid> props) => Svc.AddExtendPropertyToGroupAsync(new() { GroupId = group, Properties = props });
@@ -100,7 +100,7 @@ public class ExtendPropertyTests : IClassFixture<TestApp>
         var (d, p) = await DeviceAsync("P", null, "a", "b", "c");
         var g = await Group(d.Id);
         Assert.Equal(g.Id, (await Group(d.Id)).Id);
-        var h = await Group(d.Id, "H", PT.History);
+        var h = await Group(d.Id, "H", ExtendPropertyType.History);
         var k = await Group(d.Id, "K");
         await Assert.ThrowsAsync<UserFriendlyException>(() => Svc.UpdateDeviceExtendPropertyGroupAsync(k.Id, new() { Name = "G" }));
         Assert.Equal("G", (await Svc.UpdateDeviceExtendPropertyGroupAsync(h.Id, new() { Name = "G" })).Name);
@@ -114,7 +114,7 @@ public class ExtendPropertyTests : IClassFixture<TestApp>
         await Assert.ThrowsAsync<UserFriendlyException>(() => Svc.DeleteDeviceExtendPropertyGroupAsync(g.Id));
         await Svc.DeleteDeviceExtendPropertyGroupAsync(k.Id);
         var all = await Svc.GetDeviceWithExtendPropertyAsync(d.Id);
-        Assert.Equal([PT.property, PT.History], all.DeviceExtendPropertyGroups.Select(x => x.PropertyType));
+        Assert.Equal([ExtendPropertyType.property, ExtendPropertyType.History], all.DeviceExtendPropertyGroups.Select(x => x.PropertyType));
         Assert.Equal([0, 1], all.DeviceExtendPropertyGroups[0].Properties.Select(x => x.Sort));
     }
 
@@ -164,7 +164,7 @@ public class ExtendPropertyTests : IClassFixture<TestApp>
         Assert.Equal("1X", await List(new() { OrgId = Unit(1) }));
         Assert.Equal("1Y", await List(new() { Filter = "fan" }));
         Assert.Equal("2Y", await List(new() { SkipCount = 1, MaxResultCount = 1 }));
-        var rt = await Svc.GetDeviceExtendPropertyByDeviceAsync(new() { propertyType = PT.History });
+        var rt = await Svc.GetDeviceExtendPropertyByDeviceAsync(new() { propertyType = ExtendPropertyType.History });
         Assert.Equal([null, "T~t"], rt.Items.Single().ExtendPropertyDto.Select(p => p.ExtraProperties["tagkey"]));
 
         var info = (await Svc.GetDeviceInfoWithExtendPropertyAsync(new() { DeviceId = x.Id })).Items.Single();

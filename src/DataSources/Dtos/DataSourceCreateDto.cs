@@ -1,11 +1,8 @@
-using System.ComponentModel.DataAnnotations;
-
 namespace Jalrinix.EquipmentManagement.DataSources.Dtos;
 
 /// <summary>创建数据源</summary>
 public class DataSourceCreateDto
 {
-    [Required]
     public string Name { get; set; }
 
     public Guid? DataProtocolTypeId { get; set; }

@@ -1,11 +1,8 @@
-using System.ComponentModel.DataAnnotations;
-
 namespace Jalrinix.EquipmentManagement.DataSources.Dtos;
 
 /// <summary>修改数据源</summary>
 public class DataSourceUpdateDto
 {
-    [Required]
     public string Name { get; set; }
 
     public Guid? DataProtocolTypeId { get; set; }
