@@ -42,14 +42,21 @@ public class EarlyWarningTests : IClassFixture<TestApp>
         Assert.Equal(_app.Get<IStringLocalizer<EquipmentManagementResource>>()["TheNameCannotBeRepeated"], refused.Message);
         input.ExtendPropertyId = stored;
         await rules.CreateAsync(input);
+        var onDevice = await rules.CreateAsync(new() { DeviceId = d, Name = "High" });
+        Assert.Null(onDevice.ExtendPropertyId);
 
         var list = await rules.GetListAsync(new() { DeviceId = d, ExtendPropertyId = live });
         Assert.Equal(rule.Id, Assert.Single(list.Items).Id);
-        Assert.Equal("Higher", (await rules.UpdateAsync(rule.Id, new() { Name = "Higher" })).Name);
+        Assert.Equal(onDevice.Id, Assert.Single((await rules.GetListAsync(new() { DeviceId = d })).Items).Id);
+        Assert.Equal("Higher", (await rules.UpdateAsync(onDevice.Id, new() { Name = "Higher" })).Name);
         await rules.DeleteAsync(rule.Id);
         var lookup = _app.Get<IDeviceEarlyWarningConfigureLookupAppService>();
         Assert.Null(await lookup.FindByIdAsync(rule.Id));
+        Assert.Equal("Higher", (await lookup.FindByIdAsync(onDevice.Id)).Name);
         Assert.Equal(stored, Assert.Single(await lookup.GetListByDeviceAsync(d, stored)).ExtendPropertyId);
+        Assert.Equal(onDevice.Id, Assert.Single(await lookup.GetListByDeviceAsync(d)).Id);
+        await rules.DeleteAsync(onDevice.Id);
+        Assert.Empty(await lookup.GetListByDeviceAsync(d));
     }
 
     [Fact]
@@ -58,11 +65,11 @@ public class EarlyWarningTests : IClassFixture<TestApp>
         using var _ = _app.SignIn();
         var (d, stored, live, text) = await DeviceAsync();
         var lookup = _app.Get<IDeviceEarlyWarningConfigureLookupAppService>();
-        var condition = $"{{[{d}].[{live}]}} > {{[{d}].[{stored}]}} && {{[{d}].[{text}]}} != '' || {{[{d}].[{Guid.Empty}]}} == {{[{d}].[{stored}]}}";
+        var condition = $"%[{d}].[{live}]% > {{[{d}].[{stored}]}} && {{[{d}].[{text}]}} != '' || {{[{d}].[{Guid.Empty}]}} == {{[{d}].[{stored}]}}";
         Assert.Equal("0.71 > 0.8 && \"A\\\"B\" != '' || 0 == 0.8", await lookup.GetEarlyWarningConditionWithValueAsync(condition));
 
         var rule = await _app.Get<IDeviceEarlyWarningConfigureAppService>().CreateAsync(
-            new DeviceEarlyWarningConfigureCreateDto { DeviceId = d, ExtendPropertyId = live, Name = "R", Condition = condition });
+            new DeviceEarlyWarningConfigureCreateDto { DeviceId = d, Name = "R", Condition = condition });
         Assert.StartsWith("0.71 > 0.8", await lookup.GetEarlyWarningConditionByIdWithValueAsync(rule.Id));
         Assert.Empty(await lookup.GetEarlyWarningConditionByIdWithValueAsync(Guid.NewGuid()));
     }

@@ -65,8 +65,8 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
             var x = await _earlyWarningConfigureAppService.CreateAsync(createDto)
                 .ConfigureAwait(false);
 
-            // Output mapping reads extendPropertyId back from the stored id, so a rule with no
-            // field makes this call throw.
+            // Output mapping reads extendPropertyId back from the stored id; a rule with no field
+            // comes back without one.
             return DeviceEarlyWarningConfigureHepler.CreateMapGetOutputDto(ObjectMapper, x);
         }
 
@@ -99,8 +99,7 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
                 Sorting = input.Sorting,
             };
 
-            // Each returned item passes through the same mapping, so one device-level rule in the
-            // page fails the whole list.
+            // Each returned item passes through the same mapping.
             var x = await _earlyWarningConfigureAppService.GetListAsync(dto)
                 .ConfigureAwait(false);
             return new PagedResultDto<DeviceEarlyWarningConfigureDto>(

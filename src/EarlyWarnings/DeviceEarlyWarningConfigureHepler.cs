@@ -77,14 +77,14 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
                 objectMapper.Map<EarlyWarningConfigureDto, DeviceEarlyWarningConfigureDto>(dto);
             try
             {
-                // A missing extendPropertyId key throws KeyNotFoundException, and a bad value
-                // throws FormatException.
+                // A rule on the device itself has no extendPropertyId key and comes back without a
+                // field id; a bad value throws FormatException.
                 deviceEarlyWarningConfigureDto.ExtendPropertyId =
-                    Guid.Parse(CreateEntityIdFromString(dto.EntityId)["extendPropertyId"]);
+                    CreateEntityIdFromString(dto.EntityId).TryGetValue("extendPropertyId", out var extendPropertyId) ? Guid.Parse(extendPropertyId) : null;
             }
             catch (Exception e)
             {
-                // The exception is rethrown, so callers see it rather than a dto with no field id.
+                // The exception is rethrown, so callers see a malformed id.
                 throw e;
             }
 
@@ -114,14 +114,13 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
             var descList = new Dictionary<string, DevcieFieldConditionDescriptor>();
             try
             {
-                // This matches {…} or %…% tokens lazily. Only the brace form is stripped below; a
-                // %…% token still has its percent signs when the split runs.
+                // This matches {…} or %…% tokens lazily; the name group holds the text between the marks.
                 var matches = Regex.Matches(condition, @"\{(?<name>.+?)\}|%(?<name>.+?)%");
                 foreach (Match match in matches)
                 {
                     // Each token is expected as "[deviceId].[fieldId]", with optional brackets; an
                     // example is {[a].[b]}, which splits into "[a]" and "[b]".
-                    var s = match.Value.Replace("{", string.Empty).Replace("}", string.Empty).Split(@".");
+                    var s = match.Groups["name"].Value.Split(@".");
                     var deviceId = Guid.Parse(s[0].Replace("[", string.Empty).Replace("]", string.Empty));
                     var deviceFieldId = Guid.Parse(s[1].Replace("[", string.Empty).Replace("]", string.Empty));
 

@@ -60,8 +60,6 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
         /// <inheritdoc/>
         public async Task<string> GetEarlyWarningConditionByIdWithValueAsync(Guid id)
         {
-            // Mapping inside FindByIdAsync throws for a rule with no field id, before the
-            // condition is read.
             var earlyWarning = await FindByIdAsync(id).ConfigureAwait(false);
             if (earlyWarning == null)
             {

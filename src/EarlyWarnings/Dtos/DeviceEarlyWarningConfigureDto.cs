@@ -7,9 +7,9 @@ public class DeviceEarlyWarningConfigureDto : EntityDto<Guid>
 {
     public string Name { get; set; }
 
-    /// <summary>An expression over {[deviceId].[fieldId]} placeholders.</summary>
+    /// <summary>An expression over {[deviceId].[fieldId]} or %[deviceId].[fieldId]% placeholders.</summary>
     public string Condition { get; set; }
 
-    /// <summary>The device field the rule is set on, read from the rule's entity id.</summary>
-    public Guid ExtendPropertyId { get; set; }
+    /// <summary>The device field the rule is set on, read from the rule's entity id; none for a rule on the device itself.</summary>
+    public Guid? ExtendPropertyId { get; set; }
 }
