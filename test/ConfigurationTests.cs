@@ -62,14 +62,9 @@ public class ConfigurationTests : IClassFixture<TestApp>
     }
 
     [Fact]
-    public async Task Position_providers_give_the_equipment_device_list()
+    public void Position_businesses_collected_at_start_hold_the_equipment_device_list()
     {
-        var context = new PositionBusinessContext();
-        foreach (var provider in _app.Get<IEnumerable<IPositionBusinessProvider>>())
-        {
-            await provider.CreateAsync(context);
-        }
-        var group = Assert.Single(context.Groups, g => g.Name == "EquipmentManagement");
+        var group = Assert.Single(_app.Get<PositionBusinessContext>().Groups, g => g.Name == "EquipmentManagement");
         Assert.Equal("EquipmentManagement.DeviceList", Assert.Single(group.Data).Name);
     }
 }
