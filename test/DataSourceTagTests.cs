@@ -1,10 +1,8 @@
 using Jalrinix.DeviceModelManagement.ExtendProperties;
-using Jalrinix.EquipmentManagement.DataSources;
 using Jalrinix.EquipmentManagement.DeviceDataSourceTags;
 using Jalrinix.EquipmentManagement.Devices;
 using Jalrinix.EquipmentManagement.Devices.Dtos;
 using Jalrinix.EquipmentManagement.ExtendProperties;
-using Jalrinix.ExtendPropertyManagement.ExtendProperties;
 using Jalrizo.Abp.Notification.Notifications;
 using Jalrizo.FileManagement.Files;
 using OfficeOpenXml;
@@ -20,11 +18,6 @@ public class DataSourceTagTests : IClassFixture<TestApp>
     private IDeviceAppService Dev => _app.Get<IDeviceAppService>();
 
     public DataSourceTagTests(TestApp app) => _app = app;
-
-    private class Tpl : ExtendPropertyTemplate
-    {
-        public Tpl() : base(Guid.NewGuid(), null, null, "color", null) => ForeignTableName = DeviceDataSourceTagConsts.FT_TABLE_NAME;
-    }
 
     // A, B: History p[0], p[2] and String p[1], p[3]; A's bound to "A1", "S1".
     private async Task<(DeviceDto a, DeviceDto b, Guid[] p)> Seed()
@@ -125,18 +118,17 @@ public class DataSourceTagTests : IClassFixture<TestApp>
     [Fact]
     public async Task Tag_links_add_update_remove_in_one_store()
     {
-        using var _ = _app.SignIn(tenantId: Guid.NewGuid());
+        // The tags and tag-table templates come from stubs/data/db (rows without a tenant).
+        using var _ = _app.SignIn();
         var (a, _, p) = await Seed();
-        Task<DataSourceTag> Tag(string n) => _app.Get<IDataSourceTagRepository>().InsertAsync(new DataSourceTag(Guid.NewGuid(), Guid.NewGuid(), n));
-        var (t1, t2) = (await Tag("T1"), await Tag("T2"));
-        var tpl = await _app.Get<IExtendPropertyTemplateRepository>().InsertAsync(new Tpl());
-        DeviceDataSourceTagExtendPropertyDto Color(string v) => new() { Value = v, ExtendPropertyTemplateId = tpl.Id };
-        await Dev.AddDeviceDataSourceTagAsync(a.Id, [new() { DataSourceTagId = t1.Id, ExtendPropertys = [Color("red")] }, new() { DataSourceTagId = t2.Id }]);
+        var (pressure, running) = (Guid.Parse("2c6d8e40-1a3b-4c5d-9e00-000000000001"), Guid.Parse("2c6d8e40-1a3b-4c5d-9e00-000000000002"));
+        DeviceDataSourceTagExtendPropertyDto Range(string v) => new() { Value = v, ExtendPropertyTemplateId = Guid.Parse("5d8f0a20-6c4b-4e3d-8f00-000000000001") };
+        await Dev.AddDeviceDataSourceTagAsync(a.Id, [new() { DataSourceTagId = pressure, ExtendPropertys = [Range("red")] }, new() { DataSourceTagId = running }]);
         var links = (await Dev.GetDeviceToDataSourceTagListAsync(new() { DeviceId = a.Id, MaxResultCount = 9 })).Items.OrderBy(x => x.DataSourceTag.Name).ToList();
         Assert.Equal(["red", ""], links.Select(x => string.Join(",", x.ExtendPropertyTags.Select(e => e.Value))));
-        Assert.Equal("T2", (await Dev.GetDeviceToDataSourceTagListAsync(new() { DeviceId = a.Id, Filter = "T2" })).Items.Single().DataSourceTag.Name);
+        Assert.Equal(running, (await Dev.GetDeviceToDataSourceTagListAsync(new() { DeviceId = a.Id, Filter = "Running" })).Items.Single().DataSourceTag.Id);
         Assert.Equal(4, (await Dev.GetRealtimeTagAccessPoint(a.Id)).Length);
-        await Dev.UpdateDataSourceTagAsync(links[1].Id, new() { DataSourceTagId = t1.Id, ExtendPropertys = [Color("blue")] });
+        await Dev.UpdateDataSourceTagAsync(links[1].Id, new() { DataSourceTagId = pressure, ExtendPropertys = [Range("blue")] });
         Assert.Equal(["blue", "red"], (await Dev.GetDeviceToDataSourceTagListAsync(new() { DeviceId = a.Id })).Items.Single().ExtendPropertyTags.Select(e => e.Value).Order());
         await Dev.RemoveDeviceDataSourceTag(links[0].Id);
         Assert.Equal(3, (await TagIds(a.Id)).Count);

@@ -1,11 +1,17 @@
 // Stand-in for the ABP framework's database side (no EF Core / database here): one in-memory set per entity
 // type for the life of the process; an aggregate's child collections and the child's set are one store.
+// A set starts with the rows of stubs/data/db/<entity class name>.json when that file exists: rows that
+// systems outside this module write.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+using StubData;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Entities;
 
@@ -119,9 +125,36 @@ public class InMemoryDataStore : ISingletonDependency
     {
         if (!_sets.TryGetValue(type, out var set))
         {
-            _sets[type] = set = new List<object>();
+            _sets[type] = set = ReadSeedRows(type);
         }
         return set;
+    }
+
+    private static List<object> ReadSeedRows(Type type)
+    {
+        var path = JsonDataFile.PathOf("db/" + type.Name);
+        if (!File.Exists(path))
+        {
+            return new List<object>();
+        }
+        var settings = new JsonSerializerSettings
+        {
+            ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
+            ContractResolver = new NonPublicSetterContractResolver()
+        };
+        var rows = (IEnumerable)JsonConvert.DeserializeObject(File.ReadAllText(path), typeof(List<>).MakeGenericType(type), settings);
+        return rows.Cast<object>().ToList();
+    }
+
+    /// <summary>Sets properties through their non-public setters too, as an ORM does.</summary>
+    private class NonPublicSetterContractResolver : DefaultContractResolver
+    {
+        protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+        {
+            var property = base.CreateProperty(member, memberSerialization);
+            property.Writable |= member is PropertyInfo { SetMethod: not null };
+            return property;
+        }
     }
 
     private bool TryAttachToParent(object child)
