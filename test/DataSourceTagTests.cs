@@ -3,6 +3,7 @@ using Jalrinix.EquipmentManagement.DeviceDataSourceTags;
 using Jalrinix.EquipmentManagement.Devices;
 using Jalrinix.EquipmentManagement.Devices.Dtos;
 using Jalrinix.EquipmentManagement.ExtendProperties;
+using Jalrinix.ExtendPropertyManagement.ExtendProperties;
 using Jalrizo.Abp.Notification.Notifications;
 using Jalrizo.FileManagement.Files;
 using OfficeOpenXml;
@@ -74,7 +75,7 @@ public class DataSourceTagTests : IClassFixture<TestApp>
     [Theory]
     [InlineData("ok", NotificationSeverity.Success)]
     [InlineData("missing", NotificationSeverity.Error)]
-    [InlineData("broken", NotificationSeverity.Warn)]
+    [InlineData("broken", NotificationSeverity.Error)]
     public async Task File_job_notifies_the_caller(string root, NotificationSeverity severity)
     {
         var (user, tenant) = (Guid.NewGuid(), Guid.NewGuid());
@@ -129,11 +130,15 @@ public class DataSourceTagTests : IClassFixture<TestApp>
         Assert.Equal(running, (await Dev.GetDeviceToDataSourceTagListAsync(new() { DeviceId = a.Id, Filter = "Running" })).Items.Single().DataSourceTag.Id);
         Assert.Equal(4, (await Dev.GetRealtimeTagAccessPoint(a.Id)).Length);
         await Dev.UpdateDataSourceTagAsync(links[1].Id, new() { DataSourceTagId = pressure, ExtendPropertys = [Range("blue")] });
-        Assert.Equal(["blue", "red"], (await Dev.GetDeviceToDataSourceTagListAsync(new() { DeviceId = a.Id })).Items.Single().ExtendPropertyTags.Select(e => e.Value).Order());
+        Assert.Equal(["blue", "red"], (await Dev.GetDeviceToDataSourceTagListAsync(new() { DeviceId = a.Id })).Items.Select(x => x.ExtendPropertyTags.Single().Value).Order());
         await Dev.RemoveDeviceDataSourceTag(links[0].Id);
         Assert.Equal(3, (await TagIds(a.Id)).Count);
         Assert.Equal(3, (await Dev.GetDeviceDataSourceTagsListAsync(new() { DeviceId = a.Id })).Items.Count);
         Assert.Empty((await Dev.GetDetailDevicePropertyListToDataSourceTag(new() { ExtendPropertyModelIds = [Guid.NewGuid()] })).Items);
+        var withoutModel = new ExtendPropertyTemplate(Guid.NewGuid(), null, "Tag|" + a.Id, "备注", null);
+        typeof(ExtendPropertyTemplate).GetProperty(nameof(ExtendPropertyTemplate.ForeignTableName))!.SetValue(withoutModel, DeviceDataSourceTagConsts.FT_TABLE_NAME);
+        await _app.Get<IExtendPropertyTemplateRepository>().InsertAsync(withoutModel);
+        Assert.Empty((await Dev.GetDetailDevicePropertyListToDataSourceTag(new())).Items);
         await Assert.ThrowsAsync<UserFriendlyException>(() => Dev.AddDeviceDataSourceTagAsync(a.Id, [new() { DataSourceTagId = p[0] }]));
         await Assert.ThrowsAsync<UserFriendlyException>(() => Dev.UpdateDataSourceTagAsync(p[0], new()));
     }

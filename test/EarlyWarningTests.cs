@@ -67,6 +67,9 @@ public class EarlyWarningTests : IClassFixture<TestApp>
         var lookup = _app.Get<IDeviceEarlyWarningConfigureLookupAppService>();
         var condition = $"%[{d}].[{live}]% > {{[{d}].[{stored}]}} && {{[{d}].[{text}]}} != '' || {{[{d}].[{Guid.Empty}]}} == {{[{d}].[{stored}]}}";
         Assert.Equal("0.71 > 0.8 && \"A\\\"B\" != '' || 0 == 0.8", await lookup.GetEarlyWarningConditionWithValueAsync(condition));
+        var silent = await _app.Get<IDeviceExtendPropertyAppService>().CreateAsync(new() { DeviceId = d, FieldName = "Flow", DataType = "Number",
+            PropertyType = ExtendPropertyType.History, DataSourceTagId = "PLC9.NoReading" });
+        Assert.Equal("0 > 1", await lookup.GetEarlyWarningConditionWithValueAsync($"{{[{d}].[{silent.Id}]}} > 1"));
 
         var rule = await _app.Get<IDeviceEarlyWarningConfigureAppService>().CreateAsync(
             new DeviceEarlyWarningConfigureCreateDto { DeviceId = d, Name = "R", Condition = condition });

@@ -57,6 +57,9 @@ public class ExtendPropertyTests : IClassFixture<TestApp>
         Assert.Equal("T-1", await Tag());
         await Svc.UpdateAsync(h.Id, Input(d.Id, "h", 1, "T-2"));
         Assert.Equal("T-2", await Tag());
+        var moved = Input(d.Id, "h", 1, "T-3");
+        foreach (var (key, value) in (await Svc.GetAsync(h.Id)).ExtraProperties) moved.ExtraProperties[key] = value;
+        Assert.Equal("T-3", (await Svc.UpdateAsync(h.Id, moved)).ExtraProperties["DataSourceTagId"]);
 
         await Svc.UpdateAsync(p[0], Input(d.Id, "a2", 3));
         Assert.Equal("a2", (await Svc.GetValueAsync(new() { DeviceId = d.Id, PropertyId = p[0] })).FieldName);

@@ -66,7 +66,7 @@ public class DataSourceTagFileGenerator : AsyncBackgroundJob<DataSourceTagFileGe
                 // tenant's data.
                 FileDto data =
                     await _dataSourceTagFileGeneratorHelper.GenDataSourceTagFileAsync(args.RootPath).ConfigureAwait(false);
-                // A null result means the template file was not found under RootPath.
+                // A null result means the template file was not found under RootPath or could not be written.
                 if (data is not null && !data.FilePath.IsNullOrWhiteSpace())
                 {
                     fileToken = await _remoteFileHelper
@@ -84,7 +84,7 @@ public class DataSourceTagFileGenerator : AsyncBackgroundJob<DataSourceTagFileGe
         catch (Exception ex)
         {
             Logger.LogException(ex);
-            // A thrown exception yields a warning, while a missing template yields an error.
+            // A thrown exception yields a warning, while a missing template or an unwritten file yields an error.
             notification.Severity = NotificationSeverity.Warn;
             notification.Data.Message = "文件生成失败！";
         }

@@ -36,9 +36,8 @@ public class DataSourceTagFileGeneratorHelper : ITransientDependency
     }
 
     /// <summary>
-    /// Returns null when the template is missing; otherwise always returns a DTO pointing at the
-    /// temp path, even after a failure that deleted the file, so callers cannot tell success from
-    /// the returned value alone.
+    /// Returns null when the template is missing or the file could not be written; otherwise a DTO
+    /// pointing at the temp path.
     /// </summary>
     public async Task<FileDto> GenDataSourceTagFileAsync(string rootPath)
     {
@@ -127,6 +126,7 @@ public class DataSourceTagFileGeneratorHelper : ITransientDependency
             // 清理临时文件
             FileHelper.DeleteIfExists(tempPath);
             Logger.LogException(ex);
+            return default;
         }
 
         return new FileDto()

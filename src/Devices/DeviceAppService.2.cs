@@ -118,8 +118,12 @@ public partial class DeviceAppService : CrudAppService<
                 foreach (var assetId in assetIds)
                 {
                     // The asset is looked up in Data by id; an entry in DeviceModels whose AssetId
-                    // is not in Data gives a null item here.
+                    // is not in Data has nothing to create a device from and is skipped.
                     var item = input.Data.FirstOrDefault(x => x.Id == assetId);
+                    if (item == null)
+                    {
+                        continue;
+                    }
                     var device = await CreateEntitiesFromDeviceModelAsync(deviceModel, sourceProperties, sourceTemplates, devices, properties, templates, item.Name).ConfigureAwait(false);
                     device.SetAssetId(item.Id);
                     device.SetCode(item.DeviceCode);

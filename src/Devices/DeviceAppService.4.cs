@@ -186,9 +186,10 @@ public partial class DeviceAppService :
             select new { p = property, dt = dataSourceTag };
 
         // The count covers every joined row before Skip/Take, so TotalCount can be larger than the
-        // returned page.
+        // returned page; rows are ordered by property and tag so that pages neither repeat nor skip rows.
         var totalCount = await AsyncExecuter.LongCountAsync(queryResult).ConfigureAwait(false);
-        var itemsToFilter = await AsyncExecuter.ToListAsync(queryResult.Skip(input.SkipCount).Take(input.MaxResultCount)).ConfigureAwait(false);
+        var itemsToFilter = await AsyncExecuter.ToListAsync(queryResult.OrderBy(t => t.p.Id).ThenBy(t => t.dt == null ? Guid.Empty : t.dt.Id)
+            .Skip(input.SkipCount).Take(input.MaxResultCount)).ConfigureAwait(false);
 
         // Device ids come from both the deserialized property EntityId and the tag's DeviceId,
         // with duplicates removed, so one repository query loads every device the page needs.

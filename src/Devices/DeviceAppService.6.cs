@@ -115,12 +115,12 @@ public partial class DeviceAppService :
                 PropertyTemplateName = ep==null?null:ep.Name,
             };
 
-        // Rows are grouped by the data-source tag's Id, so a tag with several extended properties
+        // Rows are grouped by the device-tag link's Id, so a link with several extended properties
         // becomes one row. The first joined row supplies the Id and the tag DTO.
         var query2 = from deviceDataSourceTag in joinQuery
             group deviceDataSourceTag by new
             {
-                Id = deviceDataSourceTag.DataSourceTag.Id,
+                Id = deviceDataSourceTag.Id,
             }
             into g
             select new DeviceDataSourceTagWithPropertyDto
@@ -162,12 +162,12 @@ public partial class DeviceAppService :
             .ToListAsync();
         
         // Templates are grouped by their model's name. Two models that share a name merge into one
-        // form group.
+        // form group; templates without a model form one group without a name.
         var legalProarty2 = from p in legalProarty
-            group p by p.ExtendPropertyModel.Name into g
+            group p by p.ExtendPropertyModel?.Name into g
             select new ExtendPropertyModelFormDto()
             {
-                FormGroup = g.First().ExtendPropertyModel.Name,
+                FormGroup = g.First().ExtendPropertyModel?.Name,
                 FormItems = g.Select(x => new ExtendPropertyFormItemDto()
                 {
                     TemplateId = x.Id,

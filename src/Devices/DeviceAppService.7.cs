@@ -192,7 +192,7 @@ public partial class DeviceAppService : CrudAppService<
 
         // One transaction around every write: if any step throws, nothing is completed, so
         // devices, properties and groups never end up partly synced.
-        using var uow = UnitOfWorkManager.Begin(true, false);
+        using var uow = UnitOfWorkManager.Begin(true, true);
             
         await _deviceRepository.UpdateManyAsync(devices, true);
         ///要删除的扩展属性和属性分组

@@ -106,9 +106,8 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
                                         await _deviceManager.GetDataSourceTagAsync(deviceField.Value.DeviceId, extendProperty.FieldName).ConfigureAwait(false),
                                     },
                                 }).ConfigureAwait(false);
-                            // When there is no reading, value becomes null; string Replace with
-                            // null removes the placeholder and leaves a gap in the expression.
-                            value = lastMeteData.Items.FirstOrDefault()?.Value;
+                            // When there is no reading, value stays "0".
+                            value = lastMeteData.Items.FirstOrDefault()?.Value ?? value;
                         }
                         catch (Exception e)
                         {

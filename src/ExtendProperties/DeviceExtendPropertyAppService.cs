@@ -259,15 +259,8 @@ namespace Jalrinix.EquipmentManagement.ExtendProperties
                 device.AddDataSourceTag(id, input.DataSourceDataGroup, input.DataSourceTagId, input.DataSourceTagName);
                 await _deviceRepository.UpdateAsync(device, true);
 
-                if (!updateInput.ExtraProperties.ContainsKey("DataSourceDataGroup"))
-                {
-                    updateInput.ExtraProperties.Add("DataSourceDataGroup", input.DataSourceDataGroup);
-                }
-                
-                if (!updateInput.ExtraProperties.ContainsKey("DataSourceTagId"))
-                {
-                    updateInput.ExtraProperties.Add("DataSourceTagId", input.DataSourceTagId);
-                }
+                updateInput.ExtraProperties["DataSourceDataGroup"] = input.DataSourceDataGroup;
+                updateInput.ExtraProperties["DataSourceTagId"] = input.DataSourceTagId;
             }
             var dto = await _extendPropertyAppService.UpdateAsync(id, updateInput);
             
@@ -435,10 +428,9 @@ namespace Jalrinix.EquipmentManagement.ExtendProperties
             source = list.FirstOrDefault(x => x.Id == sourceId);
             var target = list.FirstOrDefault(x => x.Id == targetId) ?? throw new UserFriendlyException("拖动无效！");
 
-            list.RemoveAll(x => x.Id == sourceId);
-
             if (position != 0)
             {
+                list.RemoveAll(x => x.Id == sourceId);
                 list.Insert(list.IndexOf(target) + (position > 0 ? 1 : 0), source);
             }
 
@@ -652,7 +644,7 @@ namespace Jalrinix.EquipmentManagement.ExtendProperties
             var query = device.WhereIf(OrgId.HasValue, p => p.ManageOrganizationUnitId == OrgId.Value).Where(p => ids.Contains(p.Id.ToString()));
 
             var dicList = query
-                .OrderBy(nameof(Device.CreationTime))
+                .OrderBy(sorting.IsNullOrWhiteSpace() ? nameof(Device.CreationTime) : sorting)
                 .PageBy(skipCount, maxResultCount)
                 .ToList();
             var ret = new List<DeviceWithExtendPropertyGroupDto>();
