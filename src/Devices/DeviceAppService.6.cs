@@ -135,9 +135,9 @@ public partial class DeviceAppService :
                }).ToList()
             };
 
-        // Results are sorted by tag Id, descending, before paging so that SkipCount and
-        // MaxResultCount give the same pages on repeated calls.
-        query2 = query2.OrderByDescending(x=>x.DataSourceTag.Id);
+        // Results are sorted by tag Id, descending, then by link Id, before paging so that
+        // SkipCount and MaxResultCount give the same pages on repeated calls.
+        query2 = query2.OrderByDescending(x=>x.DataSourceTag.Id).ThenBy(x => x.Id);
          var result =  await  query2.PageResult(input.SkipCount, input.MaxResultCount);
 
          return result;
