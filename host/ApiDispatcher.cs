@@ -53,10 +53,11 @@ public class ApiDispatcher
             return Error(404, $"No application service '{service}'.");
         }
 
-        // As ABP's API: the methods of the service's application-service interfaces.
+        // As ABP's API: the methods of the service's application-service interfaces, but those marked [RemoteService(false)].
         var target = type.GetInterfaces()
             .Where(i => typeof(IApplicationService).IsAssignableFrom(i))
             .SelectMany(i => type.GetInterfaceMap(i).TargetMethods)
+            .Where(m => m.GetCustomAttribute<RemoteServiceAttribute>()?.IsEnabled != false)
             .Where(m => string.Equals(m.Name, method, StringComparison.OrdinalIgnoreCase)
                         || string.Equals(m.Name, method + "Async", StringComparison.OrdinalIgnoreCase))
             .Where(m => argNames.All(a => m.GetParameters().Any(p => string.Equals(p.Name, a, StringComparison.OrdinalIgnoreCase))))

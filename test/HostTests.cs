@@ -48,6 +48,7 @@ public class HostTests : IClassFixture<TestApp>
         var found = await PostAsync("Device", "Get", new { id = (string)created.Body["id"]! }, user);
         Assert.Equal("P1", (string)found.Body["name"]!);
         Assert.Equal((string)created.Body["code"], (string)found.Body["code"]);
+        Assert.Equal(404, (await PostAsync("DeviceExtendProperty", "CreateNoAuth", new { input = new { deviceId = (string)created.Body["id"]!, fieldName = "f" } }, user)).Status);
         Assert.Equal(JTokenType.Null, (await PostAsync("Device", "Delete", new { id = (string)created.Body["id"]! }, user)).Body.Type);
         Assert.Equal(404, (await PostAsync("Device", "Get", new { id = (string)created.Body["id"]! }, user)).Status);
     }

@@ -175,6 +175,7 @@ namespace Jalrinix.EquipmentManagement.ExtendProperties
             return CreateMapOutputDto(dto);
         }
         
+        [RemoteService(false)]
         public async Task<DeviceExtendPropertyDto> CreateNoAuthAsync(DeviceExtendPropertyCreateOrUpdateDto input)
         {
             var device =
