@@ -91,14 +91,12 @@ public class DeviceTests : IClassFixture<TestApp>
     }
 
     [Fact]
-    public async Task GetListAll_sees_every_tenant()
+    public async Task GetListAll_keeps_to_the_tenant()
     {
         using (Tenant()) await New("Other");
         using var _ = Tenant();
         await New("Mine");
-        var all = Names((await Devices.GetListAllAsync(new())).Items);
-        Assert.Contains("Other", all);
-        Assert.Contains("Mine", all);
+        Assert.Equal("Mine", Names((await Devices.GetListAllAsync(new())).Items));
     }
 
     [Fact]

@@ -64,9 +64,9 @@ namespace Jalrinix.EquipmentManagement.Devices
             OrganizationUnitFieldName = "ManageOrganizationUnitId", ContainesChildrenFieldName = "IncludeOrganizationUnitChildrenIds")]
         public async Task<ListResultDto<DeviceDto>> GetListAllAsync(GetListAllDevcieRequestDto input)
         {
-            // Turns off the tenant filter for the whole method, so devices and assets from every
-            // tenant are read; only the organisation-unit list narrows the result.
-            using (_dataFilter.Disable<IMultiTenant>())
+            // Keeps the tenant filter on for the whole method, so only the current tenant's devices
+            // and assets are read; the organisation-unit list narrows the result further.
+            using (_dataFilter.Enable<IMultiTenant>())
             {
                 // When no ManageOrganizationUnitId is given this list stays empty, and the
                 // repository gets an empty unit list rather than a narrowed one.

@@ -37,7 +37,7 @@ public interface IDeviceAppService
 
     Task<PagedResultDto<DeviceWithAsset>> GetDevicesWithAssetAsync(GetDevcieRequestDto input);
 
-    /// <summary>Every device of every tenant that passes the filters.</summary>
+    /// <summary>Every device of the current tenant that passes the filters.</summary>
     Task<ListResultDto<DeviceDto>> GetListAllAsync(GetListAllDevcieRequestDto input);
 
     Task ImportDataSourceTagsAsync(ImportDataSourceTagsDto input);

@@ -1,6 +1,6 @@
 namespace Jalrinix.EquipmentManagement.Devices.Dtos;
 
-/// <summary>获取所有设备 (every tenant); a null condition does not filter.</summary>
+/// <summary>获取所有设备 (of the current tenant); a null condition does not filter.</summary>
 public class GetListAllDevcieRequestDto
 {
     public string? Filter { get; set; }
