@@ -1,4 +1,5 @@
 using Jalrinix.EquipmentManagement.Devices.Dtos;
+using Jalrinix.EquipmentManagement.Positions;
 using Jalrinix.PositionManagement.DataControl.QueryInterceptors;
 using Jalrinix.Utility;
 using Jalrizo.Abp.Notification;
@@ -60,8 +61,8 @@ namespace Jalrinix.EquipmentManagement.Devices
         /// </summary>
         /// <param name="input">最终数据查询条件对象，非输入</param>
         /// <returns></returns>
-        [PositionFilterBeforeQuery("EquipmentManagement.DeviceList", Required = false,
-            OrganizationUnitFieldName = "ManageOrganizationUnitId", ContainesChildrenFieldName = "IncludeOrganizationUnitChildrenIds")]
+        [PositionFilterBeforeQuery(EquipmentPositionBusinesses.DeviceList, Required = false,
+            OrganizationUnitFieldName = nameof(GetListAllDevcieRequestDto.ManageOrganizationUnitId), ContainesChildrenFieldName = nameof(GetListAllDevcieRequestDto.IncludeOrganizationUnitChildrenIds))]
         public async Task<ListResultDto<DeviceDto>> GetListAllAsync(GetListAllDevcieRequestDto input)
         {
             // Keeps the tenant filter on for the whole method, so only the current tenant's devices
@@ -86,8 +87,8 @@ namespace Jalrinix.EquipmentManagement.Devices
                     }
                 }
 
-                var projectList = await _deviceRepository.GetListAllAsync(input.Filter, input.IsBound, input.DeviceModelId, input.Status, input.IsCrucial, organizationUnitIds, true);
-                var deviceDtos = ObjectMapper.Map<List<Device>, List<DeviceDto>>(projectList);
+                var devices = await _deviceRepository.GetListAllAsync(input.Filter, input.IsBound, input.DeviceModelId, input.Status, input.IsCrucial, organizationUnitIds, true);
+                var deviceDtos = ObjectMapper.Map<List<Device>, List<DeviceDto>>(devices);
                 // Loads all linked assets in one call instead of one call per device; devices
                 // without an AssetId add nothing to the Ids list.
                 var assetDtos = await _assetAppService.GetAssetsByIdsAsync(new GetAssetsByIdsRequestDto

@@ -57,8 +57,8 @@ public partial class DeviceAppService :
        var code = await _deviceCodeGenerator.CreateAsync();
 
        entity.SetCode(code);
-       // Group, status id and status text are applied together, so create and update (line 60)
-       // keep the same status rules.
+       // Group, status id and status text are applied together, so create and update
+       // (UpdateEntityAsync) keep the same status rules.
        entity.SetDeviceStatus(createInput.DeviceGroupId,createInput.DeviceStatuId,createInput.Status);
        return entity;
     }
@@ -100,24 +100,24 @@ public partial class DeviceAppService :
         // with null ExtendProperty and null PropertyTemplateName.
         var joinQuery = from deviceDataSourceTag in query
             join extendProperty in extendPropertyQuery  on  deviceDataSourceTag.Id equals extendProperty.ForeignKeyId 
-                into pro1
-            from pt in pro1.DefaultIfEmpty()
-            join extendPropertyTemplate in extendPropertyTemplateQuery on (pt == null ? null : pt.ExtendPropertyTemplateId) equals
-                extendPropertyTemplate.Id into pro2
-            from ep in pro2.DefaultIfEmpty()
+                into properties
+            from property in properties.DefaultIfEmpty()
+            join extendPropertyTemplate in extendPropertyTemplateQuery on (property == null ? null : property.ExtendPropertyTemplateId) equals
+                extendPropertyTemplate.Id into templates
+            from template in templates.DefaultIfEmpty()
      
             select new DeviceDataSourceTagWithPropertyDto
             {
                 Id = deviceDataSourceTag.Id,
                 DataSourceTag = ObjectMapper.Map<DataSourceTag, DataSourceTagListDto>(deviceDataSourceTag.DataSourceTag),
                 ExtendProperty =
-                    pt == null ? null : ObjectMapper.Map<ExtendProperty, ExtendPropertyDto>(pt),
-                PropertyTemplateName = ep==null?null:ep.Name,
+                    property == null ? null : ObjectMapper.Map<ExtendProperty, ExtendPropertyDto>(property),
+                PropertyTemplateName = template==null?null:template.Name,
             };
 
         // Rows are grouped by the device-tag link's Id, so a link with several extended properties
         // becomes one row. The first joined row supplies the Id and the tag DTO.
-        var query2 = from deviceDataSourceTag in joinQuery
+        var groupedQuery = from deviceDataSourceTag in joinQuery
             group deviceDataSourceTag by new
             {
                 Id = deviceDataSourceTag.Id,
@@ -137,8 +137,8 @@ public partial class DeviceAppService :
 
         // Results are sorted by tag Id, descending, then by link Id, before paging so that
         // SkipCount and MaxResultCount give the same pages on repeated calls.
-        query2 = query2.OrderByDescending(x=>x.DataSourceTag.Id).ThenBy(x => x.Id);
-         var result =  await  query2.PageResult(input.SkipCount, input.MaxResultCount);
+        groupedQuery = groupedQuery.OrderByDescending(x=>x.DataSourceTag.Id).ThenBy(x => x.Id);
+         var result =  await  groupedQuery.PageResult(input.SkipCount, input.MaxResultCount);
 
          return result;
          
@@ -154,7 +154,7 @@ public partial class DeviceAppService :
         var executeResultTag = await _deviceManager.GetExecuteResultTag();
 
 
-        var legalProarty = await _propertyTemplateRepository
+        var tagTableTemplates = await _propertyTemplateRepository
             .WithDetails(x => x.ExtendPropertyModel)
             .WhereIf(!input.Filter.IsNullOrEmpty(), x => x.Name.Contains(input.Filter))
             .Where(x => x.ForeignTableName == DeviceDataSourceTagConsts.FT_TABLE_NAME)
@@ -163,7 +163,7 @@ public partial class DeviceAppService :
         
         // Templates are grouped by their model's name. Two models that share a name merge into one
         // form group; templates without a model form one group without a name.
-        var legalProarty2 = from p in legalProarty
+        var formGroups = from p in tagTableTemplates
             group p by p.ExtendPropertyModel?.Name into g
             select new ExtendPropertyModelFormDto()
             {
@@ -180,21 +180,21 @@ public partial class DeviceAppService :
                 }).ToList(),
             };
         var helper =  new ObjectCalculatorHelper();
-        foreach (var item in  legalProarty2)
+        foreach (var item in  formGroups)
         {
-            foreach (var item2 in item.FormItems)
+            foreach (var formItem in item.FormItems)
             {
-                await helper.AddPropertyAsync(item2.TemplateName, item2.FormType);
+                await helper.AddPropertyAsync(formItem.TemplateName, formItem.FormType);
             }
         }
 
         var instance = await helper.CreateInstanceAsync();
 
-        var rs = new PagedResultDto<DevicePropertyWithReatimeTagDto>();
-        rs.Items = new List<DevicePropertyWithReatimeTagDto>();
+        var result = new PagedResultDto<DevicePropertyWithReatimeTagDto>();
+        result.Items = new List<DevicePropertyWithReatimeTagDto>();
 
         // The returned page is always empty. The helper instance built above is not placed in it.
-        return rs;
+        return result;
         
     }
     
@@ -226,12 +226,12 @@ public partial class DeviceAppService :
         // without touching properties.
         entity.SetDataSourceTag(tag);
         // 管理传入的扩展属性信息以及和数据库进行对比，如果新增或修改了集合元素则更新数据库的数据获取关联ID
-        var huandlerPropertys = new List<ExtendPropertyCreateOrUpdateDto>();
+        var handledProperties = new List<ExtendPropertyCreateOrUpdateDto>();
         // Every incoming property is tied to this link's Id and foreign table, whatever the client
         // sent for those fields.
         foreach (var item in deviceDataSourceTagDto.ExtendPropertys)
         {
-           huandlerPropertys.Add(new ExtendPropertyCreateOrUpdateDto()
+           handledProperties.Add(new ExtendPropertyCreateOrUpdateDto()
            {
                Id = item.Id,
                Value = item.Value,
@@ -241,7 +241,7 @@ public partial class DeviceAppService :
                ForeignTableName = DeviceDataSourceTagConsts.FT_TABLE_NAME
            });
         }
-        await _extendPropertyManager.CreatesOrUpdateByTemplateAsync(huandlerPropertys);
+        await _extendPropertyManager.CreatesOrUpdateByTemplateAsync(handledProperties);
 
     }
     /// <summary>

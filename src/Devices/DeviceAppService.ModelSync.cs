@@ -57,11 +57,11 @@ public partial class DeviceAppService : CrudAppService<
         var sourceProperties = new List<DeviceModelExtendPropertyDto>();
         var sourceTemplates = new List<DeviceModelExtendPropertyGroupDto>();
 
-        var sources = await GetDeviceModelInfo(input.DeviceModelId, sourceProperties, sourceTemplates);
+        var deviceModel = await GetDeviceModelInfo(input.DeviceModelId, sourceProperties, sourceTemplates);
 
         var properties = new List<ExtendProperty>();
-        var updatePropeties = new List<ExtendProperty>();
-        var deletePropeties = new List<ExtendProperty>();
+        var updateProperties = new List<ExtendProperty>();
+        var deleteProperties = new List<ExtendProperty>();
         var groups = new List<ExtendPropertyTemplate>();
         var updateGroups = new List<ExtendPropertyTemplate>();
         var deleteGroups = new List<ExtendPropertyTemplate>();
@@ -70,29 +70,29 @@ public partial class DeviceAppService : CrudAppService<
         {
             // Copies the model's descriptive data onto the device before its properties and groups
             // are compared.
-            device.SyncDeviceFromDeviceModel(sources);
-            var exists_group = await _deviceExtendPropertyManager.GetExtendPropertiesGroupAsync(device);
-            var exists_property = await _deviceExtendPropertyManager.GetExtendPropertiesAsync(device);
+            device.SyncDeviceFromDeviceModel(deviceModel);
+            var existingGroups = await _deviceExtendPropertyManager.GetExtendPropertiesGroupAsync(device);
+            var existingProperties = await _deviceExtendPropertyManager.GetExtendPropertiesAsync(device);
             ///构造扩展属性对应映射
-            var properties_map = new Dictionary<Guid, Guid>();
+            var propertyIdMap = new Dictionary<Guid, Guid>();
             
 
             ///将设备型号中的扩展属性复制到各个设备中
-            foreach (var p in sourceProperties.Where(x => exists_property.All(e => e.FieldName != x.FieldName)).ToList())
+            foreach (var p in sourceProperties.Where(x => existingProperties.All(e => e.FieldName != x.FieldName)).ToList())
             {
-                var p_clone = CloneExtendProperty(p, sources.Id, device);
+                var propertyClone = CloneExtendProperty(p, deviceModel.Id, device);
                 // Clones are locked so that later syncs keep overwriting them from the model.
-                p_clone.SetIsLocked(true);
-                properties_map.Add(p.Id, p_clone.Id);
-                properties.Add(p_clone);
+                propertyClone.SetIsLocked(true);
+                propertyIdMap.Add(p.Id, propertyClone.Id);
+                properties.Add(propertyClone);
             }
 
             ///处理已经在设备上的扩展属性
             
-            var deleted = exists_property.Where(x=>x.GetIsMine() != true)
+            var deleted = existingProperties.Where(x=>x.GetIsMine() != true)
                 .Where(x => sourceProperties.All(s => s.FieldName != x.FieldName)).ToList();
-            deletePropeties.AddRange(deleted);
-            foreach (var property in exists_property.Where(x => sourceProperties.Any(s => s.FieldName == x.FieldName)).ToList())
+            deleteProperties.AddRange(deleted);
+            foreach (var property in existingProperties.Where(x => sourceProperties.Any(s => s.FieldName == x.FieldName)).ToList())
             {
                 var fromModelItem = sourceProperties.First(x => x.FieldName == property.FieldName);
                 
@@ -100,19 +100,19 @@ public partial class DeviceAppService : CrudAppService<
                 // device's own values but are still mapped so their groups can reference them.
                 if (property.GetIsLocked() == true)
                 {
-                    var properType = fromModelItem.GetPropertyType(_jsonSerializer);
+                    var propertyType = fromModelItem.GetPropertyType(_jsonSerializer);
                     property.Update(property.Id, property.FieldName, property.EntityTypeName, property.EntityId,
                         fromModelItem.DisplayName, fromModelItem.DataType, fromModelItem.Sort, fromModelItem.Value,
                         fromModelItem.Description, fromModelItem.Editabled, fromModelItem.Required,
                         fromModelItem.ListId,
                         fromModelItem.MaxLimit, fromModelItem.MinLimit, fromModelItem.DataTypeId,
                         fromModelItem.Unit);
-                    property.SetPropertyType(properType);
-                    property.SetParentDeviceModelId(sources.Id);
+                    property.SetPropertyType(propertyType);
+                    property.SetParentDeviceModelId(deviceModel.Id);
                     // Dictionary.Add throws on a duplicate key, so two device properties with the
                     // same FieldName would fail the whole sync; the map holds one device property
                     // per model property.
-                    properties_map.Add(fromModelItem.Id, property.Id);
+                    propertyIdMap.Add(fromModelItem.Id, property.Id);
                     if (fromModelItem.ExtraProperties != null)
                     {
                         foreach (var info in fromModelItem.ExtraProperties)
@@ -125,40 +125,40 @@ public partial class DeviceAppService : CrudAppService<
                             }
                         }
                     }
-                    updatePropeties.Add(property);
+                    updateProperties.Add(property);
                 }
                 else
                 {
-                    properties_map.Add(fromModelItem.Id, property.Id);
+                    propertyIdMap.Add(fromModelItem.Id, property.Id);
                 }
             }
 
             ///将设备模型中的扩展属性组复制到各个设备中
-            foreach (var group in sourceTemplates.Where(x => exists_group.All(g => g.GetParentId() != x.Id)).ToList())
+            foreach (var group in sourceTemplates.Where(x => existingGroups.All(g => g.GetParentId() != x.Id)).ToList())
             {
-                var groupClone = CloneExtendPropertyGroup(sources.Id, device, group);
+                var groupClone = CloneExtendPropertyGroup(deviceModel.Id, device, group);
 
                 foreach (var p in group.Properties)
                 {
                     // Lookup by the model's property id throws KeyNotFoundException if a grouped
                     // property is not in the map, meaning the model's group names a property the
                     // model itself does not list.
-                    var p_id = properties_map[p.PropertyId];
-                    groupClone.AddProperty(p_id,p.Sort);
+                    var propertyId = propertyIdMap[p.PropertyId];
+                    groupClone.AddProperty(propertyId,p.Sort);
                 }
                 groups.Add(groupClone);
             }
 
             ///设备型号中已移除的属性分组
-            deleteGroups.AddRange(exists_group.Where(x => x.GetParentId().HasValue)
+            deleteGroups.AddRange(existingGroups.Where(x => x.GetParentId().HasValue)
                 .Where(x => sourceTemplates.All(s => s.Id != x.GetParentId()!.Value)).ToList());
             
             ///处理来自设备型号的已有分组
-            foreach (var group in exists_group.Where(x=>x.GetParentId().HasValue)
+            foreach (var group in existingGroups.Where(x=>x.GetParentId().HasValue)
                          .Where(x => sourceTemplates.Any(s => s.Id == x.GetParentId()!.Value)).ToList())
             {
-                var properType = group.GetPropertyType();
-                var entityTypeName = device.GetExtendPropertyGroupEntityTypeName(properType);
+                var propertyType = group.GetPropertyType();
+                var entityTypeName = device.GetExtendPropertyGroupEntityTypeName(propertyType);
 
                 var fromModelItem =
                     sourceTemplates.Where(x => x.Id == group.GetParentId()!.Value).First();
@@ -167,15 +167,15 @@ public partial class DeviceAppService : CrudAppService<
                 group.SetDescription(fromModelItem.Description);
                 group.SetEntity(entityTypeName);
                 
-                group.SetProperties(properType, sources.Id, fromModelItem.Id);
+                group.SetProperties(propertyType, deviceModel.Id, fromModelItem.Id);
 
                 foreach (var info in fromModelItem.Properties)
                 {
                     // Same map lookup as for new groups; a property the device already had
                     // unlocked is mapped to its existing id in the else branch, so it is still
                     // found here.
-                    var p_id = properties_map[info.PropertyId];
-                    group.AddProperty(p_id,info.Sort);
+                    var propertyId = propertyIdMap[info.PropertyId];
+                    group.AddProperty(propertyId,info.Sort);
                     ///从要删除掉的属性中移除
                     foreach (var p in deleted.Select(x=>x.Id).ToList())
                     {
@@ -196,11 +196,11 @@ public partial class DeviceAppService : CrudAppService<
             
         await _deviceRepository.UpdateManyAsync(devices, true);
         ///要删除的扩展属性和属性分组
-        await _propertyRepository.HardDeleteAsync(deletePropeties, true);
+        await _propertyRepository.HardDeleteAsync(deleteProperties, true);
         await _propertyTemplateRepository.HardDeleteAsync(deleteGroups, true);
         
         ///这些是设备上本来就有的扩展属性
-        await _propertyRepository.UpdateManyAsync(updatePropeties, true);
+        await _propertyRepository.UpdateManyAsync(updateProperties, true);
         
         foreach (var group in updateGroups)
         {

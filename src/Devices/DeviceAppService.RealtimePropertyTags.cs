@@ -93,13 +93,12 @@ public partial class DeviceAppService :
                                 .ToList();
                         }
                     }
-                    ;
                     // This matches by substring of the device id inside EntityId, not by equality.
-                    var rtp = realTimeProperties.Where(t =>
+                    var fieldProperties = realTimeProperties.Where(t =>
                         item.FiledName == t.FieldName && t.EntityId.Contains(item.DeviceId.ToString())).ToList();
                     item.DataSourceTagWithProperty = ObjectMapper.Map<List<
                         ExtendProperty>, List<
-                        DeviceExtendPropertyWithDatasourceTagDto>>(rtp);
+                        DeviceExtendPropertyWithDatasourceTagDto>>(fieldProperties);
                 }
             }
         }

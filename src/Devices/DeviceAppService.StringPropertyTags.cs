@@ -77,8 +77,8 @@ namespace Jalrinix.EquipmentManagement.Devices
             // unbound.
             var query = from p in properties
                         join dt in dataSourceTagQuery on p.Id equals dt.FiledId
-                        into q3
-                        from dt in q3.DefaultIfEmpty()
+                        into tagGroup
+                        from dt in tagGroup.DefaultIfEmpty()
                         select new 
                         {
                             p,dt
@@ -108,7 +108,7 @@ namespace Jalrinix.EquipmentManagement.Devices
             List<Device> devices =
               await _deviceRepository.GetListAsync(x => resultDeviceIds.Contains(x.Id));
 
-            List<DevicePropertyWithReatimeTagDto> devicePropertiDto = new();
+            List<DevicePropertyWithReatimeTagDto> devicePropertyDtos = new();
 
             foreach (var item in queryResult)
             {
@@ -120,7 +120,7 @@ namespace Jalrinix.EquipmentManagement.Devices
                     currentDevice = devices.FirstOrDefault(x => x.Id == item.dt.DeviceId);
                 }
 
-                devicePropertiDto.Add(new DevicePropertyWithReatimeTagDto()
+                devicePropertyDtos.Add(new DevicePropertyWithReatimeTagDto()
                 {
                     FiledId = item.p.Id,
                     FiledDisplay = item.p.DisplayName,
@@ -130,10 +130,10 @@ namespace Jalrinix.EquipmentManagement.Devices
                     TagDisplay = item.dt?.BindTagName,
                     Device=ObjectMapper.Map<Device,DeviceDto>(currentDevice),
                 });
-            };
+            }
 
 
-            return new(count, devicePropertiDto);
+            return new(count, devicePropertyDtos);
         }
     }
 }

@@ -15,6 +15,7 @@ using Jalrinix.EquipmentManagement.ExtendProperties;
 using Jalrinix.EquipmentManagement.ExtendProperties.Extensions;
 using Jalrinix.EquipmentManagement.ExtendRepository;
 using Jalrinix.EquipmentManagement.Localization;
+using Jalrinix.EquipmentManagement.Positions;
 using Jalrinix.AbpExtensions.MultiTenancy;
 using Jalrinix.ExtendPropertyManagement.ExtendProperties;
 using Jalrinix.PositionManagement.DataControl.QueryInterceptors;
@@ -205,7 +206,7 @@ public partial class DeviceAppService : CrudAppService<
         return result;
     }
 
-    [PositionFilterBeforeQuery("EquipmentManagement.DeviceList",
+    [PositionFilterBeforeQuery(EquipmentPositionBusinesses.DeviceList,
         Required = false,
        OrganizationUnitFieldName = nameof(GetDevcieRequestDto.ManageOrganizationUnitId),
         ContainesChildrenFieldName = nameof(GetDevcieRequestDto.IncludeOrganizationUnitChildrenIds))]
@@ -248,9 +249,8 @@ public partial class DeviceAppService : CrudAppService<
             input.MaxResultCount,
             includeDetails: true).ConfigureAwait(false);
 
-        var totalCount = (long)count;
         var subDeviceDtos = await MapDeviceWithAssetAsync(devices).ConfigureAwait(false);
-        return new PagedResultDto<DeviceDto>(totalCount, subDeviceDtos);
+        return new PagedResultDto<DeviceDto>(count, subDeviceDtos);
     }
 
     [HdAuditLog("设备", "更新")]
@@ -281,13 +281,13 @@ public partial class DeviceAppService : CrudAppService<
         //获取设备模板的扩展属性组
         var extendPropertyGroups = await deviceModelExtendPropertyAppService.GetDeviceModelExtendPropertyGroupsAsync(deviceModelId).ConfigureAwait(false);
         //获取设备模板的扩展属性
-        var extendPropertys = await deviceModelExtendPropertyAppService.GetDeviceModelPropertiesAsync(new Jalrinix.DeviceModelManagement.ExtendProperties.Dtos.GetDeviceModelPropertiesRequestDto()
+        var extendProperties = await deviceModelExtendPropertyAppService.GetDeviceModelPropertiesAsync(new Jalrinix.DeviceModelManagement.ExtendProperties.Dtos.GetDeviceModelPropertiesRequestDto()
         {
             DeviceModelId = deviceModelId,
         }).ConfigureAwait(false);
         // Results are appended to the caller's lists rather than returned, so the caller must pass
         // empty lists to avoid duplicates.
-        sourceProperties.AddRange(extendPropertys.Items);
+        sourceProperties.AddRange(extendProperties.Items);
         sourceTemplates.AddRange(extendPropertyGroups.Items);
         return deviceModel;
     }
@@ -359,11 +359,11 @@ public partial class DeviceAppService : CrudAppService<
     private ExtendPropertyTemplate CloneExtendPropertyGroup(Guid deviceModelId, Device device, DeviceModelExtendPropertyGroupDto gItem)
     {
         var propertyType = gItem.GetPropertyType();
-        string deviceExtendPropertyEntitTypeName = device.GetExtendPropertyGroupEntityTypeName(propertyType);
+        string deviceExtendPropertyEntityTypeName = device.GetExtendPropertyGroupEntityTypeName(propertyType);
         var template = new ExtendPropertyTemplate(
             GuidGenerator.Create(),
             entityId: null,//需要重新实体ID
-            entityType: deviceExtendPropertyEntitTypeName,
+            entityType: deviceExtendPropertyEntityTypeName,
             gItem.Name,
             gItem.Description,
            CurrentTenant.Id);
@@ -404,10 +404,9 @@ public partial class DeviceAppService : CrudAppService<
         //复制额外属性值
         if (item.ExtraProperties != null)
         {
-            // The cast requires ExtraProperties to be a Dictionary<string, object?> at runtime;
-            // any other dictionary type throws InvalidCastException. Entries are copied one by
-            // one, so a key already set on the new property is overwritten.
-            foreach (var extraProperty in (Dictionary<string, object?>)item.ExtraProperties)
+            // Entries are copied one by one, so a key already set on the new property is
+            // overwritten.
+            foreach (var extraProperty in item.ExtraProperties)
             {
                 property.SetProperty(extraProperty.Key, extraProperty.Value);
             }
