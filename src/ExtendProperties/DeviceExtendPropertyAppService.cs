@@ -86,10 +86,10 @@ namespace Jalrinix.EquipmentManagement.ExtendProperties
                         .SetParentId(_serializer);
                 }
             }
-            catch (Exception ep)
+            catch (Exception ex)
             {
-                Logger.LogWarning("Deserialize Error:" + ep.Message);
-                Logger.LogException(ep);
+                Logger.LogWarning("Deserialize Error:" + ex.Message);
+                Logger.LogException(ex);
             }
 
             return propertyDto;
@@ -116,10 +116,10 @@ namespace Jalrinix.EquipmentManagement.ExtendProperties
                         .SetParentId(_serializer);
                 }
             }
-            catch (Exception ep)
+            catch (Exception ex)
             {
-                Logger.LogWarning("Deserialize Error:" + ep.Message);
-                Logger.LogException(ep);
+                Logger.LogWarning("Deserialize Error:" + ex.Message);
+                Logger.LogException(ex);
             }
 
             return propertyDto;
@@ -554,14 +554,14 @@ namespace Jalrinix.EquipmentManagement.ExtendProperties
 
             foreach (var group in propertyGroups)
             {
-                var p = properties
+                var groupProperties = properties
                     .Where(x => group.Properties
                         .Select(p => p.PropertyId)
                         .Contains(x.Id)).ToList();
                 
 
                 var items = CreateMapOutputDtos(
-                        p)
+                        groupProperties)
                     .Select(x => ExtendPropertyGroupWithDetailDto.FromProperty(x).SetGroup(group.Name))
                     .ToList();
 
@@ -617,12 +617,12 @@ namespace Jalrinix.EquipmentManagement.ExtendProperties
             Guid? OrgId = null
         )
         {
-            var propertyTag = await _extendPropertyTemplateRepository.GetQueryableAsync();
-            List<string> ids = propertyTag.WhereIf(propertyType.HasValue, x => (x.EntityTypeName.Contains(propertyType.ToString()))).Select(p => p.EntityTypeName).ToList();
+            var templateQueryable = await _extendPropertyTemplateRepository.GetQueryableAsync();
+            List<string> ids = templateQueryable.WhereIf(propertyType.HasValue, x => (x.EntityTypeName.Contains(propertyType.ToString()))).Select(p => p.EntityTypeName).ToList();
             ids = ids.Select(x => x.Split('|')[1]).ToList();
 
-            var device = await _deviceRepository.GetQueryableAsync();
-            var query = device.WhereIf(OrgId.HasValue, p => p.ManageOrganizationUnitId == OrgId.Value).Where(p => ids.Contains(p.Id.ToString()));
+            var devices = await _deviceRepository.GetQueryableAsync();
+            var query = devices.WhereIf(OrgId.HasValue, p => p.ManageOrganizationUnitId == OrgId.Value).Where(p => ids.Contains(p.Id.ToString()));
 
             return query.Count();
         }
@@ -637,38 +637,38 @@ namespace Jalrinix.EquipmentManagement.ExtendProperties
             Guid? OrgId = null
         )
         {
-            var propertyTag = await _extendPropertyTemplateRepository.GetQueryableAsync();
-            List<string> ids = propertyTag.WhereIf(propertyType.HasValue, x => (x.EntityTypeName.Contains(propertyType.ToString()))).Select(p => p.EntityTypeName).ToList();
+            var templateQueryable = await _extendPropertyTemplateRepository.GetQueryableAsync();
+            List<string> ids = templateQueryable.WhereIf(propertyType.HasValue, x => (x.EntityTypeName.Contains(propertyType.ToString()))).Select(p => p.EntityTypeName).ToList();
             ids = ids.Select(x => x.Split('|')[1]).ToList();
 
-            var device = await _deviceRepository.GetQueryableAsync();
-            var query = device.WhereIf(OrgId.HasValue, p => p.ManageOrganizationUnitId == OrgId.Value).Where(p => ids.Contains(p.Id.ToString()));
+            var devices = await _deviceRepository.GetQueryableAsync();
+            var query = devices.WhereIf(OrgId.HasValue, p => p.ManageOrganizationUnitId == OrgId.Value).Where(p => ids.Contains(p.Id.ToString()));
 
-            var dicList = query
+            var pagedDevices = query
                 .OrderBy(sorting.IsNullOrWhiteSpace() ? nameof(Device.CreationTime) : sorting)
                 .PageBy(skipCount, maxResultCount)
                 .ToList();
             var ret = new List<DeviceWithExtendPropertyGroupDto>();
 
-            foreach (var device1 in dicList)
+            foreach (var device in pagedDevices)
             {
                 var groups =
-                    await _deviceExtendPropertyManager.GetExtendPropertiesGroupAsync(device1);
+                    await _deviceExtendPropertyManager.GetExtendPropertiesGroupAsync(device);
                 
-                var ret1 = new DeviceWithExtendPropertyGroupDto();
+                var item = new DeviceWithExtendPropertyGroupDto();
 
-                ret1.DeviceExtendPropertyGroups =
+                item.DeviceExtendPropertyGroups =
                     groups.Select(x => CreateExtendPropertyGroupDto(x)).ToList();
 
-                ret1.Code = device1.Code;
-                ret1.Name = device1.Name;
+                item.Code = device.Code;
+                item.Name = device.Name;
                 
                 var properties =
-                    await _deviceExtendPropertyManager.GetExtendPropertiesAsync(device1);
+                    await _deviceExtendPropertyManager.GetExtendPropertiesAsync(device);
             
-                ret1.ExtendPropertyDto = CreateMapOutputDtos(properties);
+                item.ExtendPropertyDto = CreateMapOutputDtos(properties);
 
-                ret.Add(ret1);
+                ret.Add(item);
             }
 
 
@@ -735,12 +735,12 @@ namespace Jalrinix.EquipmentManagement.ExtendProperties
             string Filter = ""
         )
         {
-            var propertyTag = await _extendPropertyRepository.GetQueryableAsync();
-            List<string> ids = propertyTag.WhereIf(propertyType.HasValue, x => x.GetPropertyType() == propertyType).Select(p => p.EntityId).Distinct().ToList();
+            var propertyQueryable = await _extendPropertyRepository.GetQueryableAsync();
+            List<string> ids = propertyQueryable.WhereIf(propertyType.HasValue, x => x.GetPropertyType() == propertyType).Select(p => p.EntityId).Distinct().ToList();
             ids = ids.Select(x => x.Split('"')[3]).ToList();
 
-            var device = await _deviceRepository.GetQueryableAsync();
-            var query = device
+            var devices = await _deviceRepository.GetQueryableAsync();
+            var query = devices
                 .WhereIf(!string.IsNullOrEmpty(Filter), new DeviceFilterSpecification(Filter).ToExpression())
                 .WhereIf(!OrgIds.IsNullOrEmpty(),p=>p.ManageOrganizationUnitId.HasValue && OrgIds.Contains(p.ManageOrganizationUnitId.Value))
                 .Where(p => ids.Contains(p.Id.ToString()));
@@ -758,51 +758,51 @@ namespace Jalrinix.EquipmentManagement.ExtendProperties
             string Filter = ""
         )
         {
-            var propertyTag = await _extendPropertyRepository.GetQueryableAsync();
-            List<string> ids = propertyTag.WhereIf(propertyType.HasValue, x => x.GetPropertyType() == propertyType).Select(p => p.EntityId).Distinct().ToList();
+            var propertyQueryable = await _extendPropertyRepository.GetQueryableAsync();
+            List<string> ids = propertyQueryable.WhereIf(propertyType.HasValue, x => x.GetPropertyType() == propertyType).Select(p => p.EntityId).Distinct().ToList();
             
             ids = ids.Select(x => x.Split('"')[3]).ToList();
 
-            var device = await _deviceRepository.GetQueryableAsync();
-            var query = device
+            var devices = await _deviceRepository.GetQueryableAsync();
+            var query = devices
                 .WhereIf(!string.IsNullOrEmpty(Filter), new DeviceFilterSpecification(Filter).ToExpression())
                 .WhereIf(!OrgIds.IsNullOrEmpty(),p=>p.ManageOrganizationUnitId.HasValue && OrgIds.Contains(p.ManageOrganizationUnitId.Value))
                 .Where(p => ids.Contains(p.Id.ToString()));
 
-            var dicList = query.OrderBy( sorting ?? nameof(Device.CreationTime))
+            var pagedDevices = query.OrderBy( sorting ?? nameof(Device.CreationTime))
                 .PageBy(skipCount, maxResultCount).ToList();
             var ret = new List<DeviceWithExtendPropertyGroupDto>();
 
-            foreach (var device1 in dicList)
+            foreach (var device in pagedDevices)
             {
                 var groups =
-                    await _deviceExtendPropertyManager.GetExtendPropertiesGroupAsync(device1);
+                    await _deviceExtendPropertyManager.GetExtendPropertiesGroupAsync(device);
                 
-                var ret1 = new DeviceWithExtendPropertyGroupDto();
+                var item = new DeviceWithExtendPropertyGroupDto();
 
-                ret1.DeviceExtendPropertyGroups =
+                item.DeviceExtendPropertyGroups =
                     groups.Select(x => CreateExtendPropertyGroupDto(x)).ToList();
 
-                ret1.Code = device1.Code;
-                ret1.Name = device1.Name;
+                item.Code = device.Code;
+                item.Name = device.Name;
                 
                 var properties =
-                    await _deviceExtendPropertyManager.GetExtendPropertiesAsync(device1);
+                    await _deviceExtendPropertyManager.GetExtendPropertiesAsync(device);
             
-                ret1.ExtendPropertyDto = CreateMapOutputDtos(properties);
+                item.ExtendPropertyDto = CreateMapOutputDtos(properties);
                 
                 properties = properties.Where(p => p.IsRealtimeProperty()).ToList();
                 if (!properties.IsNullOrEmpty())
                 {
-                    var tagsQ = await _deviceDataSourceTagRepository.GetQueryableAsync();
-                    var deviceTags = tagsQ.Where(p =>properties.Select(x=>x.Id).Contains(p.FiledId)).ToList();
-                    foreach (var extproperty in ret1.ExtendPropertyDto)
+                    var tagQueryable = await _deviceDataSourceTagRepository.GetQueryableAsync();
+                    var deviceTags = tagQueryable.Where(p =>properties.Select(x=>x.Id).Contains(p.FiledId)).ToList();
+                    foreach (var extproperty in item.ExtendPropertyDto)
                     {
                         extproperty.SetProperty("tagkey", deviceTags.Where(p=>p.FiledId == extproperty.Id).FirstOrDefault()?.TagId);
                     }
                 }
 
-                ret.Add(ret1);
+                ret.Add(item);
             }
 
 
@@ -835,18 +835,18 @@ namespace Jalrinix.EquipmentManagement.ExtendProperties
             {
                 try
                 {
-                    object v = null;
+                    object value = null;
                     if (p.DataType.IsNumerical())
                     {
-                        v = Convert.ToDecimal(p.Value ?? "0");
+                        value = Convert.ToDecimal(p.Value ?? "0");
                     }
                     else
                     {
-                        v = p.Value;
+                        value = p.Value;
                     }
 
 
-                    dto[p.FieldName] = v;
+                    dto[p.FieldName] = value;
                 }
                 catch (Exception e)
                 {
