@@ -47,13 +47,13 @@ public class DataSourceTagFileGeneratorHelper : ITransientDependency
             return default;
         }
 
-        string templFolder = Path.Combine(rootPath, "Templates");
+        string templateFolder = Path.Combine(rootPath, "Templates");
 
-        DirectoryHelper.CreateIfNotExists(templFolder);
+        DirectoryHelper.CreateIfNotExists(templateFolder);
 
         // Each run writes to its own GUID-named file next to the template, so concurrent jobs do
         // not overwrite each other and the template itself stays unchanged.
-        string tempPath = Path.Combine(templFolder, GuidGenerator.Create().ToString());
+        string tempPath = Path.Combine(templateFolder, GuidGenerator.Create().ToString());
 
         try
         {

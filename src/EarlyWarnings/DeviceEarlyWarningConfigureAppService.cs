@@ -49,9 +49,9 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
             var entityId = DeviceEarlyWarningConfigureHepler.CreateEntityIdString(entityIdObj);
             // Names must be unique only within one device or field id. The same name may be used
             // under another field of the same device.
-            var alreadyObj = await _earlyWarningConfigureAppService.FindAsync(entityTypeName, entityId, input.Name)
+            var existing = await _earlyWarningConfigureAppService.FindAsync(entityTypeName, entityId, input.Name)
                 .ConfigureAwait(false);
-            if (alreadyObj != null)
+            if (existing != null)
             {
                 // This check runs before create, with no lock, so two concurrent creates with the
                 // same name can both pass it.
@@ -62,12 +62,12 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
             createDto.EntityTypeName = entityTypeName;
             // The generic service stores the rule; this class only turns the device and field into
             // the entity type and id.
-            var x = await _earlyWarningConfigureAppService.CreateAsync(createDto)
+            var created = await _earlyWarningConfigureAppService.CreateAsync(createDto)
                 .ConfigureAwait(false);
 
             // Output mapping reads extendPropertyId back from the stored id; a rule with no field
             // comes back without one.
-            return DeviceEarlyWarningConfigureHepler.CreateMapGetOutputDto(ObjectMapper, x);
+            return DeviceEarlyWarningConfigureHepler.CreateMapGetOutputDto(ObjectMapper, created);
         }
 
         /// <inheritdoc/>
@@ -100,11 +100,11 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
             };
 
             // Each returned item passes through the same mapping.
-            var x = await _earlyWarningConfigureAppService.GetListAsync(dto)
+            var result = await _earlyWarningConfigureAppService.GetListAsync(dto)
                 .ConfigureAwait(false);
             return new PagedResultDto<DeviceEarlyWarningConfigureDto>(
-                x.TotalCount,
-                DeviceEarlyWarningConfigureHepler.CreateMapGetOutputDtos(ObjectMapper, x.Items.ToList()));
+                result.TotalCount,
+                DeviceEarlyWarningConfigureHepler.CreateMapGetOutputDtos(ObjectMapper, result.Items.ToList()));
         }
 
         /// <inheritdoc/>
@@ -116,10 +116,10 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
             // The update is passed through unchanged, so entity id and type keep their stored
             // values and a rule cannot move to another device or field.
             var updateDto = ObjectMapper.Map<DeviceEarlyWarningConfigureUpdateDto, EarlyWarningConfigureUpdateDto>(input);
-            var x = await _earlyWarningConfigureAppService.UpdateAsync(id, updateDto)
+            var updated = await _earlyWarningConfigureAppService.UpdateAsync(id, updateDto)
                 .ConfigureAwait(false);
 
-            return DeviceEarlyWarningConfigureHepler.CreateMapGetOutputDto(ObjectMapper, x);
+            return DeviceEarlyWarningConfigureHepler.CreateMapGetOutputDto(ObjectMapper, updated);
         }
     }
 }

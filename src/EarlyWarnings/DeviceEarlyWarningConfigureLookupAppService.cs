@@ -45,16 +45,16 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
         /// <inheritdoc/>
         public async Task<DeviceEarlyWarningConfigureDto> FindByIdAsync(Guid id)
         {
-            var x = await _earlyWarningConfigureAppService.FindByIdAsync(id)
+            var configure = await _earlyWarningConfigureAppService.FindByIdAsync(id)
                 .ConfigureAwait(false);
-            if (x == null)
+            if (configure == null)
             {
                 // A missing rule returns null here instead of throwing, and the caller turns that
                 // into an empty condition.
                 return null;
             }
 
-            return DeviceEarlyWarningConfigureHepler.CreateMapGetOutputDto(ObjectMapper, x);
+            return DeviceEarlyWarningConfigureHepler.CreateMapGetOutputDto(ObjectMapper, configure);
         }
 
         /// <inheritdoc/>
@@ -73,7 +73,7 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
         /// <inheritdoc/>
         public async Task<string> GetEarlyWarningConditionWithValueAsync(string originalCondition)
         {
-            var temp = originalCondition;
+            var condition = originalCondition;
             var descriptors = DeviceEarlyWarningConfigureHepler.ParseCondition(originalCondition);
             foreach (var deviceField in descriptors)
             {
@@ -120,10 +120,10 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
 
                 // Replace works on the running text, so a value that contains another
                 // placeholder's text would be replaced again later.
-                temp = temp.Replace(deviceField.Key, value);
+                condition = condition.Replace(deviceField.Key, value);
             }
 
-            return temp;
+            return condition;
         }
 
         /// <inheritdoc/>
@@ -133,7 +133,7 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
         {
             var entityId = DeviceEarlyWarningConfigureHepler.CreateEntityId(deviceId, extendPropertyId);
             var entityIdString = DeviceEarlyWarningConfigureHepler.CreateEntityIdString(entityId);
-            var x = await _earlyWarningConfigureAppService.GetListAsync(
+            var result = await _earlyWarningConfigureAppService.GetListAsync(
                     new GetEarlyWarningConfigureRequestDto
                     {
                         EntityTypeName = Device.EntityTypeName,
@@ -143,7 +143,7 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
                         Sorting = null,
                     })
                 .ConfigureAwait(false);
-            return DeviceEarlyWarningConfigureHepler.CreateMapGetOutputDtos(ObjectMapper, x.Items.ToList());
+            return DeviceEarlyWarningConfigureHepler.CreateMapGetOutputDtos(ObjectMapper, result.Items.ToList());
         }
 #pragma warning restore SA1202
     }

@@ -36,21 +36,21 @@ public class AddDeviceStatusExtendPropertyHelper : ITransientDependency
 
         foreach (var deviceId in deviceIds)
         {
-            var result = (await _deviceExtendPropertyAppService.GetDevicePropertiesAsync(new GetDevicePropertiesRequestDto
+            var properties = (await _deviceExtendPropertyAppService.GetDevicePropertiesAsync(new GetDevicePropertiesRequestDto
             {
                 DeviceId = deviceId
             }).ConfigureAwait(false)).Items;
             // A device already holding a property with this display name and description is
             // skipped, so repeating the event for the same device adds no second running status
             // property.
-            if (result.Any(x => x.DisplayName == "设备运行状态" && x.Description == "FMCS设备运行状态"))
+            if (properties.Any(x => x.DisplayName == "设备运行状态" && x.Description == "FMCS设备运行状态"))
             {
                 continue;
             }
 
             // The new property is sorted after the existing ones: a device with 4 properties gets
             // sort 5.
-            var propertyCount = result.Count();
+            var propertyCount = properties.Count();
             var dataTypeList = await _baseDataAppService.GetListByCategoryAsync(new GetListByCategoryInput() { Category = CategoryName })
        .ConfigureAwait(false);
 
@@ -71,12 +71,12 @@ public class AddDeviceStatusExtendPropertyHelper : ITransientDependency
             var addInput = new DeviceExtendPropertyCreateOrUpdateDto
             {
                 DisplayName = "设备运行状态",
-                FieldName = GeneratFieldName(),
+                FieldName = GenerateFieldName(),
                 DataType = ExtendPropertyDataTypes.DataSource,
                 DataTypeId = serializeResult,
                 Description = "FMCS设备运行状态",
                 DeviceId = deviceId,
-                Sort = SetSort(propertyCount),
+                Sort = GetNextSort(propertyCount),
                 Value = "1",
                 PropertyType = DeviceModelManagement.ExtendProperties.ExtendPropertyType.property
             };
@@ -88,7 +88,7 @@ public class AddDeviceStatusExtendPropertyHelper : ITransientDependency
         }
     }
 
-    private int SetSort(int sort)
+    private int GetNextSort(int sort)
     {
         return sort + 1;
     }
@@ -97,7 +97,7 @@ public class AddDeviceStatusExtendPropertyHelper : ITransientDependency
     /// 生成字段名称
     /// </summary>
     /// <returns></returns>
-    private string GeneratFieldName()
+    private string GenerateFieldName()
     {
         // Characters that are easily confused, such as I, l, O, 0 and 1, are left out of the
         // random part.
