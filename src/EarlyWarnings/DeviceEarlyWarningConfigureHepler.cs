@@ -120,9 +120,9 @@ namespace Jalrinix.EquipmentManagement.EarlyWarnings
                 {
                     // Each token is expected as "[deviceId].[fieldId]", with optional brackets; an
                     // example is {[a].[b]}, which splits into "[a]" and "[b]".
-                    var s = match.Groups["name"].Value.Split(@".");
-                    var deviceId = Guid.Parse(s[0].Replace("[", string.Empty).Replace("]", string.Empty));
-                    var deviceFieldId = Guid.Parse(s[1].Replace("[", string.Empty).Replace("]", string.Empty));
+                    var parts = match.Groups["name"].Value.Split(@".");
+                    var deviceId = Guid.Parse(parts[0].Replace("[", string.Empty).Replace("]", string.Empty));
+                    var deviceFieldId = Guid.Parse(parts[1].Replace("[", string.Empty).Replace("]", string.Empty));
 
                     // Repeats of the same token keep one entry, and the caller's string Replace
                     // then covers every occurrence.
